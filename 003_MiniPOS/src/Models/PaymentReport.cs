@@ -1,0 +1,65 @@
+using MiniPOS.Entity;
+using MiniPOS.Helpers;
+using MiniPOS.ViewModels.Base;
+
+namespace MiniPOS.Models
+{
+    /// <summary>
+    /// Payment line; HasPayment follows Amount and is stored in the field named _hasDiscount.
+    /// </summary>
+    public class PaymentReport : ViewModelBase
+    {
+
+        private decimal _amount;
+        public decimal Amount
+        {
+            get => _amount;
+            set
+            {
+                _amount = value;
+                // Truncating to int means amounts under 1, such as 0.50, leave HasPayment false.
+                // It is set before Amount's notifications fire.
+                HasPayment = (int)value > 0 ? true : false;
+                RaisePropertyChanged(() => Amount);
+                RaisePropertyChanged(() => AmountStr);
+            }
+        }
+
+        private string _paymentName;
+        public string PaymentName
+        {
+            get => _paymentName;
+            set
+            {
+                _paymentName = value;
+                RaisePropertyChanged(() => PaymentName);
+            }
+        }
+
+        private int _paymentInt;
+        public int PaymentInt
+        {
+            get => _paymentInt;
+            set
+            {
+                _paymentInt = value;
+                RaisePropertyChanged(() => PaymentInt);
+            }
+        }
+        /// <summary>
+        /// Converts to float and formats with the currency symbol.
+        /// </summary>
+        public string AmountStr => CurrencyHelpers.FormatPrice((float)Amount);
+
+        private bool _hasDiscount;
+        public bool HasPayment
+        {
+            get => _hasDiscount;
+            set
+            {
+                _hasDiscount = value;
+                RaisePropertyChanged(() => HasPayment);
+            }
+        }
+    }
+}

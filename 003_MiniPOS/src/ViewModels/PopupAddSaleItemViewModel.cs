@@ -1,0 +1,141 @@
+using DataModel;
+using MiniPOS.Entity;
+using MiniPOS.Models;
+using MiniPOS.Services;
+using MiniPOS.ViewModels.Base;
+using Newtonsoft.Json;
+using Rg.Plugins.Popup.Services;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace MiniPOS.ViewModels
+{
+    /// <summary>
+    /// Pop-up for adding an item to a sale, optionally showing stock on hand and blocking
+    /// quantities above it.
+    /// </summary>
+    public class PopupAddSaleItemViewModel : ViewModelBase
+    {
+        ProductInSaleOrder _productInSaleOrder;
+        readonly IProductService _productService;
+        readonly ISettingsService _settingsService;
+        float _stockBalanceQty;
+        bool _showStockBalance;
+
+        public ApplicationSettings ApplicationSettings { get; set; } = new ApplicationSettings();
+
+        public PopupAddSaleItemViewModel(IProductService productService, ISettingsService settingsService)
+        {
+            _productService = productService;
+            _settingsService = settingsService;
+
+            // Settings load in the background without being awaited, so until it finishes the
+            // defaults of a new ApplicationSettings apply to the checks below.
+            Task.Run(async () => {
+                await LoadApplicationSettings();
+            }); // Ne ceka se na require da se ucita odmah a to je bitan settings koji se prosledjuje kada se updatuje!
+        }
+
+        public ProductInSaleOrder ProductInSaleOrder
+        {
+            get => _productInSaleOrder;
+            set
+            {
+                _productInSaleOrder = value;
+                RaisePropertyChanged(() => ProductInSaleOrder);
+            }
+        }
+
+        public float StockBalanceQty
+        {
+            get => _stockBalanceQty;
+            set
+            {
+                _stockBalanceQty = value;
+                RaisePropertyChanged(() => StockBalanceQty);
+            }
+        }
+        public bool ShowStockBalance
+        {
+            get => _showStockBalance;
+            set
+            {
+                _showStockBalance = value;
+                RaisePropertyChanged(() => ShowStockBalance);
+            }
+        }
+
+        private async Task LoadApplicationSettings()
+        {
+            // Setting type 1 holds the application settings as JSON; when it is absent the
+            // defaults stay.
+            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == 1);
+
+            if (setting != null)
+            {
+                ApplicationSettings = JsonConvert.DeserializeObject<ApplicationSettings>(setting.Data);
+            }
+        }
+
+        public async Task<bool> IsQuantityValid(int quantity)
+        {
+            // Stock is checked only when selling into negative stock is blocked.
+            if (ApplicationSettings.IsPreventSellWhenNegative)
+            {
+                var stockBalance = await _productService.GetStockBalanceByProduct(ProductInSaleOrder.Id, ProductInSaleOrder.UnitId);
+
+                // A product with no stock record is always allowed.
+                if (stockBalance != null)
+                {
+                    // For example, stock 5 allows quantity 5 but rejects 6; stock 0 or below
+                    // rejects any quantity.
+                    if (stockBalance.Quantity <= 0) // Ako je 0 ili negativno onda nema pravo da se dodaje proizvod u racun
+                    {
+                        return false;
+                    }
+                    else // ako nije 0 a quantity je veci nema pravo dodavanja
+                    {
+                        if (quantity > stockBalance.Quantity)
+                        {
+                            return false;
+                        }
+                    }
+                }
+            }
+
+            return true;
+        }
+
+        public override async Task InitializeAsync(object navigationData)
+        {
+            IsBusy = true;
+
+            if (navigationData is ProductInSaleOrder productInSaleOrder)
+            {
+                if (productInSaleOrder != null)
+                {
+                    // The stock figure is fetched and shown only when the display setting is on,
+                    // which may not yet be loaded on the first opening.
+                    if (ApplicationSettings.IsDisplayStockBalanceQty)
+                    {
+                        StockBalanceQty = await GetStockBalanceByProduct(productInSaleOrder.Id, productInSaleOrder.UnitId);
+                        ShowStockBalance = true;
+                    }
+
+                    ProductInSaleOrder = productInSaleOrder;
+                }
+            }
+
+            IsBusy = false;
+        }
+
+        async Task<float> GetStockBalanceByProduct(string productId, string unitId)
+        {
+            var stockBalance = await _productService.GetStockBalanceByProduct(productId, unitId);
+            // A missing stock record is shown as 0.
+            return stockBalance != null ? stockBalance.Quantity : 0f;
+        }
+    }
+}

@@ -1,0 +1,148 @@
+#nullable enable
+
+using MiniPOS.ViewModels.Managements;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using MiniPOS.Entity;
+using Syncfusion.ListView.XForms;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MiniPOS.Views.Managements
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CustomersView : ContentPage
+    {
+        public CustomersViewModel Context => (CustomersViewModel)BindingContext;
+
+        public CustomersView()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            // Loading is started without awaiting so the page appears at once; the list may show
+            // empty until it finishes.
+            _ = Task.Run(async () =>
+            {
+                await Context.LoadData();
+            });
+
+            Context.ListView = customerListView;
+            // Clears any swipe left open from an earlier visit.
+            customerListView?.ResetSwipe(false);
+        }
+
+        protected override void OnDisappearing()
+        {
+            // Runs before the base call so the reply is sent while this page is still on the
+            // navigation stack and the caller can still be read.
+            SendBackSelectedCustomer();
+
+            base.OnDisappearing();
+        }
+
+        private void SendBackSelectedCustomer()
+        {
+            // With no row picked, the caller receives the default customer rather than nothing.
+            if (customerListView.SelectedItem == null)
+            {
+                SendBackMessage(false);
+                return;
+            }
+
+            SendBackMessage(true);
+        }
+
+        private void SendBackMessage(bool hasData)
+        {
+            // The page opening this screen sits one below the top of the stack, so Count - 2 is
+            // the caller; with fewer than two pages ElementAt throws.
+            var list = Navigation.NavigationStack.ToList();
+            var lastView = list.ElementAt(list.Count - 2);
+
+            // The caller is matched by its type name text, so each branch replies on the channel
+            // that caller listens to; an unmatched caller gets no message at all.
+            if (lastView.ToString().Contains("MainView"))
+            {
+                if (hasData)
+                {
+                    Xamarin.Forms.MessagingCenter.Send(
+                      customerListView.SelectedItem as Customer,
+                      AppSettings.Settings.SelectedCustomerMainView);
+                }
+                else
+                {
+                    Xamarin.Forms.MessagingCenter.Send(
+                      AppSettings.Settings.DefaultCustomer,
+                      AppSettings.Settings.SelectedCustomerMainView);
+                }
+            }
+            else if (lastView.ToString().Contains("SaleOrderView"))
+            {
+                if (hasData)
+                {
+                    Xamarin.Forms.MessagingCenter.Send(
+                      customerListView.SelectedItem as Customer,
+                      AppSettings.Settings.SelectedCustomerSaleOrderView);
+                }
+                else
+                {
+                    Xamarin.Forms.MessagingCenter.Send(
+                      AppSettings.Settings.DefaultCustomer,
+                      AppSettings.Settings.SelectedCustomerSaleOrderView);
+                }
+            }
+            else if (lastView.ToString().Contains("ProductsView"))
+            {
+                if (hasData)
+                {
+                    Xamarin.Forms.MessagingCenter.Send(
+                      customerListView.SelectedItem as Customer,
+                      AppSettings.Settings.SelectedCustomerProductsView);
+                }
+                else
+                {
+                    Xamarin.Forms.MessagingCenter.Send(
+                      AppSettings.Settings.DefaultCustomer,
+                      AppSettings.Settings.SelectedCustomerProductsView);
+                }
+            }
+        }
+
+        private async void SearchBar_OnTextChanged(object sender, TextChangedEventArgs e)
+        {
+            var viewModel = (CustomersViewModel)BindingContext;
+            await viewModel.SearchCustomer(e.NewTextValue);
+        }
+
+        private void Handle_SwipeStarted(object sender, SwipeStartedEventArgs e)
+        {
+            // -1 marks that no swiped row is settled while a swipe is in progress.
+            Context.ItemIndex = -1;
+        }
+
+        private void Handle_SwipeEnded(object sender, SwipeEndedEventArgs e)
+        {
+            Context.ItemIndex = e.ItemIndex;
+        }
+
+
+        private async void Handle_SelectionChanged(object sender, ItemSelectionChangedEventArgs e)
+        {
+            var list = Navigation.NavigationStack.ToList();
+            var lastView = list.ElementAt(list.Count - 2);
+
+            // Picking a row only closes the screen when opened by one of the three callers that
+            // get a reply; otherwise selection leaves the screen open.
+            if (lastView.ToString().Contains("MainView") || lastView.ToString().Contains("SaleOrderView") || lastView.ToString().Contains("ProductsView"))
+            {
+                 await Context.GoBack();
+            }
+        }
+    }
+}

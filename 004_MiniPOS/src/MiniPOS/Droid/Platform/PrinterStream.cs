@@ -1,0 +1,122 @@
+using EscPos;
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace MiniPOS.Droid.Platform
+{
+    /// <summary>
+    /// Printer that writes ESC/POS bytes straight to a serial device file, using the windows-1250
+    /// encoding.
+    /// </summary>
+    public class PrinterStream : Printer
+    {
+        private FileStream pSocket;
+        private string _file;
+        protected BinaryWriter Writer { get; set; }
+        protected BinaryReader Reader { get; set; }
+        private int _speed = 9600;
+        public PrinterStream(string printerName) :base(printerName, "windows-1250")
+        {
+            if (string.IsNullOrWhiteSpace(printerName))
+            {
+                // An empty or blank name falls back to this fixed device path.
+                _file = "/dev/ttyS3";
+            }
+            else
+            {
+                PrinterNameToFileAndSpeed(printerName);
+            }
+
+            try
+            {
+                // Opening fails if the device is missing or not accessible. The exception reaches
+                // the caller, so the constructor throws before any print starts.
+                pSocket = File.Open(_file, FileMode.Open);
+            }
+            catch (Exception ex)
+            {
+
+                throw ex;
+            }
+
+            Writer = new BinaryWriter(pSocket);
+            Reader = new BinaryReader(pSocket);
+        }
+
+        /// <summary>
+        /// Parses "path:speed", for example "/dev/ttyS1:19200" gives path /dev/ttyS1 and speed
+        /// 19200. A missing or non-numeric speed keeps 9600, and an empty path throws.
+        /// </summary>
+        private void PrinterNameToFileAndSpeed(string printerName)
+        {
+            var tmp=printerName.Split(':', StringSplitOptions.None);
+            if(!string.IsNullOrWhiteSpace(tmp[0])) _file = tmp[0]; else throw new ArgumentException("Neispravna naziv porta", "printerName");
+             if(tmp.Length>1 && int.TryParse(tmp[1], out int speed))
+            {
+                _speed = speed;
+            }
+        }
+
+        public override void InitializePrint()
+        {
+            try
+            {
+                byte[] initCommand = GetInititializeCommand();
+                Writer.Write(initCommand);
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+        public async Task InitializePrintAsync()
+        {
+            try
+            {
+                byte[] initCommand = GetInititializeCommand();
+                Writer.Write(initCommand);
+                await Task.FromResult(1);
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+
+        public override void PrintDocument()
+        {
+            if (pSocket != null)
+            {
+                byte[] buffer = GetBuffer();
+                Writer.Write(buffer);
+                // Short pause after writing the buffer, before the flush.
+                Thread.Sleep(30);
+                Writer.Flush();
+            }
+        }
+
+        public void Close()
+        {
+            // The pending buffer is cleared before the stream is released, so unsent data is
+            // discarded.
+            Clear();
+            if (pSocket != null)
+            {
+                pSocket.Close();
+                pSocket.Dispose();
+            }
+            if (Reader != null)
+            {
+                Reader.Close();
+                Reader.Dispose();
+            }
+            if (Writer != null)
+            {
+                Writer.Close();
+                Writer.Dispose();
+            }
+        }
+    }
+}
