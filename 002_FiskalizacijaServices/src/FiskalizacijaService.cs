@@ -901,12 +901,13 @@ namespace Fiskalizacija.Services
                     return false;
                 }
 
-                if ((await PingNetwork("8.8.8.8")))
+                var adresa = _fiscalOptions.InternetProbeAddress ?? new Uri(Fiscalization.SERVICE_URL_PRODUCTION).Host;
+                if ((await PingNetwork(adresa)))
                 {
                     return true;
                 }
 
-                if (await PingNetwork("8.8.8.8", 1000))
+                if (await PingNetwork(adresa, 1000))
                 {
                     return true;
                 }
