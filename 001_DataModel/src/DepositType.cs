@@ -6,6 +6,8 @@ namespace DataModel
         /// Starts at 1, so default(DepositType) is 0, which matches neither member.
         /// </summary>
         Plus = 1,
-        Minus = 2
+        Minus = 2,
+        CashIn = Plus,
+        CashOut = Minus
     }
 }

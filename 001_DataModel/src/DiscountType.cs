@@ -6,6 +6,7 @@ namespace DataModel
     public enum DiscountType
     {
         Cash = 1,
-        Percentage = 2
+        Percentage = 2,
+        DiscountAmount = Cash
     }
 }

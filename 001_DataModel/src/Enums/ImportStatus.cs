@@ -8,6 +8,9 @@ namespace DataModel.Enums
         FileError = 0,
         InValidFile = 1,
         ValidationFail = 2,
-        Success = 3
+        Success = 3,
+        ExcelError = FileError,
+        InvalitExcel = InValidFile,
+        InvalitExcelData = ValidationFail
     }
 }

@@ -6,6 +6,7 @@ namespace DataModel.Enums
     public enum UpdateType
     {
         Increase = 0,
-        Descrease = 1
+        Descrease = 1,
+        Add = Increase
     }
 }
