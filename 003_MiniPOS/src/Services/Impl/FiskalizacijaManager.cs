@@ -464,7 +464,7 @@ namespace MiniPOS.Services.Impl
         /// The returned tax number and TCR code come from the store settings, not from any order,
         /// so they identify this device's register.
         /// </summary>
-        public async Task<(string ikofCode,string bfpNum,string bfpPoslProstorId)> GenerateIkofAsync(DateTime issueDateTime,string invNum,decimal total)
+        public async Task<(string,string,string)> GenerateIkofAsync(DateTime issueDateTime,string invNum,decimal total)
         {
             if(StoreSettings==null)await LoadSettings();
             var ikof = await _fiskalizacijaService.GenerateIkof(StoreSettings.TaxNumber, StoreSettings.TcrCode, issueDateTime, invNum, total); 

@@ -480,7 +480,9 @@ namespace MiniPOS.Services.Impl
                     throw new Exception($"Sertifikat za Pib {deposit.Pib} NE POSTOJI");
                 }
 
-                var depozitInvoice = this.DepositPlus(deposit.Amount, deposit.ChangeDateTime, deposit.Pib, deposit.TCRCode);
+                var depozitInvoice = deposit.Operation == DataModel.Enums.CashDepositOperationType.WITHDRAW || deposit.Amount < 0
+                    ? this.DepositMinus(deposit.Amount, deposit.ChangeDateTime, deposit.Pib, deposit.TCRCode)
+                    : this.DepositPlus(deposit.Amount, deposit.ChangeDateTime, deposit.Pib, deposit.TCRCode);
 
                 string s = Fiscalization.DepositSignedString(depozitInvoice, base.Certificate);
                 string posturl = Fiscalization.SERVICE_URL_PRODUCTION;
