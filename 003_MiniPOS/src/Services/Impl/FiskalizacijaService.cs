@@ -15,7 +15,6 @@ using System.Linq;
 using Fiskalizacija.Models;
 using Fiskalizacija.Services;
 using DataModel.DTO.Apis;
-using MiniPOS.AppCenter;
 using System.Collections.Generic;
 using Settings = Fiskalizacija.AppSettings.Settings;
 
