@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Fiskalizacija
 {
@@ -20,6 +21,24 @@ namespace Fiskalizacija
         {
             if (datum.Kind == DateTimeKind.Utc) datum = datum.ToLocalTime();
             return zadrziVrstu ? datum.FixDate() : DateTime.SpecifyKind(datum, DateTimeKind.Local).FixDate();
+        }
+
+        /// <summary>
+        /// True when the device keeps the time of Belgrade (and Podgorica), winter and summer.
+        /// </summary>
+        public static bool IsBelgradeTimeZone()
+        {
+            try
+            {
+                var beograd = TimeZoneInfo.FindSystemTimeZoneById("Europe/Belgrade");
+                var godina = DateTime.UtcNow.Year;
+                return new[] { new DateTime(godina, 1, 15, 12, 0, 0, DateTimeKind.Utc), new DateTime(godina, 7, 15, 12, 0, 0, DateTimeKind.Utc) }
+                    .All(d => TimeZoneInfo.Local.GetUtcOffset(d) == beograd.GetUtcOffset(d));
+            }
+            catch (TimeZoneNotFoundException)
+            {
+                return false;
+            }
         }
     }
 }
