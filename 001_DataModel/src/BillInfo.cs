@@ -99,3 +99,49 @@ namespace DataModel.DTO
         public float PurchasePrice { get; set; }
     }
 }
+
+namespace DataModel
+{
+    /// <summary>
+    /// What a printed daily, weekly or yearly report shows; its tax lines are the report's
+    /// DTO.TaxReport rows.
+    /// </summary>
+    public class ZReport
+    {
+        public string Title { get; set; }
+        public Enums.TaxReportEnum ReportType { get; set; }
+        public DateTime FromDate { get; set; }
+        public DateTime ReportDate { get; set; }
+        public string BusinessUnitCode { get; set; }
+        public string TcrCode { get; set; }
+        public string OperaterCode { get; set; }
+        public string OperaterName { get; set; }
+        public ShopInfo ShopInfo { get; set; }
+        public PrinterSettings PrinterSettings { get; set; }
+        public decimal Tax { get; set; }
+        public decimal TotalSales { get; set; }
+        public decimal TotalNetSales { get; set; }
+        public decimal Deposit { get; set; }
+        public decimal Withdraw { get; set; }
+        public int? CorectiveCount { get; set; }
+        public decimal? CorectiveTotal { get; set; }
+        public decimal? CorectiveTax { get; set; }
+        public int? OrderCount { get; set; }
+        public decimal? OrderTotal { get; set; }
+        public decimal? OrderTax { get; set; }
+        public int? OffLineCount { get; set; }
+        public decimal? OffLineTotal { get; set; }
+        public decimal? OffLineTax { get; set; }
+        public int Closure { get; set; }
+        public List<DTO.TaxReport> TaxReport { get; set; } = new List<DTO.TaxReport>();
+        public List<PaymentReport> Payments { get; set; } = new List<PaymentReport>();
+    }
+
+    public class PaymentReport
+    {
+        public string Payment { get; set; }
+        public int? PaymentInt { get; set; }
+        public decimal Amount { get; set; }
+        public bool Cash { get; set; }
+    }
+}

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace DataModel.DTO
@@ -8,16 +7,6 @@ namespace DataModel.DTO
     /// </summary>
     public class ZReport
     {
-        public string Title { get; set; }
-        public Enums.TaxReportEnum ReportType { get; set; }
-        public DateTime FromDate { get; set; }
-        public DateTime ReportDate { get; set; }
-        public string BusinessUnitCode { get; set; }
-        public string TcrCode { get; set; }
-        public string OperaterCode { get; set; }
-        public string OperaterName { get; set; }
-        public ShopInfo ShopInfo { get; set; }
-        public PrinterSettings PrinterSettings { get; set; }
         public decimal TotalNetSales { get; set; }
         public decimal Tax { get; set; }
         public decimal TotalSales { get; set; }
