@@ -1,0 +1,9 @@
+using System;
+
+namespace MiniPOS.Helpers
+{
+    public interface IGuidGenerator
+    {
+        Guid Create();
+    }
+}

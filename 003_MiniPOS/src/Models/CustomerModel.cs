@@ -1,0 +1,6 @@
+namespace MiniPOS.Models
+{
+    public class CustomerModel : BaseApiModel
+    {
+    }
+}
