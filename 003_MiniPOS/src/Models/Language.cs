@@ -1,0 +1,7 @@
+namespace MiniPOS.Models
+{
+    public class Language
+    {
+        public string Code { get; set; }
+    }
+}
