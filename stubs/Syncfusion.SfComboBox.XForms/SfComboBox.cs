@@ -9,7 +9,7 @@ namespace Syncfusion.XForms.ComboBox
     public class SfComboBox : Picker
     {
         public static readonly BindableProperty DataSourceProperty = BindableProperty.Create(nameof(DataSource), typeof(IEnumerable), typeof(SfComboBox), null,
-            propertyChanged: (b, o, n) => ((Picker)b).ItemsSource = n as IList ?? (n as IEnumerable)?.Cast<object>().ToList());
+            propertyChanged: (b, o, n) => ((SfComboBox)b).SetItems((IEnumerable)n));
         public static readonly BindableProperty DisplayMemberPathProperty = BindableProperty.Create(nameof(DisplayMemberPath), typeof(string), typeof(SfComboBox), null,
             propertyChanged: (b, o, n) => ((Picker)b).ItemDisplayBinding = string.IsNullOrEmpty((string)n) ? null : new Binding((string)n));
         public static readonly BindableProperty IsEditableModeProperty = BindableProperty.Create(nameof(IsEditableMode), typeof(bool), typeof(SfComboBox), false);
@@ -24,6 +24,15 @@ namespace Syncfusion.XForms.ComboBox
         public bool IsEditableMode { get => (bool)GetValue(IsEditableModeProperty); set => SetValue(IsEditableModeProperty, value); }
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
+
+        // New items keep the selected item when they still hold it.
+        void SetItems(IEnumerable items)
+        {
+            var selected = SelectedItem;
+            ItemsSource = items as IList ?? items?.Cast<object>().ToList();
+            if (selected != null && ItemsSource?.Contains(selected) == true)
+                SelectedItem = selected;
+        }
     }
 
     public class SelectionChangedEventArgs : EventArgs
