@@ -72,12 +72,6 @@ namespace DataModel
         Amount = 1,
         Percentage = 2
     }
-
-    public enum CustomerIsDefaultType
-    {
-        NotDefault = 0,
-        DefaultValue = 1
-    }
 }
 
 namespace DataModel.DTO
