@@ -38,30 +38,6 @@ namespace DataModel
         public string EfiTaxProductionServer { get; set; }
     }
 
-    /// <summary>
-    /// Setting of type Printer, as JSON.
-    /// </summary>
-    public class PrinterSettings
-    {
-        public Enums.ConnectionType ConnectionType { get; set; }
-        public string DefaultDevice { get; set; }
-        public string IpAddress { get; set; }
-        public string Port { get; set; }
-        public PaperSize PaperSize { get; set; }
-        public bool IsEnableAutoCutPaper { get; set; }
-        public bool IsEnablePrintCopy { get; set; }
-        public bool IsEnableConfirmBeforePrint { get; set; }
-        public string SaleOrderHeader { get; set; }
-        public string SaleOrderFooter { get; set; }
-        public string PurchaseOrderHeader { get; set; }
-    }
-
-    public enum PaperSize
-    {
-        V1 = 0,
-        V2 = 1
-    }
-
     public class SearchProductInput
     {
         public string ProductName { get; set; }
