@@ -11,7 +11,7 @@ namespace Microsoft.AppCenter
         static readonly object _gate = new object();
         static readonly List<Type> _services = new List<Type>();
 
-        public static string LogFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "appcenter.log");
+        public static string LogFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify), "appcenter.log");
 
         public static void Start(string appSecret, params Type[] services)
         {

@@ -9,7 +9,7 @@ namespace Plugin
     {
         static readonly object _gate = new object();
 
-        static string LogFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "plugins.log");
+        static string LogFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify), "plugins.log");
 
         public static void Report(string text)
         {

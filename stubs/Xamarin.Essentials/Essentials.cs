@@ -18,7 +18,7 @@ namespace Xamarin.Essentials
 
     public static class FileSystem
     {
-        public static string AppDataDirectory => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        public static string AppDataDirectory => Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify);
     }
 
     public static class Preferences

@@ -41,7 +41,8 @@ namespace ZXing.Mobile
                 try
                 {
                     var square = format == BarcodeFormat.QR_CODE;
-                    matrix = new MultiFormatWriter().encode(code, format, square ? 200 : 400, square ? 200 : 120);
+                    var encodeHints = new Dictionary<EncodeHintType, object> { [EncodeHintType.CHARACTER_SET] = "UTF-8" };
+                    matrix = new MultiFormatWriter().encode(code, format, square ? 200 : 400, square ? 200 : 120, square ? encodeHints : null);
                 }
                 catch (Exception ex) when (ex is WriterException || ex is ArgumentException)
                 {
