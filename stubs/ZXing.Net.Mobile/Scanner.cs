@@ -135,18 +135,48 @@ namespace ZXing.Net.Mobile.Forms
 
         public void ToggleTorch() => _scannerView.ToggleTorch();
 
-        protected override void OnAppearing()
+        bool _shown;
+
+        void Show()
         {
-            base.OnAppearing();
+            if (_shown)
+                return;
+            _shown = true;
             _scannerView.Subscribe();
             _scannerView.IsScanning = true;
         }
 
-        protected override void OnDisappearing()
+        void Hide()
         {
+            if (!_shown)
+                return;
+            _shown = false;
             _scannerView.IsScanning = false;
             _scannerView.Unsubscribe();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            Show();
+        }
+
+        protected override void OnDisappearing()
+        {
+            Hide();
             base.OnDisappearing();
+        }
+
+        /// <summary>
+        /// Being pushed onto a navigation stack shows the page even where no renderer reports its appearing.
+        /// </summary>
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            if (Parent != null)
+                Show();
+            else
+                Hide();
         }
     }
 
