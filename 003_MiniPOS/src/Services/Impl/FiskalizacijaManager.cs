@@ -446,7 +446,7 @@ namespace MiniPOS.Services.Impl
             StoreSettings = storeSettings;
         }
 
-        public async Task<Deposit> FiskalizujDepozitAsync(DepositDto depositDto)
+        public async Task<Deposit> FiskalizujDepozitAsync(DataModel.DTO.Apis.DepositDto depositDto)
         {
             var odgovor = await _fiskalizacijaService.FiskalizujDepozit(depositDto);
             // A null response means nothing was registered, so no deposit is stored. The FCDC code
