@@ -27,7 +27,8 @@ namespace Syncfusion.ListView.XForms
         public static readonly BindableProperty ItemTemplateProperty = Create<DataTemplate>(nameof(ItemTemplate), null);
         public static readonly BindableProperty LeftSwipeTemplateProperty = Create<DataTemplate>(nameof(LeftSwipeTemplate), null);
         public static readonly BindableProperty RightSwipeTemplateProperty = Create<DataTemplate>(nameof(RightSwipeTemplate), null);
-        public static readonly BindableProperty SelectedItemProperty = Create<object>(nameof(SelectedItem), null, BindingMode.TwoWay);
+        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(SfListView), null,
+            BindingMode.TwoWay, propertyChanged: (b, o, n) => ((SfListView)b).OnSelectedItemChanged(n));
         public static readonly BindableProperty SelectedItemsProperty = Create<ObservableCollection<object>>(nameof(SelectedItems), null, BindingMode.TwoWay);
         public static readonly BindableProperty SelectionModeProperty = Create(nameof(SelectionMode), SelectionMode.Single);
         public static readonly BindableProperty SelectionGestureProperty = Create(nameof(SelectionGesture), TouchGesture.Tap);
@@ -46,6 +47,7 @@ namespace Syncfusion.ListView.XForms
             BindableProperty.Create(name, typeof(T), typeof(SfListView), value, mode);
 
         readonly StackLayout swipeView = new StackLayout();
+        bool selecting;
 
         public SfListView()
         {
@@ -112,7 +114,7 @@ namespace Syncfusion.ListView.XForms
 
             var added = new List<object>();
             var removed = new List<object>();
-            bool selected = SelectedItems.Contains(item) || Equals(SelectedItem, item);
+            bool selected = SelectedItems.Contains(item);
             if (SelectionMode == SelectionMode.Multiple || SelectionMode == SelectionMode.SingleDeselect && selected)
             {
                 (selected ? removed : added).Add(item);
@@ -129,12 +131,28 @@ namespace Syncfusion.ListView.XForms
             SelectionChanging?.Invoke(this, changing);
             if (changing.Cancel)
                 return;
-            foreach (var r in removed)
-                SelectedItems.Remove(r);
-            foreach (var a in added)
-                SelectedItems.Add(a);
-            SelectedItem = added.Count > 0 ? item : SelectedItems.LastOrDefault();
+            selecting = true;
+            try
+            {
+                foreach (var r in removed)
+                    SelectedItems.Remove(r);
+                foreach (var a in added)
+                    SelectedItems.Add(a);
+                SelectedItem = added.Count > 0 ? item : SelectedItems.LastOrDefault();
+            }
+            finally { selecting = false; }
             SelectionChanged?.Invoke(this, new ItemSelectionChangedEventArgs(added, removed));
+        }
+
+        // SelectedItem set by code or binding: null clears the selection, an item joins it (alone unless Multiple).
+        void OnSelectedItemChanged(object item)
+        {
+            if (selecting || SelectedItems == null)
+                return;
+            if (item == null || SelectionMode != SelectionMode.Multiple)
+                SelectedItems.Clear();
+            if (item != null && !SelectedItems.Contains(item))
+                SelectedItems.Add(item);
         }
 
         // Swipe on row `index`: shows the right swipe template (else the left one) bound to the row's item.
@@ -156,7 +174,10 @@ namespace Syncfusion.ListView.XForms
                 view.BindingContext = item;
                 swipeView.Children.Add(view);
             }
-            SwipeEnded?.Invoke(this, new SwipeEndedEventArgs(item, index, direction, SwipeOffset));
+            var ended = new SwipeEndedEventArgs(item, index, direction, SwipeOffset);
+            SwipeEnded?.Invoke(this, ended);
+            if (ended.Handled)
+                ResetSwipe();
         }
     }
 
@@ -194,15 +215,15 @@ namespace Syncfusion.ListView.XForms
 
     public class SwipeEndedEventArgs : EventArgs
     {
-        public SwipeEndedEventArgs(object itemData, int itemIndex, SwipeDirection direction, double swipeOffset)
+        public SwipeEndedEventArgs(object itemData, int itemIndex, SwipeDirection direction, double offset)
         {
-            ItemData = itemData; ItemIndex = itemIndex; Direction = direction; SwipeOffset = swipeOffset;
+            ItemData = itemData; ItemIndex = itemIndex; Direction = direction; Offset = offset;
         }
         public object ItemData { get; }
         public object DataItem => ItemData;
         public int ItemIndex { get; }
         public SwipeDirection Direction { get; }
-        public double SwipeOffset { get; set; }
+        public double Offset { get; set; }
         public bool Handled { get; set; }
     }
 }
