@@ -4,28 +4,54 @@ using Xamarin.Forms;
 
 namespace Syncfusion.XForms.TabView
 {
-    public class SfTabItem : BindableObject
+    public class SfTabItem : View
     {
-        public string Title { get; set; }
-        public View Content { get; set; }
+        public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(SfTabItem), null);
+        public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(SfTabItem), null);
+
+        public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
+        public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
     }
 
-    // Shows the content of the selected tab.
+    // A row of tab headers (buttons) above the content of the selected tab.
     [ContentProperty(nameof(Items))]
     public class SfTabView : ContentView
     {
         public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(SfTabView), 0,
             BindingMode.TwoWay, propertyChanged: (b, o, n) => ((SfTabView)b).ShowSelected());
 
+        readonly StackLayout headers = new StackLayout { Orientation = StackOrientation.Horizontal };
+        readonly ContentView selected = new ContentView();
+
         public SfTabView()
         {
-            Items.CollectionChanged += (s, e) => ShowSelected();
+            Content = new StackLayout { Children = { headers, selected } };
+            Items.CollectionChanged += (s, e) =>
+            {
+                headers.Children.Clear();
+                foreach (var item in Items)
+                {
+                    var header = new Button { BindingContext = item };
+                    header.SetBinding(Button.TextProperty, nameof(SfTabItem.Title));
+                    header.Clicked += (b, a) => SelectedIndex = Items.IndexOf((SfTabItem)((Button)b).BindingContext);
+                    headers.Children.Add(header);
+                    SetInheritedBindingContext(item, BindingContext);
+                }
+                ShowSelected();
+            };
         }
 
         public ObservableCollection<SfTabItem> Items { get; } = new ObservableCollection<SfTabItem>();
         public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
 
-        void ShowSelected() => Content = SelectedIndex >= 0 && SelectedIndex < Items.Count ? Items[SelectedIndex].Content : null;
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            foreach (var item in Items)
+                SetInheritedBindingContext(item, BindingContext);
+        }
+
+        void ShowSelected() => selected.Content = SelectedIndex >= 0 && SelectedIndex < Items.Count ? Items[SelectedIndex].Content : null;
     }
 }
 
