@@ -155,12 +155,15 @@ namespace Syncfusion.ListView.XForms
                 SelectedItems.Add(item);
         }
 
-        // Swipe on row `index`: shows the right swipe template (else the left one) bound to the row's item.
+        // Swipe on row `index` when swiping is allowed: a swipe to the left shows the right swipe template,
+        // else a swipe to the right shows the left one; the template is bound to the row's item.
         public void ScreenSwipe(int index)
         {
+            if (!AllowSwiping)
+                return;
             var item = Rows[index];
             var template = RightSwipeTemplate ?? LeftSwipeTemplate;
-            var direction = RightSwipeTemplate != null ? SwipeDirection.Right : SwipeDirection.Left;
+            var direction = RightSwipeTemplate != null || LeftSwipeTemplate == null ? SwipeDirection.Left : SwipeDirection.Right;
             CurrentItem = item;
             ResetSwipe();
             var started = new SwipeStartedEventArgs(item, index, direction);
