@@ -29,7 +29,7 @@ namespace Syncfusion.SfNumericUpDown.XForms
     {
         public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(object), typeof(SfNumericUpDown), null,
             BindingMode.TwoWay, propertyChanged: (b, o, n) => ((SfNumericUpDown)b).ShowValue());
-        public static readonly BindableProperty MinimumProperty = Create(nameof(Minimum), 0d);
+        public static readonly BindableProperty MinimumProperty = Create(nameof(Minimum), double.MinValue);
         public static readonly BindableProperty MaximumProperty = Create(nameof(Maximum), double.MaxValue);
         public static readonly BindableProperty StepValueProperty = Create(nameof(StepValue), 1d);
         public static readonly BindableProperty AllowNullProperty = Create(nameof(AllowNull), false);
@@ -74,13 +74,13 @@ namespace Syncfusion.SfNumericUpDown.XForms
         public void Increment() => Commit(Number + StepValue);
         public void Decrement() => Commit(Number - StepValue);
 
-        double Number => Value == null ? Minimum : Convert.ToDouble(Value, CultureInfo.InvariantCulture);
+        double Number => Value == null ? 0 : Convert.ToDouble(Value, CultureInfo.InvariantCulture);
 
         double? Parse()
         {
             var text = Text?.Trim();
             if (string.IsNullOrEmpty(text))
-                return AllowNull ? (double?)null : Minimum;
+                return AllowNull ? (double?)null : 0;
             if (double.TryParse(text, NumberStyles.Number, CultureInfo.CurrentCulture, out var number) ||
                 double.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out number))
                 return number;
