@@ -1,4 +1,5 @@
 // Stands in for Syncfusion.Licensing: a licence provider that accepts no key and shows one licence warning.
+using System;
 using Xamarin.Forms;
 
 namespace Syncfusion.Licensing
@@ -16,10 +17,9 @@ namespace Syncfusion.Licensing
                 return;
             warned = true;
             void Send() => MessagingCenter.Send<object, string>(typeof(SyncfusionLicenseProvider), "Screen.Toast", Warning);
-            if (Device.PlatformServices != null)
-                Device.BeginInvokeOnMainThread(Send);
-            else
-                Send();
+            // Shown once the main loop runs; without Forms.Init there is no loop and it is sent at once.
+            try { Device.BeginInvokeOnMainThread(Send); }
+            catch (InvalidOperationException) { Send(); }
         }
     }
 }
