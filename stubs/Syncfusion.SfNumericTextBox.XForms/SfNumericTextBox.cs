@@ -62,6 +62,7 @@ namespace Syncfusion.SfNumericTextBox.XForms
 
         public event EventHandler<ValueEventArgs> ValueChanged;
 
+        // A percent box holds the percent itself (10 for 10 %) and shows it with a percent sign.
         bool IsPercent => FormatString?.StartsWith("p", StringComparison.OrdinalIgnoreCase) == true;
 
         static double ToDouble(object value) => value is string s ? double.Parse(s, CultureInfo.InvariantCulture) : System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
@@ -82,9 +83,7 @@ namespace Syncfusion.SfNumericTextBox.XForms
                 if (!double.TryParse(text, NumberStyles.Number, CultureInfo.CurrentCulture, out var number) &&
                     !double.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out number))
                     return;
-                if (IsPercent && PercentDisplayMode == PercentDisplayMode.Compute)
-                    number /= 100;
-                number = Math.Round(Math.Min(Math.Max(number, Minimum), Maximum), Math.Max(0, Math.Min(15, MaximumNumberDecimalDigits + (IsPercent ? 2 : 0))));
+                number = Math.Round(Math.Min(Math.Max(number, Minimum), Maximum), Math.Max(0, Math.Min(15, MaximumNumberDecimalDigits)), MidpointRounding.AwayFromZero);
                 value = Convert(number);
             }
             var old = Value;
@@ -99,7 +98,7 @@ namespace Syncfusion.SfNumericTextBox.XForms
         object Convert(double number)
         {
             var type = Value?.GetType() ?? (ParserMode == Parsers.Decimal ? typeof(decimal) : typeof(double));
-            return System.Convert.ChangeType(type == typeof(int) || type == typeof(long) ? Math.Round(number) : number, type, CultureInfo.InvariantCulture);
+            return System.Convert.ChangeType(type == typeof(int) || type == typeof(long) ? Math.Round(number, MidpointRounding.AwayFromZero) : number, type, CultureInfo.InvariantCulture);
         }
 
         void ShowValue()
@@ -107,14 +106,14 @@ namespace Syncfusion.SfNumericTextBox.XForms
             if (committing || IsFocused)
                 return;
             committing = true;
-            try { Text = Value == null ? null : ToDouble(Value).ToString(Format(), CultureInfo.CurrentCulture); }
+            try { Text = Value == null ? null : ToDouble(Value).ToString(Format(), CultureInfo.CurrentCulture) + (IsPercent ? " %" : ""); }
             finally { committing = false; }
         }
 
         string Format()
         {
-            var format = string.IsNullOrEmpty(FormatString) ? "n" : FormatString;
-            return format.Length == 1 && "nNpPcCfF".IndexOf(format[0]) >= 0 ? format + MaximumNumberDecimalDigits : format;
+            var format = string.IsNullOrEmpty(FormatString) || IsPercent ? "n" : FormatString;
+            return format.Length == 1 && "nNcCfF".IndexOf(format[0]) >= 0 ? format + MaximumNumberDecimalDigits : format;
         }
     }
 }

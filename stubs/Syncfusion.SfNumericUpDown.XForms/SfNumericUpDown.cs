@@ -95,9 +95,9 @@ namespace Syncfusion.SfNumericUpDown.XForms
             object value = null;
             if (number != null)
             {
-                var n = Math.Round(Math.Min(Math.Max(number.Value, Minimum), Maximum), Math.Max(0, Math.Min(15, MaximumDecimalDigits)));
+                var n = Math.Round(Math.Min(Math.Max(number.Value, Minimum), Maximum), Math.Max(0, Math.Min(15, MaximumDecimalDigits)), MidpointRounding.AwayFromZero);
                 var type = Value?.GetType() ?? typeof(double);
-                value = Convert.ChangeType(type == typeof(int) || type == typeof(long) ? Math.Round(n) : n, type, CultureInfo.InvariantCulture);
+                value = Convert.ChangeType(type == typeof(int) || type == typeof(long) ? Math.Round(n, MidpointRounding.AwayFromZero) : n, type, CultureInfo.InvariantCulture);
             }
             var old = Value;
             if (Equals(old, value))
