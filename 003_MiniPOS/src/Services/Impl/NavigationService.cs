@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Reflection;
 using System.Threading.Tasks;
 using MiniPOS.ViewModels.Base;
-using MiniPOS.Views;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -13,14 +12,15 @@ namespace MiniPOS.Services.Impl
     public class NavigationService : INavigationService
     {
         /// <summary>
-        /// The navigation of the detail page of the root NavigationView, else of the main page.
+        /// The navigation of the detail page of the root flyout page (NavigationView), else of the
+        /// main page.
         /// </summary>
         protected INavigation DetailNavigation
         {
             get
             {
                 var mainPage = Application.Current.MainPage;
-                if (mainPage is NavigationView navigationView && navigationView.Detail is NavigationPage detail)
+                if (mainPage is MasterDetailPage navigationView && navigationView.Detail is NavigationPage detail)
                 {
                     return detail.Navigation;
                 }

@@ -38,8 +38,6 @@ namespace MiniPOS.ViewModels.Base
             _container.Register<IDialogService, DialogService>().AsSingleton();
 
             // View models
-            _container.Register<NavigationViewModel>();
-            _container.Register<MasterViewModel>();
         }
 
         public static T Resolve<T>() where T : class
