@@ -1,0 +1,14 @@
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms.Xaml;
+
+namespace MiniPOS.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PopupSelectDateRangeView : PopupPage
+    {
+        public PopupSelectDateRangeView()
+        {
+            InitializeComponent();
+        }
+    }
+}
