@@ -319,8 +319,8 @@ namespace MiniPOS.Services.Impl
 
         /// <summary>
         /// Applies each item to the balance keyed by product and unit. Any UpdateType other than
-        /// ADD subtracts, and nothing stops the quantity going negative. Example: balance 10, item
-        /// SUBTRACT 3 gives 7.
+        /// Increase subtracts, and nothing stops the quantity going negative. Example: balance 10, item
+        /// Descrease 3 gives 7.
         /// </summary>
         public async Task UpdateStockBalanceAsync(List<StockBalanceItem> stockBalanceItems)
         {
@@ -333,7 +333,7 @@ namespace MiniPOS.Services.Impl
 
                 if (stockBalance != null)
                 {
-                    if (item.UpdateType == Enums.UpdateType.ADD)
+                    if (item.UpdateType == DataModel.Enums.UpdateType.Increase)
                     {
                         stockBalance.Quantity = stockBalance.Quantity + item.Quantity;
                     }

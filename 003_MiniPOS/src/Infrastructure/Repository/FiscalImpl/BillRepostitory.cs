@@ -3,6 +3,7 @@ using Fiskalizacija;
 using Fiskalizacija.Data;
 using Fiskalizacija.Models;
 using MiniPOS.Entity;
+using MiniPOS.Infrastructure.Repository.Impl;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -13,10 +14,13 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
     {
         private readonly IOrderRepository _orderRepository;
 
-        public BillRepostitory(IOrderRepository orderRepository, IMapper mapper)
+        /// <summary>
+        /// Without a repository or mapper it opens the local database and builds the app's mapping.
+        /// </summary>
+        public BillRepostitory(IOrderRepository orderRepository, IMapper mapper = null)
         {
-            _orderRepository = orderRepository;
-            Mapper = mapper;
+            _orderRepository = orderRepository ?? new OrderRepository(new DbContext());
+            Mapper = mapper ?? new MapperConfiguration(cfg => cfg.AddProfile(new Automap.AutomapperProfilePos())).CreateMapper();
         }
         public IMapper Mapper { get; }
         public Task Create(BillDto bill)
@@ -40,14 +44,14 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
         {
             // Blocks on .Result until the lookup finishes; GetBillAsync is the non-blocking form
             // of the same query.
-            var order = _orderRepository.GetAsync(x => x.Ikof == id).Result;
+            var order = _orderRepository.GetTableWithAllChildrenAsync(x => x.Ikof == id).Result.FirstOrDefault();
 
             return Mapper.Map<BillDto>(order);
         }
 
         public async Task<BillDto> GetBillAsync(string id)
         {
-            var order = await _orderRepository.GetAsync(x => x.Ikof == id);
+            var order = (await _orderRepository.GetTableWithAllChildrenAsync(x => x.Ikof == id)).FirstOrDefault();
             return Mapper.Map<BillDto>(order);
         }
 
@@ -82,9 +86,8 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
 
         public async Task<int> GetNextInvNo(bool cash, string tcrCode, string businessUnitCode, int year)
         {
-            // Returns 1 only when the repository holds no orders at all for this TCR; the business
-            // unit term compares a field with itself.
-            if (await _orderRepository.CountAsync(x => x.TcrCode == tcrCode && x.BusinessUnitCode == x.BusinessUnitCode) == 0)
+            // Returns 1 when the repository holds no orders for this TCR and business unit.
+            if (await _orderRepository.CountAsync(x => x.TcrCode == tcrCode && x.BusinessUnitCode == businessUnitCode) == 0)
             {
                 return 1;
             }

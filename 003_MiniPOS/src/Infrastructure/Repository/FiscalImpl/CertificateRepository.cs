@@ -1,3 +1,4 @@
+using DataModel.Enums;
 using Fiskalizacija;
 using Fiskalizacija.Data;
 using Fiskalizacija.Models;
@@ -18,6 +19,10 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
         private string _settingId;
         private JsonSerializerOptions options = new JsonSerializerOptions { WriteIndented = true, PropertyNamingPolicy = JsonNamingPolicy.CamelCase };
 
+        public CertificateRepository() : this(new Services.Impl.SettingsService(new Impl.SettingRepository(new DbContext())))
+        {
+        }
+
         public CertificateRepository(ISettingsService settingsService)
         {
             _settingsService = settingsService;
@@ -37,7 +42,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
         /// </summary>
         private async Task<Sertifikat> LoadSettings()
         {
-            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Certificate);
+            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.CertificateSetting);
             if (exists != null)
             {
                 _isSettingExists = true;
@@ -62,9 +67,9 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
                 {
                     var demo = new Sertifikat()
                     {
-                        Pib = FiskalizacijaKonstante.Pib,
-                        Base64 = FiskalizacijaKonstante.CertificateBase64,
-                        Password = FiskalizacijaKonstante.CertificatePassword,
+                        Pib = FiskalKonstante.Pib,
+                        Base64 = FiskalKonstante.CertificateBase64,
+                        Password = FiskalKonstante.CertificatePassword,
                         Stamp = true,
                     };
                     // The demo certificate is saved on first load, so later loads read it from
@@ -101,7 +106,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
 
             // Checks the store again before writing, so this works even if LoadSettings has not
             // run on this instance.
-            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Certificate);
+            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.CertificateSetting);
             if (exists != null)
             {
                 _settingId = exists.Id;
@@ -111,7 +116,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
             var setting = new Setting
             {
                 Id = Generator.GenerateKey(),
-                SettingType = (int)SettingType.Certificate,
+                SettingType = (int)SettingType.CertificateSetting,
                 Data = JsonSerializer.Serialize<Sertifikat>(sertifikat)
             };
 

@@ -1,3 +1,4 @@
+using DataModel.Enums;
 using Fiskalizacija.Data;
 using Fiskalizacija.Models;
 using MiniPOS.Entity;
@@ -10,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace MiniPOS.Infrastructure.Repository.FiscalImpl
 {
-    public class FiscalSettingRepository : IFiscalSettingsRepository
+    public class FiscalSettingsRepository : IFiscalSettingsRepository
     {
 
         private bool _isSettingExists;
@@ -20,7 +21,11 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
 
         private JsonSerializerOptions options = new JsonSerializerOptions { WriteIndented = true, PropertyNamingPolicy = JsonNamingPolicy.CamelCase };
 
-        public FiscalSettingRepository(ISettingsService settingsService)
+        public FiscalSettingsRepository() : this(new Services.Impl.SettingsService(new Impl.SettingRepository(new DbContext())))
+        {
+        }
+
+        public FiscalSettingsRepository(ISettingsService settingsService)
         {
             _settingsService = settingsService;
         }
@@ -41,7 +46,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
 
         private async Task<FiscalSettings> LoadSettings()
         {
-            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.FiscalSettings);
+            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.FiscalizationSetting);
             if (exists != null)
             {
                 _isSettingExists = true;
@@ -85,7 +90,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
             var setting = new Setting
             {
                 Id = Generator.GenerateKey(),
-                SettingType = (int)SettingType.FiscalSettings,
+                SettingType = (int)SettingType.FiscalizationSetting,
                 Data = JsonSerializer.Serialize<FiscalSettings>(fiscalSettings)
             };
 

@@ -5,10 +5,11 @@ using Fiskalizacija.Models;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using AppSettings = MiniPOS.AppSettings.Settings;
 
 namespace MiniPOS.Infrastructure.Repository.FiscalImpl
 {
+    using AppSettings = MiniPOS.AppSettings.Settings;
+
     public class SellerRepository : ISellerRepository
     {
         /// <summary>

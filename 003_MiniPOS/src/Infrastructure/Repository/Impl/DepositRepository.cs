@@ -8,8 +8,7 @@ namespace MiniPOS.Infrastructure.Repository.Impl
     public class DepositRepository : GenericSqliteRepository<Deposit>, IDepositRepository
     {
         /// <summary>
-        /// The constructor returns before the table exists: CreateTable is async void, so a query
-        /// issued right after construction can run against a missing table.
+        /// DbContext has created the table already; CreateTable repeats it without waiting.
         /// </summary>
         public DepositRepository(DbContext context) : base(context)
         {

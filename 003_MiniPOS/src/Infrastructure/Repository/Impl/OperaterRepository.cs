@@ -8,8 +8,7 @@ namespace MiniPOS.Infrastructure.Repository.Impl
     public class OperaterRepository : GenericSqliteRepository<Operater>, IOperaterRepository
     {
         /// <summary>
-        /// The constructor does not wait for the table: CreateTable is async void and only starts
-        /// CreateTableAsync, so early queries may race it.
+        /// DbContext has created the table already; CreateTable repeats it without waiting.
         /// </summary>
         public OperaterRepository(DbContext context) : base(context)
         {

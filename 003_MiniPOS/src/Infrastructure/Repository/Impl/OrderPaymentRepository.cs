@@ -8,8 +8,7 @@ namespace MiniPOS.Infrastructure.Repository.Impl
     public class OrderPaymentRepository : GenericSqliteRepository<OrderPayment>, IOrderPaymentRepository
     {
         /// <summary>
-        /// The constructor only starts table creation; because CreateTable is async void, callers
-        /// cannot await it or observe its exceptions.
+        /// DbContext has created the table already; CreateTable repeats it without waiting.
         /// </summary>
         public OrderPaymentRepository(DbContext context) : base(context)
         {

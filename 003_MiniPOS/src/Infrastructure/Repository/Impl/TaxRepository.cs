@@ -8,8 +8,7 @@ namespace MiniPOS.Infrastructure.Repository.Impl
     public class TaxRepository : GenericSqliteRepository<Tax>, ITaxRepository
     {
         /// <summary>
-        /// Table creation is started but not awaited here, since CreateTable is async void; a query
-        /// issued at once may precede the table.
+        /// DbContext has created the table already; CreateTable repeats it without waiting.
         /// </summary>
         public TaxRepository(DbContext context) : base(context)
         {

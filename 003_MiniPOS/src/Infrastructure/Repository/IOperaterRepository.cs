@@ -1,0 +1,8 @@
+using MiniPOS.Entity;
+
+namespace MiniPOS.Infrastructure.Repository
+{
+    public interface IOperaterRepository : IGenericRepository<Operater>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using DataModel;
+
+namespace MiniPOS.Infrastructure.Repository
+{
+    public interface IUnitConverterRepository : IGenericRepository<UnitConverter>
+    {
+    }
+}
