@@ -5,9 +5,7 @@ using DataModel.DTO.Apis;
 using Fiskalizacija.Models;
 using MiniPOS.Entity;
 using MiniPOS.Helpers;
-using MiniPOS.Interface;
 using MiniPOS.Models;
-using MiniPOS.Objects;
 
 namespace MiniPOS.Automap
 {

@@ -46,7 +46,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
 
         private async Task<FiscalSettings> LoadSettings()
         {
-            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.FiscalizationSetting);
+            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.FiscalSettings);
             if (exists != null)
             {
                 _isSettingExists = true;
@@ -90,7 +90,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
             var setting = new Setting
             {
                 Id = Generator.GenerateKey(),
-                SettingType = (int)SettingType.FiscalizationSetting,
+                SettingType = (int)SettingType.FiscalSettings,
                 Data = JsonSerializer.Serialize<FiscalSettings>(fiscalSettings)
             };
 
