@@ -1,0 +1,7 @@
+namespace MiniPOS.Services
+{
+    public interface IAppVersion
+    {
+        string GetVersionNumber();
+    }
+}

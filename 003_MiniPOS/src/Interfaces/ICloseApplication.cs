@@ -1,0 +1,7 @@
+namespace MiniPOS.Interfaces
+{
+    public interface ICloseApplication
+    {
+        void closeApplication();
+    }
+}
