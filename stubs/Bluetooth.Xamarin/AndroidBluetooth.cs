@@ -25,7 +25,6 @@ namespace Bluetooth.Xamarin.Droid
             if (!IsBluetoothTurnOn)
             {
                 IsBluetoothTurnOn = true;
-                Console.WriteLine("Bluetooth: uključen");
                 MessagingCenter.Send<object, string>(this, "Screen.Toast", "Bluetooth je uključen");
             }
             return IsBluetoothTurnOn;
@@ -67,7 +66,7 @@ namespace Bluetooth.Xamarin.Droid
                 report(printer);
                 printer.FullPaperCut();
                 printer.PrintDocument();
-                Console.WriteLine($"Bluetooth: štampano na {deviceName}");
+                MessagingCenter.Send<object, string>(this, "Screen.Toast", $"Bluetooth: štampano na {deviceName}");
                 return Task.FromResult(true);
             }
             catch (Exception ex)

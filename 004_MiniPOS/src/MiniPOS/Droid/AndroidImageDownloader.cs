@@ -9,6 +9,7 @@ using Android.Content;
 using FFImageLoading;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(MiniPOS.Droid.AndroidImageDownloader))]
 namespace MiniPOS.Droid
 {
     /// <summary>

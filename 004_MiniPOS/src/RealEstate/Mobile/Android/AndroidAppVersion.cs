@@ -3,6 +3,7 @@ using Android.Content;
 using Android.Content.PM;
 using MiniPOS.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(RealEstate.Mobile.Android.AndroidAppVersion))]
 namespace RealEstate.Mobile.Android
 {
     public class AndroidAppVersion : IAppVersion
