@@ -46,7 +46,7 @@ namespace MiniPOS.Tests.DataModelRules
         [Fact]
         public void Discount_report_follows_its_total()
         {
-            var report = new ZReport();
+            var report = new DataModel.DTO.ZReport();
             Assert.False(report.DiscountReport.HasDiscount);
             report.DiscountReport.Total = 3m;
             Assert.True(report.DiscountReport.HasDiscount);
