@@ -23,7 +23,7 @@ namespace MiniPOS.Views
         {
             if (e.ItemData != null)
             {
-                Models.Settings item = e.ItemData as Models.Settings;
+                Models.SettingItem item = e.ItemData as Models.SettingItem;
                 if (item != null)
                 {
                     // Each entry's Type must be a Page subclass with a public parameterless

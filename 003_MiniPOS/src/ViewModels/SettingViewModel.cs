@@ -1,0 +1,41 @@
+using System.Collections.ObjectModel;
+using MiniPOS.Models;
+using MiniPOS.ViewModels.Base;
+using MiniPOS.Views;
+
+namespace MiniPOS.ViewModels
+{
+    /// <summary>
+    /// The list of setting pages: the store and the receipt printer.
+    /// </summary>
+    public class SettingViewModel : ViewModelBase
+    {
+        public SettingViewModel()
+        {
+            Settings = new ObservableCollection<SettingItem>
+            {
+                new SettingItem
+                {
+                    Title = "Prodavnica",
+                    Description = "Firma, poslovna jedinica i ENU",
+                    Icon = "store.png",
+                    Type = typeof(StoreSettingView)
+                },
+                new SettingItem
+                {
+                    Title = "Štampač",
+                    Description = "Povezivanje štampača, papir, zaglavlje i podnožje računa",
+                    Icon = "printer.png",
+                    Type = typeof(ReceiptPrinterView)
+                }
+            };
+        }
+
+        public ObservableCollection<SettingItem> Settings { get; }
+
+        public async void ShowMessage()
+        {
+            await DialogService.ShowAlertAsync("Ovo podešavanje nije dostupno", "Podešavanja", "OK");
+        }
+    }
+}
