@@ -1,6 +1,6 @@
 // The receipt printer library: amounts and names as the reports print them.
 using System.Globalization;
-using DataModel.Enums;
+using DataModel;
 
 namespace DldPos.EscPos.DataModel.Helpers
 {
