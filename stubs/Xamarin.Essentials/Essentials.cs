@@ -93,6 +93,10 @@ namespace Xamarin.Essentials
         }
 
         public static void Set(string key, DateTime value) => SetRaw(key, value.ToBinary().ToString(CultureInfo.InvariantCulture));
+
+        public static bool Get(string key, bool defaultValue) => bool.TryParse(GetRaw(key), out var value) ? value : defaultValue;
+
+        public static void Set(string key, bool value) => SetRaw(key, value.ToString());
     }
 
     public enum NetworkAccess { Unknown = 0, None = 1, Local = 2, ConstrainedInternet = 3, Internet = 4 }
