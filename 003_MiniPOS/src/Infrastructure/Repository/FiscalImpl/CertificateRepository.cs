@@ -1,3 +1,4 @@
+using DataModel.Enums;
 using Fiskalizacija;
 using Fiskalizacija.Data;
 using Fiskalizacija.Models;
@@ -17,6 +18,10 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
         private bool _isSettingExists;
         private string _settingId;
         private JsonSerializerOptions options = new JsonSerializerOptions { WriteIndented = true, PropertyNamingPolicy = JsonNamingPolicy.CamelCase };
+
+        public CertificateRepository() : this(new Services.Impl.SettingsService(new Impl.SettingRepository(new DbContext())))
+        {
+        }
 
         public CertificateRepository(ISettingsService settingsService)
         {
@@ -62,9 +67,9 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
                 {
                     var demo = new Sertifikat()
                     {
-                        Pib = FiskalizacijaKonstante.Pib,
-                        Base64 = FiskalizacijaKonstante.CertificateBase64,
-                        Password = FiskalizacijaKonstante.CertificatePassword,
+                        Pib = FiskalKonstante.Pib,
+                        Base64 = FiskalKonstante.CertificateBase64,
+                        Password = FiskalKonstante.CertificatePassword,
                         Stamp = true,
                     };
                     // The demo certificate is saved on first load, so later loads read it from
