@@ -35,8 +35,6 @@ namespace Acr.UserDialogs
         public string OkText { get; set; } = "Ok";
         public string CancelText { get; set; } = "Cancel";
         public string Placeholder { get; set; }
-        public string Text { get; set; }
-        public int? MaxLength { get; set; }
         public InputType InputType { get; set; }
     }
 
@@ -50,15 +48,6 @@ namespace Acr.UserDialogs
 
         public bool Ok { get; }
         public string Text { get; }
-        public string Value => Text;
-    }
-
-    public class ActionSheetConfig
-    {
-        public string Title { get; set; }
-        public string Cancel { get; set; }
-        public string Destructive { get; set; }
-        public string[] Buttons { get; set; } = new string[0];
     }
 
     public interface IProgressDialog : IDisposable
@@ -77,7 +66,6 @@ namespace Acr.UserDialogs
         Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null);
         Task<PromptResult> PromptAsync(PromptConfig config, CancellationToken? cancelToken = null);
         Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons);
-        IDisposable Toast(string message, TimeSpan? dismissTimer = null);
         IDisposable Toast(ToastConfig cfg);
         IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null);
         IProgressDialog Progress(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null);
@@ -130,21 +118,13 @@ namespace Acr.UserDialogs
                 : config.InputType == InputType.Url ? Keyboard.Url
                 : Keyboard.Default;
             var text = await MainPage.DisplayPromptAsync(config.Title, config.Message, config.OkText, config.CancelText,
-                config.Placeholder, config.MaxLength ?? -1, keyboard, config.Text ?? "");
+                config.Placeholder, -1, keyboard, "");
             return new PromptResult(text != null, text ?? "");
         }
 
         public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
         {
             return MainPage.DisplayActionSheet(title, cancel, destructive, buttons);
-        }
-
-        public IDisposable Toast(string message, TimeSpan? dismissTimer = null)
-        {
-            var cfg = new ToastConfig(message);
-            if (dismissTimer != null)
-                cfg.Duration = dismissTimer.Value;
-            return Toast(cfg);
         }
 
         public IDisposable Toast(ToastConfig cfg)
