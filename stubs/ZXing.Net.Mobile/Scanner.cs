@@ -11,7 +11,6 @@ namespace ZXing.Mobile
     public class MobileBarcodeScanningOptions
     {
         public bool? TryHarder { get; set; }
-        public bool? PureBarcode { get; set; }
         public bool? AutoRotate { get; set; }
         public bool DisableAutofocus { get; set; }
         public List<BarcodeFormat> PossibleFormats { get; set; } = new List<BarcodeFormat>();
