@@ -1,3 +1,4 @@
+using MiniPOS.Entity;
 using SQLite;
 using System;
 using System.IO;
@@ -31,6 +32,12 @@ namespace MiniPOS.Infrastructure
             return Database.Table<T>();
         }
 
-        static readonly Type[] Tables = { };
+        static readonly Type[] Tables =
+        {
+            typeof(Category), typeof(Customer), typeof(Deposit), typeof(Operater), typeof(Order),
+            typeof(OrderDetail), typeof(OrderPayment), typeof(Product), typeof(PurchaseOrder),
+            typeof(PurchaseOrderDetail), typeof(Setting), typeof(StockBalance), typeof(Supplier),
+            typeof(Tax), typeof(Unit), typeof(DataModel.UserProfile), typeof(DataModel.UnitConverter)
+        };
     }
 }
