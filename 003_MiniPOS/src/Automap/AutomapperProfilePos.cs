@@ -130,7 +130,7 @@ namespace MiniPOS.Automap
                  .ForMember(dest => dest.IsVoid, src => src.MapFrom(s => s.Stornirano))
                  .ForMember(dest => dest.TableNo, src => src.MapFrom(s => s.TableNo))
                  .ForMember(dest => dest.IsOffLine, src => src.MapFrom(s => s.IsOffLine))
-                 .ForMember(dest => dest.CorrectiveInvoice, src => src.MapFrom(s => s.IsCorrective))
+                 .ForMember(dest => dest.CorrectiveInvoice, src => src.MapFrom(s => s.IsCorrective == true ? new CorrectiveInvoiceDto() : null))
                  .ForMember(dest => dest.BillLines, src => src.MapFrom(s => s.OrderDetails))
                  .ForMember(dest => dest.BillPayments, src => src.MapFrom(s => s.OrderPayments));
 
