@@ -36,6 +36,45 @@ namespace MiniPOS.ViewModels.Base
             // Services
             _container.Register<INavigationService, NavigationService>().AsSingleton();
             _container.Register<IDialogService, DialogService>().AsSingleton();
+            _container.Register<ICategoryService, CategoryService>();
+            _container.Register<ICustomerService, CustomerService>();
+            _container.Register<IDepositService, DepositService>();
+            _container.Register<IOperaterService, OperaterService>();
+            _container.Register<IOrderService, OrderService>();
+            _container.Register<IOrderDetailService, OrderDetailService>();
+            _container.Register<IOrderPaymentService, OrderPaymentService>();
+            _container.Register<IProductService, ProductService>();
+            _container.Register<IPurchaseOrderService, PurchaseOrderService>();
+            _container.Register<IPurchaseOrderDetailService, PurchaseOrderDetailService>();
+            _container.Register<ISettingsService, SettingsService>();
+            _container.Register<ISupplierService, SupplierService>();
+            _container.Register<ITaxService, TaxService>();
+            _container.Register<IUnitService, UnitService>();
+            _container.Register<IUserProfileService, UserProfileService>();
+
+            // Local database
+            _container.Register<Infrastructure.DbContext>().AsSingleton();
+            _container.Register<Infrastructure.Repository.ICategoryRepository, Infrastructure.Repository.Impl.CategoryRepository>();
+            _container.Register<Infrastructure.Repository.ICustomerRepository, Infrastructure.Repository.Impl.CustomerRepository>();
+            _container.Register<Infrastructure.Repository.IDepositRepository, Infrastructure.Repository.Impl.DepositRepository>();
+            _container.Register<Infrastructure.Repository.IOperaterRepository, Infrastructure.Repository.Impl.OperaterRepository>();
+            _container.Register<Infrastructure.Repository.IOrderRepository, Infrastructure.Repository.Impl.OrderRepository>();
+            _container.Register<Infrastructure.Repository.IOrderDetailRepository, Infrastructure.Repository.Impl.OrderDetailRepository>();
+            _container.Register<Infrastructure.Repository.IOrderPaymentRepository, Infrastructure.Repository.Impl.OrderPaymentRepository>();
+            _container.Register<Infrastructure.Repository.IProductRepository, Infrastructure.Repository.Impl.ProductRepository>();
+            _container.Register<Infrastructure.Repository.IPurchaseOrderRepository, Infrastructure.Repository.Impl.PurchaseOrderRepository>();
+            _container.Register<Infrastructure.Repository.IPurchaseOrderDetailRepository, Infrastructure.Repository.Impl.PurchaseOrderDetailRepository>();
+            _container.Register<Infrastructure.Repository.ISettingRepository, Infrastructure.Repository.Impl.SettingRepository>();
+            _container.Register<Infrastructure.Repository.IStockBalanceRepository, Infrastructure.Repository.Impl.StockBalanceRepository>();
+            _container.Register<Infrastructure.Repository.ISupplierRepository, Infrastructure.Repository.Impl.SupplierRepository>();
+            _container.Register<Infrastructure.Repository.ITaxRepository, Infrastructure.Repository.Impl.TaxRepository>();
+            _container.Register<Infrastructure.Repository.IUnitRepository, Infrastructure.Repository.Impl.UnitRepository>();
+            _container.Register<Infrastructure.Repository.IUnitConverterRepository, Infrastructure.Repository.Impl.UnitConverterRepository>();
+            _container.Register<Infrastructure.Repository.IUserProfileRepository, Infrastructure.Repository.Impl.UserProfileRepository>();
+            _container.Register<Fiskalizacija.Data.IFiscalSettingsRepository, Infrastructure.Repository.FiscalImpl.FiscalSettingsRepository>();
+            _container.Register<Fiskalizacija.Data.ICertificateRepository, Infrastructure.Repository.FiscalImpl.CertificateRepository>();
+            _container.Register<Fiskalizacija.Data.IBillRepostitory, Infrastructure.Repository.FiscalImpl.BillRepostitory>();
+            _container.Register<Fiskalizacija.Data.IDepositRepostitory, Infrastructure.Repository.FiscalImpl.DepositRepostitory>();
 
             // View models
         }
