@@ -75,6 +75,7 @@ namespace MiniPOS.ViewModels.Base
             _container.Register<Fiskalizacija.Data.ICertificateRepository, Infrastructure.Repository.FiscalImpl.CertificateRepository>();
             _container.Register<Fiskalizacija.Data.IBillRepostitory, Infrastructure.Repository.FiscalImpl.BillRepostitory>();
             _container.Register<Fiskalizacija.Data.IDepositRepostitory, Infrastructure.Repository.FiscalImpl.DepositRepostitory>();
+            _container.Register<Fiskalizacija.Data.ISellerRepository, Infrastructure.Repository.FiscalImpl.SellerRepository>();
 
             // View models
         }
