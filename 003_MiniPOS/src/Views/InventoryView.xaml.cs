@@ -91,8 +91,8 @@ namespace MiniPOS.Views
             var customOverlay = new ZXingDefaultOverlay
             {
                 ShowFlashButton = true,
-                BottomText = Resources.Texts.AppResources.BarcoreScannerMessage,
-                TopText = Resources.Texts.AppResources.OnOffFlash,
+                BottomText = AppResources.BarcoreScannerMessage,
+                TopText = AppResources.OnOffFlash,
             };
 
             // The overlay is its own binding context, so its flash button and texts bind to the
@@ -101,7 +101,7 @@ namespace MiniPOS.Views
 
             scanPage = new ZXingScannerPage(BarcodeSettngs.GetOptions(), customOverlay)
             {
-                Title = Resources.Texts.AppResources.BarcodeScannerTitle
+                Title = AppResources.BarcodeScannerTitle
             };
 
             scanPage.OnScanResult += (result) =>
