@@ -176,7 +176,11 @@ namespace Xamarin.Forms.Platform.Android
             var come = now.Where(p => !shown.Contains(p)).ToList();
             shown = now;
             foreach (var page in gone) page.SendDisappearing();
-            foreach (var page in come) page.SendAppearing();
+            foreach (var page in come)
+            {
+                page.IsPlatformEnabled = true;
+                page.SendAppearing();
+            }
             return gone.Count + come.Count > 0;
         }
 
@@ -462,9 +466,9 @@ namespace Xamarin.Forms.Platform.Android
                     var view = RowView(list, row);
                     var texts = view == null ? new List<string> { row.Item?.ToString() } : Texts(view);
                     text.AppendLine($"{indent}     {n}.{number}  {string.Join(" | ", texts)}{(IsSelected(list, row.Item) ? " (selected)" : "")}");
-                    if (view is ViewCell cell) view = cell.View;
-                    if (view != null) Walk(view, indent + "       ", inRow: true);
-                    if (swiped.Contains((list, number))) PrintSwipeItems(view ?? RowView(list, row), indent + "       ");
+                    var content = view is ViewCell cell ? cell.View : view;
+                    if (content != null) Walk(content, indent + "       ", inRow: true);
+                    if (swiped.Contains((list, number))) PrintSwipeItems(view, indent + "       ");
                 }
                 catch (Exception e) when (!(e is Refused))
                 {
@@ -542,7 +546,7 @@ namespace Xamarin.Forms.Platform.Android
 
         static void SetFocus(VisualElement element, bool focused)
         {
-            var key = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var key = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             ((IElementController)element).SetValueFromRenderer(key, focused);
         }
 
