@@ -102,7 +102,7 @@ namespace Java.Net
         public abstract int ContentLength { get; }
     }
 
-    public class HttpURLConnection : URLConnection
+    sealed class HttpURLConnection : URLConnection
     {
         readonly URL url;
         internal HttpResponseMessage Response;
