@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using DataModel;
+using DataModel.DTO;
+using DataModel.Enums;
+using MiniPOS.Droid.Platform;
+using Xunit;
+
+namespace MiniPOS.Tests.Printing
+{
+    public class SerialPortTests
+    {
+        static BillInfo Bill(PrinterSettings settings) => new BillInfo
+        {
+            Products = new List<ProductInSaleOrderDto> { new ProductInSaleOrderDto { Name = "Žito", Quantity = 1, Price = 2 } },
+            ShopInfo = new ShopInfo { ShopName = "Radnja" },
+            PrinterSettings = settings
+        };
+
+        [Fact]
+        public async Task Device_named_path_colon_speed_prints_to_the_path()
+        {
+            var path = Path.GetTempFileName();
+            var settings = new PrinterSettings { ConnectionType = ConnectionType.SerialPort, DefaultDevice = path + ":19200", PaperSize = PaperSize.V1, IsEnableAutoCutPaper = true };
+            var printer = new PrinterSerialPort();
+            printer.Init(settings);
+
+            Assert.True(await printer.Print(settings.DefaultDevice, Bill(settings)), printer.Greska);
+
+            var bytes = File.ReadAllBytes(path);
+            File.Delete(path);
+            Assert.Equal(new byte[] { 0x1B, 0x40, 0x1B, 0x74, 0x2D }, bytes.Take(5));
+            Assert.Contains((byte)0x8E, bytes); // Ž in windows-1250
+            Assert.Equal(new byte[] { 0x1D, 0x56, 0x41, 0x00 }, bytes.Skip(bytes.Length - 4));
+        }
+
+        [Fact]
+        public void Device_name_without_a_path_is_refused()
+        {
+            var printer = new PrinterSerialPort();
+            Assert.Throws<ArgumentException>(() => printer.Init(new PrinterSettings { DefaultDevice = ":9600" }));
+        }
+    }
+}
