@@ -1,7 +1,7 @@
 using MiniPOS.Entity;
 using MiniPOS.Helpers;
 using MiniPOS.Models;
-using MiniPOS.Resources.Styles;
+using DataModel.Enums;
 using MiniPOS.Resources.Texts;
 using MiniPOS.Services;
 using MiniPOS.ViewModels.Base;
@@ -195,7 +195,7 @@ namespace MiniPOS.ViewModels
             // When no server row exists, nothing is persisted and only the in-memory state is
             // reset.
             var novi = false;
-            var postojeci = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingSupported.Server);
+            var postojeci = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Server);
 
             if (postojeci != null)
             {
@@ -209,7 +209,7 @@ namespace MiniPOS.ViewModels
                 var setting = new Setting()
                 {
                     Id = novi ? Generator.GenerateKey() : postojeci.Id,
-                    SettingType = (int)SettingSupported.Server,
+                    SettingType = (int)SettingType.Server,
                     Data = JsonSerializer.Serialize(serverSetting)
                 };
 
@@ -297,7 +297,7 @@ namespace MiniPOS.ViewModels
         private async Task SaveServerSetting(ServerTenantSetting serverSetting)
         {
             var novi = false;
-            var postojeci = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingSupported.Server);
+            var postojeci = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Server);
             if (postojeci == null)
             {
                 novi = true;
@@ -310,7 +310,7 @@ namespace MiniPOS.ViewModels
             var setting = new Setting()
             {
                 Id = novi ? Generator.GenerateKey() : postojeci.Id,
-                SettingType = (int)SettingSupported.Server,
+                SettingType = (int)SettingType.Server,
                 Data = JsonSerializer.Serialize(serverSetting)
             };
             if (novi)

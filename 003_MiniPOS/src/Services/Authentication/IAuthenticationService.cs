@@ -1,15 +1,14 @@
 using System.Threading.Tasks;
-using DataModel;
+using MiniPOS.Models;
 
-namespace MiniPOS.Services.Authentication
+namespace MiniPOS.Services
 {
     public interface IAuthenticationService
     {
         bool IsAuthenticated { get; }
-        UserProfile AuthenticatedUser { get; }
+        User AuthenticatedUser { get; }
         Task<bool> LoginAsync(string email, string password);
-        Task<bool> LoginWithFacebookAsync();
-        Task<bool> UserIsAuthenticatedAndValidAsync();
-        Task LogoutAsync();
+        Task<bool> RefreshTokenAsync();
+        Task<Tenant> ChangeTenantAsync(string tenantName, string pib, bool demo);
     }
 }

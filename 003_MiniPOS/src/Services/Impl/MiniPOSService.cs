@@ -13,7 +13,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using static MiniPOS.Resources.Texts.AppResources;
-using MiniPOS.AppCenter;
 
 namespace MiniPOS.Services.Impl
 {

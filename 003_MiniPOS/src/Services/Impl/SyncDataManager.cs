@@ -2,7 +2,6 @@ using AutoMapper;
 using DataModel;
 using DataModel.DTO.Apis;
 using DataModel.DTO.Sync;
-using MiniPOS.Core.Services;
 using MiniPOS.Entity;
 using MiniPOS.Entity.Base;
 using MiniPOS.Helpers;

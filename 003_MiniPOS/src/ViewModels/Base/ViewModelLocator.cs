@@ -36,6 +36,11 @@ namespace MiniPOS.ViewModels.Base
             // Services
             _container.Register<INavigationService, NavigationService>().AsSingleton();
             _container.Register<IDialogService, DialogService>().AsSingleton();
+            _container.Register<IRequestService, RequestService>().AsSingleton();
+            _container.Register<IRequestXmlService, RequestXmlService>().AsSingleton();
+            _container.Register<IAuthenticationService, AuthenticationService>().AsSingleton();
+            _container.Register<IMiniPosService, MiniPosService>().AsSingleton();
+            _container.Register<SyncDataManager>().AsSingleton();
 
             // View models
         }
