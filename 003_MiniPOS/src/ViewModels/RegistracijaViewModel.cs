@@ -6,7 +6,6 @@ using Fiskalizacija.Extensions;
 using Fiskalizacija.Helpers;
 using Fiskalizacija.Models;
 
-using Helpers;
 
 using MiniPOS.AppSettings;
 using MiniPOS.Entity;

@@ -31,7 +31,7 @@ namespace MiniPOS.Views
         /// Clearing or emptying the combo box can raise a null or empty-string value instead of an
         /// item, so any value that is not a real item maps to no selected register.
         /// </summary>
-        private void SfComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void SfComboBox_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
             if (e.Value != null && (!(e.Value is string) || !string.IsNullOrEmpty(e.Value as string)))
             {
