@@ -66,18 +66,6 @@ namespace DataModel
         Cash = 0, Card = 1, BusinessCard = 2, Voucher = 3, Company = 4, Order = 5, Advance = 6,
         Transaction = 7, Factoring = 8, Other = 9, OtherCash = 10
     }
-
-    public enum TypeOfTotalDiscount
-    {
-        Amount = 1,
-        Percentage = 2
-    }
-
-    public enum CustomerIsDefaultType
-    {
-        NotDefault = 0,
-        DefaultValue = 1
-    }
 }
 
 namespace DataModel.DTO
@@ -90,13 +78,6 @@ namespace DataModel.DTO
         public float Discount { get; set; }
         public float TaxRate { get; set; }
         public string TaxId { get; set; }
-    }
-
-    public class ProductInPurchaseOrderDto
-    {
-        public string Name { get; set; }
-        public float PurchaseQuantity { get; set; }
-        public float PurchasePrice { get; set; }
     }
 }
 
