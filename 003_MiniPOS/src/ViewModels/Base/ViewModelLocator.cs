@@ -40,7 +40,6 @@ namespace MiniPOS.ViewModels.Base
             _container.Register<IRequestXmlService, RequestXmlService>().AsSingleton();
             _container.Register<IAuthenticationService, AuthenticationService>().AsSingleton();
             _container.Register<IMiniPosService, MiniPosService>().AsSingleton();
-            _container.Register<SyncDataManager>().AsSingleton();
 
             // View models
         }
