@@ -24,7 +24,7 @@ namespace PosServers
         {
             var company = CompanyOf(pib);
             if (company == null || company.TenantId != tenantId) throw new InvalidOperationException($"PIB {pib} is not a company of this subscription");
-            Fiscalization.SERVICE_URL_PRODUCTION = $"http://127.0.0.1:{EfiPort}/";
+            Fiscalization.SERVICE_URL_PRODUCTION = _efiUrl;
             var settings = new FiscalSettingsRepository();
             settings.SaveSetting(_bd.Registers.Where(x => x.Pib == pib).Select(x => new FiscalSettings(x.BusinessUnitCode, x.OperaterCode, x.TcrCode, x.Pib)
             {
@@ -46,6 +46,8 @@ namespace PosServers
             {
                 var (service, bills) = FiscalServiceFor(bill.Pib, tenantId);
                 var output = service.FiskalizujRacun(bill).GetAwaiter().GetResult();
+                if (_bd.Registers.Any(x => x.Pib == bill.Pib && x.TcrCode == bill.TcrCode && x.Demo == true))
+                    output.QrCode = output.QrCode?.Replace(Fiscalization.QR_URL_PRODUCTION, Fiscalization.QR_URL_TEST);
                 var year = (output.OrderDate ?? output.Date).Year;
                 var stored = bills.GetBills(bill.Pib, bill.TcrCode, year).Result.ToList();
                 _bd.Bills.RemoveAll(x => x.Pib == bill.Pib && stored.Any(s => s.Ikof == x.Ikof));

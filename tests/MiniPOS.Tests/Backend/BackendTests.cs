@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using MiniPOS.Services;
+using MiniPOS.Services.Impl;
+using PosServers;
+using Xunit;
+
+namespace MiniPOS.Tests.Backend
+{
+    [CollectionDefinition("Backend", DisableParallelization = true)]
+    public class BackendCollection { }
+
+    [Collection("Backend")]
+    public partial class BackendTests
+    {
+        static readonly string Url;
+
+        static BackendTests()
+        {
+            var dir = Directory.CreateTempSubdirectory("backend").FullName;
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", dir);
+            Servers.DataDir = Path.Combine(dir, "servers");
+            Servers.BackendPort = FreePort();
+            if (!Listening(Servers.EfiPort)) Servers.EfiPort = FreePort();
+            Servers.PrinterPort = FreePort();
+            Servers.StartAll();
+            Url = $"http://127.0.0.1:{Servers.BackendPort}";
+            GlobalSettings.SetServer(Url, Url);
+        }
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            var port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        static bool Listening(int port)
+        {
+            try { using (new TcpClient("127.0.0.1", port)) return true; }
+            catch (SocketException) { return false; }
+        }
+
+        class Dialogs : IDialogService
+        {
+            public Task<bool> ShowConfirmedAsync(string message, string title, string okText, string cancelText) => Task.FromResult(true);
+            public Task ShowAlertAsync(string message, string title, string buttonLabel) => throw new Exception(message);
+            public void ShowAlert(string message, string title, string buttonLabel) => throw new Exception(message);
+            public void ShowToast(string message, int duration = 3000) { }
+        }
+
+        static async Task<AuthenticationService> SignIn(string tenant, string pib, bool demo, string user, string password)
+        {
+            var auth = new AuthenticationService(new RequestService(), new Dialogs());
+            Assert.NotNull(await auth.ChangeTenantAsync(tenant, pib, demo));
+            Assert.True(await auth.LoginAsync(user, password));
+            return auth;
+        }
+
+        [Fact]
+        public async Task The_token_carries_the_claims_and_an_expired_one_is_refreshed_once()
+        {
+            Servers.BackendTokenSeconds = 1;
+            AuthenticationService auth;
+            try { auth = await SignIn(Servers.SeedTenant, Servers.SeedPib, false, Servers.SeedUser, Servers.SeedPassword); }
+            finally { Servers.BackendTokenSeconds = 3600; }
+            var user = auth.AuthenticatedUser;
+            Assert.Equal(new[] { "admin" }, user.Roles);
+            Assert.Equal(GlobalSettings.Sesija.Tenant.Id, user.TenantId);
+            Assert.Equal(Servers.SeedUser, user.Name);
+            Assert.False(string.IsNullOrEmpty(user.Id) || string.IsNullOrEmpty(user.Email));
+
+            await Task.Delay(2100);
+            Assert.False(auth.IsAuthenticated);
+            var oldRefresh = user.RefreshToken;
+            Assert.True(await auth.RefreshTokenAsync());
+            Assert.True(auth.IsAuthenticated);
+            Assert.NotEqual(oldRefresh, auth.AuthenticatedUser.RefreshToken);
+
+            using var http = new HttpClient();
+            var again = await http.PostAsync(Url + "/connect/token", new StringContent("grant_type=refresh_token&refresh_token=" + oldRefresh));
+            Assert.Equal(HttpStatusCode.BadRequest, again.StatusCode);
+        }
+    }
+}
