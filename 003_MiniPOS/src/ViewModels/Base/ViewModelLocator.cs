@@ -36,6 +36,12 @@ namespace MiniPOS.ViewModels.Base
             // Services
             _container.Register<INavigationService, NavigationService>().AsSingleton();
             _container.Register<IDialogService, DialogService>().AsSingleton();
+            _container.Register<IRequestService, RequestService>().AsSingleton();
+            _container.Register<IRequestXmlService, RequestXmlService>().AsSingleton();
+            _container.Register<IAuthenticationService, AuthenticationService>().AsSingleton();
+            _container.Register<IMiniPosService, MiniPosService>().AsSingleton();
+            _container.Register<SyncDataManager>().AsSingleton();
+            _container.Register<AutoMapper.IMapper>(new AutoMapper.MapperConfiguration(cfg => cfg.AddProfile(new Automap.AutomapperProfilePos())).CreateMapper());
             _container.Register<ICategoryService, CategoryService>();
             _container.Register<ICustomerService, CustomerService>();
             _container.Register<IDepositService, DepositService>();
