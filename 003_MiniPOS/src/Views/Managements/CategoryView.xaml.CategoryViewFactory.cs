@@ -7,6 +7,8 @@ namespace MiniPOS.Views.Managements
     {
         private sealed partial class ek
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var rootGrid = new Grid();

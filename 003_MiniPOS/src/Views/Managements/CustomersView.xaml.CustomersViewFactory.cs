@@ -8,6 +8,8 @@ namespace MiniPOS.Views.Managements
 	{
 		private sealed partial class ep
 		{
+			internal object[] parentValues;
+
 			/// <summary>
 			/// Builds one row's two equal-width action tiles: column 0 edits, column 1 deletes.
 			/// </summary>

@@ -19,6 +19,8 @@ namespace MiniPOS.Views.Managements
         public CustomersView()
         {
             InitializeComponent();
+            customerListView.ItemTemplate = LoadDataTemplate();
+            customerListView.RightSwipeTemplate = new DataTemplate(new ep { parentValues = new object[] { this } }.LoadDataTemplate);
         }
 
         protected override void OnAppearing()
@@ -120,13 +122,13 @@ namespace MiniPOS.Views.Managements
             await viewModel.SearchCustomer(e.NewTextValue);
         }
 
-        private void Handle_SwipeStarted(object sender, SwipeStartedEventArgs e)
+        private void Handle_SwipeStarted(object sender, Syncfusion.ListView.XForms.SwipeStartedEventArgs e)
         {
             // -1 marks that no swiped row is settled while a swipe is in progress.
             Context.ItemIndex = -1;
         }
 
-        private void Handle_SwipeEnded(object sender, SwipeEndedEventArgs e)
+        private void Handle_SwipeEnded(object sender, Syncfusion.ListView.XForms.SwipeEndedEventArgs e)
         {
             Context.ItemIndex = e.ItemIndex;
         }
@@ -143,6 +145,64 @@ namespace MiniPOS.Views.Managements
             {
                  await Context.GoBack();
             }
+        }
+
+        /// <summary>
+        /// Builds the item template for each customer row in code: a content area on top, then a
+        /// 1-unit separator row. Resources are read when each row is built, so "CustomerNameStyle"
+        /// and "PhoneNumberStyle" must already be in the application resources by then.
+        /// </summary>
+        private DataTemplate LoadDataTemplate()
+        {
+            #region Templates for display in the grid mode
+
+            return new DataTemplate(() =>
+            {
+                Grid grid = new Grid { RowSpacing = 0 };
+                grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+                // The fixed height of 1 keeps the separator row thin; the star row above takes all
+                // remaining height.
+                grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1) });
+
+                Grid contentGrid = new Grid();
+                contentGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(5, GridUnitType.Star) });
+                contentGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(5, GridUnitType.Star) });
+                // Column 0 is Auto and nothing is placed in it, so it collapses to zero width and
+                // the labels in column 1 fill the row.
+                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
+                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+
+                var CustomerNameLabel = new Label
+                {
+                    Style = (Style)App.Current.Resources["CustomerNameStyle"],
+                };
+                CustomerNameLabel.SetBinding(Label.TextProperty, "Name");
+                CustomerNameLabel.SetValue(Grid.RowProperty, 0);
+                CustomerNameLabel.SetValue(Grid.ColumnProperty, 1);
+                contentGrid.Children.Add(CustomerNameLabel);
+
+                var PhoneNumberLabel = new Label { Style = (Style)App.Current.Resources["PhoneNumberStyle"] };
+                PhoneNumberLabel.SetBinding(Label.TextProperty, "PhoneNumber");
+                PhoneNumberLabel.SetValue(Grid.RowProperty, 1);
+                PhoneNumberLabel.SetValue(Grid.ColumnProperty, 1);
+                contentGrid.Children.Add(PhoneNumberLabel);
+
+                grid.Children.Add(contentGrid);
+
+                StackLayout separatorStackLayout = new StackLayout();
+                separatorStackLayout.SetValue(Grid.RowProperty, 1);
+                separatorStackLayout.SetValue(Grid.ColumnSpanProperty, 2);
+                separatorStackLayout.SetValue(Grid.MarginProperty, new Thickness(0, 5, 0, 5));
+                // A dynamic resource, so the line follows later changes to "Gray-400" without
+                // rebuilding the row.
+                separatorStackLayout.SetDynamicResource(StackLayout.BackgroundColorProperty, "Gray-400");
+                separatorStackLayout.HeightRequest = 1;
+                grid.Children.Add(separatorStackLayout);
+
+                return grid;
+            });
+
+            #endregion
         }
     }
 }
