@@ -248,7 +248,8 @@ namespace MiniPOS.ViewModels
                 Crashes.TrackError(ex, GlobalSettings.Sesija.GetAppInfo());
                 await DialogService.ShowAlertAsync("Neispravno slanje depozita na fiskalizaciju " + ex.Message, "Fiskalizacija", "U Redu");
             }
-            _radimDepozit = true;
+            // Nothing was registered, so the deposit may be tried again.
+            _radimDepozit = false;
             return null;
         }
 

@@ -78,10 +78,10 @@ namespace MiniPOS.ViewModels
                 _selectedOperater = value;
                 RaisePropertyChanged(() => SelectedOperater);
                 // Without focus on the code field, choosing from the list copies the operator's
-                // code into Code. A null selection here would throw on InternalCode.
+                // code into Code; a cleared selection clears it.
                 if (!HasFocusOnCode)
                 {
-                    Code = _selectedOperater.InternalCode;
+                    Code = _selectedOperater?.InternalCode;
                 }
             }
         }

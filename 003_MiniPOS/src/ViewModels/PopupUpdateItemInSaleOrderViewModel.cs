@@ -1,4 +1,5 @@
 using DataModel;
+using DataModel.Enums;
 using MiniPOS.Models;
 using MiniPOS.Services;
 using MiniPOS.ViewModels.Base;

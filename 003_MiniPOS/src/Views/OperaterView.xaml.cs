@@ -20,7 +20,7 @@ namespace MiniPOS.Views
             InitializeComponent();
         }
 
-        private void SfComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void SfComboBox_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
             if (e.Value != null)
             {

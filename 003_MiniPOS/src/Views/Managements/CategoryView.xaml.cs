@@ -302,7 +302,7 @@ namespace MiniPOS.Views.Managements
             listView.SwipeStarted += Handle_SwipeStarted;
             var nameScope = new NameScope();
             NameScope.SetNameScope(this, nameScope);
-            nameScope.RegisterName("listView", listView);
+            ((INameScope)nameScope).RegisterName("listView", listView);
             RightSwipeTemplate = new DataTemplate(new ek { parentValues = new object[] { this } }.LoadDataTemplate);
             listView.RightSwipeTemplate = RightSwipeTemplate;
 
