@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using MiniPOS.Common;
 using MiniPOS.Models;
 using MiniPOS.ViewModels;
 using Plugin.Vibrate;
