@@ -10,6 +10,7 @@ using Fiskalizacija.Efi;
 using Fiskalizacija.Models;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
+using MiniPOS.Infrastructure.Repository.FiscalImpl;
 
 namespace Fiskalizacija.Services
 {

@@ -1,13 +1,15 @@
+// The backend stand-in's own fiscal repositories, kept in memory for the life of the process.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Fiskalizacija.Data;
 using Fiskalizacija.Models;
 
-namespace Fiskalizacija.Data
+namespace PosServers
 {
     /// <summary>
-    /// Kept in memory for the life of the process; used when no repository is given.
+    /// Kept in memory for the life of the process.
     /// </summary>
     public class FiscalSettingsRepository : IFiscalSettingsRepository
     {
