@@ -1,13 +1,9 @@
 using DldPos.EscPos.DataModel.Helpers;
 using MiniPOS.AppSettings;
-using MiniPOS.DataAccessLayer;
 using MiniPOS.Entity;
 using MiniPOS.Helpers;
-using MiniPOS.PosDisplay.ViewModels;
-using MiniPOS.Resources.GlobalTexts;
 using MiniPOS.Resources.Texts;
 using MiniPOS.Services;
-using MiniPOS.Utility.Extensions;
 using MiniPOS.ViewModels.Base;
 using Rg.Plugins.Popup.Services;
 using System;
@@ -371,7 +367,7 @@ namespace MiniPOS.ViewModels
             _customer.Descriptions = CustomerDescriptions;
             _customer.IsDefault = IsDefault ? 1 : 0;
 
-            _customer.UpdatedBy = MiniPOS.AppSettings.GlobalSettings.User?.Id;
+            _customer.UpdatedBy = MiniPOS.GlobalSettings.User?.Id;
             _customer.UpdatedDate = DateTimeHelpers.GetDate();
         }
 

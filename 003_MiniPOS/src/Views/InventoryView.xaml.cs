@@ -54,7 +54,7 @@ namespace MiniPOS.Views
             await Context.SearchStockBalance();
         }
 
-        private void ListView_OnItemTapped(object sender, ItemTappedEventArgs e)
+        private void ListView_OnItemTapped(object sender, XF.ItemTappedEventArgs e)
         {
             CrossVibrate.Current.Vibration(TimeSpan.FromMilliseconds(100));
         }

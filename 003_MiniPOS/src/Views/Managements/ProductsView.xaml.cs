@@ -55,14 +55,14 @@ namespace MiniPOS.Views.Managements
             await Context.SearchProduct();
         }
 
-        private void Handle_SwipeStarted(object sender, SwipeStartedEventArgs e)
+        private void Handle_SwipeStarted(object sender, Syncfusion.ListView.XForms.SwipeStartedEventArgs e)
         {
             // Resets to -1 while a swipe is in progress, so no item counts as selected until the
             // swipe ends.
             Context.ItemIndex = -1;
         }
 
-        private void Handle_SwipeEnded(object sender, SwipeEndedEventArgs e)
+        private void Handle_SwipeEnded(object sender, Syncfusion.ListView.XForms.SwipeEndedEventArgs e)
         {
             Context.ItemIndex = e.ItemIndex;
         }

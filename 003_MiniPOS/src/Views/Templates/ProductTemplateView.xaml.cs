@@ -1,6 +1,5 @@
 using MiniPOS.Extensions;
 using MiniPOS.Services;
-using MiniPOS.ViewModels.Templates;
 using Syncfusion.SfBusyIndicator.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
