@@ -5,6 +5,11 @@ namespace MiniPOS.Views
 {
     public partial class AddSupplierView : ContentPage
     {
+        public AddSupplierView()
+        {
+            InitializeComponent();
+        }
+
         [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void __InitComponentRuntime()
         {

@@ -86,11 +86,19 @@ namespace MiniPOS.ViewModels.Managements
             await SearchSupplier(ScannedText);
         });
 
+        public ICommand AddSupplierCommand => new Command(async () => await EditSupplierAsync(null));
 
+        public ICommand UpdateSupplierCommand => new Command(async () => await EditSupplierAsync(SwipedSupplier));
 
         public ICommand DeleteSupplierCommand => new Command(async () => await DeleteSupplierAsync());
 
         private Supplier SwipedSupplier => ItemIndex >= 0 && ItemIndex < Suppliers.Count ? Suppliers[ItemIndex] : null;
+
+        private async Task EditSupplierAsync(Supplier supplier)
+        {
+            ListView?.ResetSwipe();
+            await NavigationService.NavigateToAsync<AddSupplierViewModel>(supplier);
+        }
 
         private async Task DeleteSupplierAsync()
         {
