@@ -98,7 +98,7 @@ namespace MiniPOS.ViewModels
             // Uses the current values of Datum, BrojRacuna and Iznos at the moment the command
             // runs. The first element of the returned tuple becomes the shown code.
             var ikof = await _fiskalizacijaManager.GenerateIkofAsync(Datum, BrojRacuna, Iznos);
-            this.BusinessUnitCode = ikof.Item3;
+            this.BusinessUnitCode = ikof.Item2;
             this.TcrCode = ikof.Item3;
             this.Ikof = ikof.Item1;
 

@@ -1,5 +1,4 @@
 using AutoMapper;
-using MiniPOS.Constants;
 using MiniPOS.Entity;
 using MiniPOS.Helpers;
 using MiniPOS.Models;

@@ -11,7 +11,7 @@ namespace MiniPOS.Views
         /// Casts BindingContext on each access; throws InvalidCastException if another view model
         /// type is bound.
         /// </summary>
-        private DashbordViewModel Context => (DashbordViewModel)BindingContext;
+        private DashboardViewModel Context => (DashboardViewModel)BindingContext;
 
         public DashboardView()
         {

@@ -99,14 +99,14 @@ namespace MiniPOS.ViewModels.Reports
 
         private async Task LoadSettings()
         {
-            var storeSetting = await _settingsService.GetSettingAsync(x => x.SettingType == SettingType.StoreSettings);
+            var storeSetting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSettings);
 
             if (storeSetting != null)
             {
                 StoreSettings = JsonConvert.DeserializeObject<StoreSettings>(storeSetting.Data);
             }
 
-            var printerSetting = await _settingsService.GetSettingAsync(x => x.SettingType == SettingType.PrinterSettings);
+            var printerSetting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.PrinterSettings);
 
             if (printerSetting != null)
             {
@@ -265,7 +265,7 @@ namespace MiniPOS.ViewModels.Reports
                 PrinterSettings = PrinterSettings,
                 FromDate = SelectDate,
                 ReportDate = EndDate,
-                TaxReport = zreport.TaxReport.Select(x => new DataModel.TaxReport()
+                TaxReport = zreport.TaxReport.Select(x => new DataModel.DTO.TaxReport()
                 {
                     TaxAmount = x.TaxAmount,
                     TaxBase = x.TaxBase,

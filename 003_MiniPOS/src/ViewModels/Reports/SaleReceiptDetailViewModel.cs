@@ -12,8 +12,6 @@ using MiniPOS.Models;
 using MiniPOS.Resources.Texts;
 using MiniPOS.Services;
 using MiniPOS.ViewModels.Base;
-using MiniPOS.ViewModels.Customers;
-using MiniPOS.ViewModels.Products;
 using Newtonsoft.Json;
 using Syncfusion.Drawing;
 using Syncfusion.Pdf;
@@ -128,8 +126,8 @@ namespace MiniPOS.ViewModels.Reports
             var settings = await _settingsService.GetAllSettingsAsync();
             if (settings != null)
             {
-                var storeSettings = settings.FirstOrDefault(x => x.SettingType == SettingType.StoreSettings);
-                var printerSettings = settings.FirstOrDefault(x => x.SettingType == SettingType.PrinterSettings);
+                var storeSettings = settings.FirstOrDefault(x => x.SettingType == (int)SettingType.StoreSettings);
+                var printerSettings = settings.FirstOrDefault(x => x.SettingType == (int)SettingType.PrinterSettings);
 
                 if (storeSettings != null)
                 {

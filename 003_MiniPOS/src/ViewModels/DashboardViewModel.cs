@@ -11,9 +11,9 @@ namespace MiniPOS.ViewModels
     /// <summary>
     /// Dashboard that maps each button to one navigation target.
     /// </summary>
-    public class DashbordViewModel : ViewModelBase
+    public class DashboardViewModel : ViewModelBase
     {
-        public DashbordViewModel()
+        public DashboardViewModel()
         {
 
 
