@@ -23,6 +23,7 @@ using MiniPOS.ViewModels.Managements;
 using MiniPOS.ViewModels.Reports;
 using DataModel;
 using DataModel.DTO;
+using DataModel.Enums;
 using Fiskalizacija.Models;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;

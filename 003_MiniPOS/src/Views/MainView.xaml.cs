@@ -366,7 +366,7 @@ namespace MiniPOS.Views
                 VerticalTextAlignment = TextAlignment.Center,
                 StyleId = "label"
             };
-            nameScope.RegisterName("label", menuLabel);
+            ((INameScope)nameScope).RegisterName("label", menuLabel);
             var menuTap = new TapGestureRecognizer();
             // Same command and parameter as the price row, so tapping the icon or the price opens
             // the same product.

@@ -57,6 +57,11 @@ namespace MiniPOS.ViewModels.Base
             _container.Register<ITaxService, TaxService>();
             _container.Register<IUnitService, UnitService>();
             _container.Register<IUserProfileService, UserProfileService>();
+            _container.Register<IFiskalizacijaManager, FiskalizacijaManager>();
+            _container.Register<IFiskalizacijaService, FiskalizacijaService>();
+            _container.Register<Helpers.IGuidGenerator, Helpers.SequentialGuidGenerator>();
+            _container.Register<Microsoft.Extensions.Logging.ILogger<Fiskalizacija.Services.FiskalizacijaService>>(Microsoft.Extensions.Logging.Abstractions.NullLogger<Fiskalizacija.Services.FiskalizacijaService>.Instance);
+            _container.Register<Microsoft.Extensions.Options.IOptions<Fiskalizacija.Models.FiscalOptions>>(Microsoft.Extensions.Options.Options.Create(new Fiskalizacija.Models.FiscalOptions()));
 
             // Local database
             _container.Register<Infrastructure.DbContext>().AsSingleton();

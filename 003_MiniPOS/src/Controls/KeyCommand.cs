@@ -1,0 +1,9 @@
+namespace MiniPOS.Controls
+{
+    public enum KeyCommand
+    {
+        Search,
+        ClearCode,
+        ShowAll
+    }
+}
