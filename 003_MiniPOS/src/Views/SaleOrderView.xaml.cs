@@ -210,7 +210,7 @@ namespace MiniPOS.Views
                 var editTap = new TapGestureRecognizer();
                 // Inside the template the BindingContext is the order line, so the command is
                 // resolved through listView's BindingContext, which is the page's view model set
-                // in the constructor.
+                // by the navigation service.
                 editTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.UpdateItemCommand", source: listView));
                 // "." passes the order line itself as the command parameter, so the view model
                 // knows which line to edit.
