@@ -35,6 +35,7 @@ namespace Xamarin.Forms.Platform.Android
         List<Page> shown = new List<Page>();
         StringBuilder text;
         string loading;
+        Page peek;
         volatile bool closed;
 
         sealed class Row
@@ -209,7 +210,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             var chain = new List<Page>();
             var popup = Popups().LastOrDefault();
-            var page = popup ?? app.MainPage?.Navigation.ModalStack.LastOrDefault() ?? app.MainPage;
+            var page = peek ?? popup ?? app.MainPage?.Navigation.ModalStack.LastOrDefault() ?? app.MainPage;
             while (page != null)
             {
                 chain.Add(page);
@@ -224,6 +225,7 @@ namespace Xamarin.Forms.Platform.Android
             targets.Clear();
             text = new StringBuilder();
             var chain = TopPages();
+            peek = null;
             var top = chain.LastOrDefault();
             if (top == null)
             {
@@ -741,7 +743,9 @@ namespace Xamarin.Forms.Platform.Android
 
         void Menu()
         {
-            var flyout = TopPages().OfType<FlyoutPage>().LastOrDefault() ?? throw new Refused("this page has no menu");
+            var flyout = TopPages().OfType<FlyoutPage>().LastOrDefault();
+            if (flyout == null && app.MainPage is FlyoutPage under) peek = flyout = under;
+            if (flyout == null) throw new Refused("this page has no menu");
             ((IElementController)flyout).SetValueFromRenderer(FlyoutPage.IsPresentedProperty, true);
         }
 
