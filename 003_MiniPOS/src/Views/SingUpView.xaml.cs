@@ -5,7 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SQLite;
 using MiniPOS.Services;
-using MiniPOSCommon.DataAcess;
+using MiniPOS.Entity;
 using Newtonsoft.Json;
 using DataModel;
 
