@@ -445,7 +445,7 @@ namespace MiniPOS.ViewModels
                 BusinessUnitCode = StoreSettings.BusinessUnitCode,
                 TcrCode = StoreSettings.TcrCode,
                 Pib = StoreSettings.TaxNumber,
-                Cash = SelectedPayment.Id == (int)PaymentMethodEnum.Cash,
+                Cash = SelectedPayment.Id != (int)PaymentMethodEnum.Transaction,
                 IsOrder = false
             };
 

@@ -23,25 +23,27 @@ using MiniPOS.Models;
 using MiniPOS.Services.Impl;
 using MiniPOS.ViewModels;
 using Newtonsoft.Json;
-using PosServers;
 using Xamarin.Forms;
 using Xunit;
 
 namespace MiniPOS.Tests.Sale
 {
+    [Collection("Backend")]
     public class SaleTests
     {
         const string Pib = "12345678";
 
         static string StartEfi()
         {
+            if (typeof(PosServers.Servers).GetField("_efi", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) != null)
+                return $"http://127.0.0.1:{PosServers.Servers.EfiPort}/fs-v1";
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
-            Servers.EfiPort = ((IPEndPoint)l.LocalEndpoint).Port;
+            PosServers.Servers.EfiPort = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
-            Servers.DataDir = Path.Combine(Path.GetTempPath(), "efi-" + Guid.NewGuid());
-            typeof(Servers).GetMethod("StartEfi", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            return $"http://127.0.0.1:{Servers.EfiPort}/fs-v1";
+            PosServers.Servers.DataDir = Path.Combine(Path.GetTempPath(), "efi-" + Guid.NewGuid());
+            typeof(PosServers.Servers).GetMethod("StartEfi", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            return $"http://127.0.0.1:{PosServers.Servers.EfiPort}/fs-v1";
         }
 
         static string CertificateBase64()
@@ -76,7 +78,7 @@ namespace MiniPOS.Tests.Sale
         }
 
         [Fact]
-        public async Task A_cash_and_a_card_sale_are_saved_fiscalized_and_numbered_apart()
+        public async Task A_cash_and_a_wire_transfer_sale_are_saved_fiscalized_and_numbered_apart()
         {
             Fiscalization.SERVICE_URL_PRODUCTION = StartEfi();
             DbContext.LocalFilePath = Directory.CreateTempSubdirectory("dldpos").FullName;
@@ -89,6 +91,8 @@ namespace MiniPOS.Tests.Sale
             await settings.InsertSettingAsync(new Setting { Id = "s0", SettingType = (int)SettingType.Store, Data = JsonConvert.SerializeObject(store) });
             var fiscalSettings = new FiscalSettingsRepository(settings);
             await fiscalSettings.Add(new FiscalSettings("bb123bb123", "oo123oo123", "cc123cc123", Pib) { SoftwareCode = "ss123ss123" });
+            for (int i = 0; i < 100 && (await fiscalSettings.GetSettings()).Count == 0; i++)
+                await Task.Delay(20); // the repository saves in the background
             await new CertificateRepository(settings).Add(new Sertifikat { Pib = Pib, Stamp = true, Password = "pw", Base64 = CertificateBase64() });
             Settings.DefaultSeller = new SellerDto { Pib = Pib, Name = "Test d.o.o.", Address = "Njegoševa 1", Town = "Podgorica" };
 
@@ -103,7 +107,7 @@ namespace MiniPOS.Tests.Sale
             var orders = new OrderService(orderRepository);
             var details = new OrderDetailService(new OrderDetailRepository(db));
             var payments = new OrderPaymentService(new OrderPaymentRepository(db));
-            var fiskalizacija = new FiskalizacijaService(null, null, null, NullLogger<Fiskalizacija.Services.FiskalizacijaService>.Instance,
+            var fiskalizacija = new FiskalizacijaService(null, new RequestXmlService(), null, NullLogger<Fiskalizacija.Services.FiskalizacijaService>.Instance,
                 fiscalSettings, new CertificateRepository(settings), new BillRepostitory(orderRepository), null, new SellerRepository(),
                 Options.Create(new FiscalOptions { InternetProbeAddress = "127.0.0.1" }));
             var manager = new FiskalizacijaManager(settings, orders, details, payments, fiskalizacija, new CustomerService(new CustomerRepository(db)), null, null, null);
@@ -121,7 +125,7 @@ namespace MiniPOS.Tests.Sale
             }
 
             await Sell(PaymentMethodEnum.Cash);
-            await Sell(PaymentMethodEnum.Card);
+            await Sell(PaymentMethodEnum.Transaction);
 
             Assert.Empty(TestPlatform.Alerts);
             var saved = await orders.GetOrderListByPeriodAsync(DateTime.Today, DateTime.Today.AddDays(1));
