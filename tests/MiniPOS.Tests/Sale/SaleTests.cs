@@ -16,6 +16,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.Options;
 using MiniPOS.AppSettings;
 using MiniPOS.Entity;
+using MiniPOS.Helpers;
 using MiniPOS.Infrastructure;
 using MiniPOS.Infrastructure.Repository.FiscalImpl;
 using MiniPOS.Infrastructure.Repository.Impl;
@@ -77,8 +78,7 @@ namespace MiniPOS.Tests.Sale
             Assert.Equal(50, vm.ReturnMoney);
         }
 
-        [Fact]
-        public async Task A_cash_and_a_wire_transfer_sale_are_saved_fiscalized_and_numbered_apart()
+        static async Task<(DbContext, SettingsService, FiskalizacijaManager)> Fiscalizing()
         {
             Fiscalization.SERVICE_URL_PRODUCTION = StartEfi();
             DbContext.LocalFilePath = Directory.CreateTempSubdirectory("dldpos").FullName;
@@ -96,6 +96,19 @@ namespace MiniPOS.Tests.Sale
             await new CertificateRepository(settings).Add(new Sertifikat { Pib = Pib, Stamp = true, Password = "pw", Base64 = CertificateBase64() });
             Settings.DefaultSeller = new SellerDto { Pib = Pib, Name = "Test d.o.o.", Address = "Njegoševa 1", Town = "Podgorica" };
 
+            var orderRepository = new OrderRepository(db);
+            var fiskalizacija = new FiskalizacijaService(null, new RequestXmlService(), null, NullLogger<Fiskalizacija.Services.FiskalizacijaService>.Instance,
+                fiscalSettings, new CertificateRepository(settings), new BillRepostitory(orderRepository), null, new SellerRepository(),
+                Options.Create(new FiscalOptions { InternetProbeAddress = "127.0.0.1" }));
+            return (db, settings, new FiskalizacijaManager(settings, new OrderService(orderRepository), new OrderDetailService(new OrderDetailRepository(db)),
+                new OrderPaymentService(new OrderPaymentRepository(db)), fiskalizacija, new CustomerService(new CustomerRepository(db)),
+                new DepositService(new DepositRepository(db)), new SequentialGuidGenerator(), null));
+        }
+
+        [Fact]
+        public async Task A_cash_and_a_wire_transfer_sale_are_saved_fiscalized_and_numbered_apart()
+        {
+            var (db, settings, manager) = await Fiscalizing();
             var stock = new StockBalanceRepository(db);
             var orderRepository = new OrderRepository(db);
             var products = new ProductService(new ProductRepository(db), orderRepository, new OrderDetailRepository(db),
@@ -107,10 +120,6 @@ namespace MiniPOS.Tests.Sale
             var orders = new OrderService(orderRepository);
             var details = new OrderDetailService(new OrderDetailRepository(db));
             var payments = new OrderPaymentService(new OrderPaymentRepository(db));
-            var fiskalizacija = new FiskalizacijaService(null, new RequestXmlService(), null, NullLogger<Fiskalizacija.Services.FiskalizacijaService>.Instance,
-                fiscalSettings, new CertificateRepository(settings), new BillRepostitory(orderRepository), null, new SellerRepository(),
-                Options.Create(new FiscalOptions { InternetProbeAddress = "127.0.0.1" }));
-            var manager = new FiskalizacijaManager(settings, orders, details, payments, fiskalizacija, new CustomerService(new CustomerRepository(db)), null, null, null);
 
             async Task Sell(PaymentMethodEnum payment)
             {
@@ -130,12 +139,27 @@ namespace MiniPOS.Tests.Sale
             Assert.Empty(TestPlatform.Alerts);
             var saved = await orders.GetOrderListByPeriodAsync(DateTime.Today, DateTime.Today.AddDays(1));
             var cash = saved.Single(x => x.Cash);
-            var card = saved.Single(x => !x.Cash);
+            var transfer = saved.Single(x => !x.Cash);
             Assert.Equal(1, cash.Broj);
             Assert.False(string.IsNullOrEmpty(cash.Jikr));
-            Assert.Equal(1, card.BrojNoCash);
-            Assert.Equal($"AB-R0001/{DateTime.Now:yy}", card.Notes);
+            Assert.Equal(1, transfer.BrojNoCash);
+            Assert.Equal($"AB-R0001/{DateTime.Now:yy}", transfer.Notes);
             Assert.Equal(6, (await products.GetStockBalanceByProduct("a", "kom")).Quantity);
+        }
+
+        [Fact]
+        public async Task A_cash_in_deposit_is_fiscalized_and_saved_with_its_code()
+        {
+            var (db, settings, manager) = await Fiscalizing();
+            var vm = new AddDepositViewModel(manager, settings);
+            await vm.InitializeAsync(null);
+            vm.PopupDepositInfo.Amount = 250;
+            await vm.OkCommandAsync();
+
+            var deposit = (await new DepositRepository(db).GetAsync(x => x.TCRCode == "cc123cc123")).Single();
+            Assert.Equal(250, deposit.CashAmt);
+            Assert.Equal(CashDepositOperationType.CashIn, deposit.Operation);
+            Assert.False(string.IsNullOrEmpty(deposit.Description));
         }
     }
 }

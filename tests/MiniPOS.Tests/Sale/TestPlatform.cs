@@ -34,6 +34,7 @@ namespace MiniPOS.Tests.Sale
                 });
                 started = true;
             }
+            Alerts.Clear();
             Application.Current = new Application { MainPage = new NavigationPage(new ContentPage()) };
             // A page off the platform keeps its alerts pending.
             typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Application.Current.MainPage, true);
