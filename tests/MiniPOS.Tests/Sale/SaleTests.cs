@@ -161,5 +161,26 @@ namespace MiniPOS.Tests.Sale
             Assert.Equal(CashDepositOperationType.CashIn, deposit.Operation);
             Assert.False(string.IsNullOrEmpty(deposit.Description));
         }
+
+        [Fact]
+        public void A_cash_in_over_1000_is_refused_and_a_withdrawal_up_to_10000_goes_on()
+        {
+            TestPlatform.Start();
+            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(Application.Current, typeof(App)); // the styles and sizes
+            var vm = new AddDepositViewModel(null, null) { IsPlusChecked = true };
+            var view = new MiniPOS.Views.AddDepositView { BindingContext = vm };
+            var amount = view.FindByName<Syncfusion.SfNumericTextBox.XForms.SfNumericTextBox>("numAmount");
+            var ok = typeof(MiniPOS.Views.AddDepositView).GetMethod("Handle_Clicked", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            amount.Value = 1500d;
+            ok.Invoke(view, new object[] { null, EventArgs.Empty });
+            Assert.Equal(Color.FromHex("#FF204F"), amount.BorderColor);
+            Assert.Empty(TestPlatform.Alerts);
+
+            vm.IsPlusChecked = false;
+            vm.IsMinusChecked = true;
+            ok.Invoke(view, new object[] { null, EventArgs.Empty });
+            Assert.Contains(TestPlatform.Alerts, x => x.StartsWith("Neispravno slanje depozita")); // no fiscalization service here
+        }
     }
 }
