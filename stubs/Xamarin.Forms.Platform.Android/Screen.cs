@@ -179,6 +179,7 @@ namespace Xamarin.Forms.Platform.Android
             foreach (var page in gone) page.SendDisappearing();
             foreach (var page in come)
             {
+                if (page is INavigationPageController navigation) navigation.PopRequested += (s, e) => { shown.Remove(e.Page); e.Page.SendDisappearing(); };
                 page.IsPlatformEnabled = true;
                 page.SendAppearing();
             }
