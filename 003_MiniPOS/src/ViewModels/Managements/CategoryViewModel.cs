@@ -28,6 +28,7 @@ namespace MiniPOS.ViewModels.Managements
         public CategoryViewModel(ICategoryService categoryService)
         {
             _categoryService = categoryService;
+            _ = SearchCategory(ScannedText);
         }
 
         public SfListView ListView { get; set; }
@@ -65,7 +66,7 @@ namespace MiniPOS.ViewModels.Managements
         {
             IsBusy = true;
             var categories = await _categoryService.GetAllCategoryAsync(x => x.Deleted == 0);
-            var found = categories.Where(x => string.IsNullOrWhiteSpace(text) || (x.Name ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+            var found = (categories ?? new ObservableCollection<Category>()).Where(x => string.IsNullOrWhiteSpace(text) || (x.Name ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
             Categories = new ObservableCollection<Category>(_sortDescending ? found.OrderByDescending(x => x.Name) : found.OrderBy(x => x.Name));
             IsBusy = false;
         }

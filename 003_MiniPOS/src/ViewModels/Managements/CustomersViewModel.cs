@@ -64,7 +64,7 @@ namespace MiniPOS.ViewModels.Managements
         {
             IsBusy = true;
             var customers = await _customerService.GetAllCustomerAsync(x => x.Deleted == 0);
-            var found = customers.Where(x => string.IsNullOrWhiteSpace(text) || (x.Name ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+            var found = (customers ?? new ObservableCollection<Customer>()).Where(x => string.IsNullOrWhiteSpace(text) || (x.Name ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
             Customers = new ObservableCollection<Customer>(_sortDescending ? found.OrderByDescending(x => x.Name) : found.OrderBy(x => x.Name));
             IsBusy = false;
         }

@@ -64,7 +64,7 @@ namespace MiniPOS.ViewModels.Managements
         {
             IsBusy = true;
             var suppliers = await _supplierService.GetAllSupplierAsync(x => x.Deleted == 0);
-            var found = suppliers.Where(x => string.IsNullOrWhiteSpace(text) || (x.Name ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+            var found = (suppliers ?? new ObservableCollection<Supplier>()).Where(x => string.IsNullOrWhiteSpace(text) || (x.Name ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
             Suppliers = new ObservableCollection<Supplier>(_sortDescending ? found.OrderByDescending(x => x.Name) : found.OrderBy(x => x.Name));
             IsBusy = false;
         }

@@ -65,7 +65,7 @@ namespace MiniPOS.ViewModels.Managements
         {
             IsBusy = true;
             var units = await _unitService.GetAllUnitAsync(x => x.Deleted == 0);
-            var found = units.Where(x => string.IsNullOrWhiteSpace(text) || (x.Name ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+            var found = (units ?? new ObservableCollection<Unit>()).Where(x => string.IsNullOrWhiteSpace(text) || (x.Name ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
             Units = new ObservableCollection<Unit>(_sortDescending ? found.OrderByDescending(x => x.Name) : found.OrderBy(x => x.Name));
             IsBusy = false;
         }
