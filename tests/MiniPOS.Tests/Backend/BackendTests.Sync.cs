@@ -2,18 +2,23 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using AutoMapper;
 using DataModel;
 using DataModel.DTO.Sync;
 using DataModel.Enums;
-using Fiskalizacija;
-using Fiskalizacija.Models;
+using Fiskalizacija.Data;
 using MiniPOS.Entity;
 using MiniPOS.Helpers;
 using MiniPOS.Infrastructure;
 using MiniPOS.Infrastructure.Repository.Impl;
+using MiniPOS.Services;
 using MiniPOS.Services.Impl;
+using MiniPOS.Tests.Sale;
+using MiniPOS.ViewModels;
+using MiniPOS.ViewModels.Base;
 using Newtonsoft.Json;
 using PosServers;
 using Xamarin.Essentials;
@@ -34,32 +39,66 @@ namespace MiniPOS.Tests.Backend
             return (db, new SyncDataManager(miniPos, db, settings, auth, mapper));
         }
 
-        [Fact]
-        public async Task Log_in_register_the_device_and_sync_its_data()
+        /// <summary>Runs a view model's command; the task ends when the command's async work has ended.</summary>
+        sealed class Finished : SynchronizationContext
         {
-            var auth = await SignIn("demo", "02400529", true, Servers.SeedDemoUser, Servers.SeedDemoPassword);
-            Assert.Equal("Demo", GlobalSettings.Sesija.Tenant.Name);
-            var miniPos = new MiniPosService(new RequestService(), new Dialogs());
+            int running;
+            readonly TaskCompletionSource done = new TaskCompletionSource();
+            public override void OperationStarted() => Interlocked.Increment(ref running);
+            public override void OperationCompleted() { if (Interlocked.Decrement(ref running) == 0) done.TrySetResult(); }
+            public override void Post(SendOrPostCallback d, object state) => base.Post(_ => { try { d(state); } catch (Exception e) { done.TrySetException(e); } }, null);
 
-            var registered = await miniPos.RegistrujTcr(new RegisterTcrInput
+            public static Task Run(ICommand command)
             {
-                Pib = "02400529", BusinessUnitCode = "wq129pk864", InternalCode = "K02", Description = "KasaK02", DepositDefault = 20, Demo = true,
-                SoftwareCode = FiskalKonstante.SoftwareCodeDemo, SoftwareMaintCode = "wy085lo675", SoftwarePrCode = "fr484gm278",
-            });
-            Assert.Matches("^[a-z]{2}[0-9]{3}[a-z]{2}[0-9]{3}$", registered.TcrCode);
-            Assert.Contains(await miniPos.GetAllStoreSettings("02400529"), x => x.TcrCode == registered.TcrCode && x.InternalCode == "K02");
-            var config = await miniPos.GetTcrSetting("02400529", registered.TcrCode);
-            Assert.NotEmpty(config.Operaters);
-            using (var cert = new X509Certificate2(Convert.FromBase64String(config.Certificate.Base64), config.Certificate.Password))
-                Assert.True(cert.HasPrivateKey);
+                var outer = Current;
+                var context = new Finished();
+                SetSynchronizationContext(context);
+                try { command.Execute(null); }
+                finally { SetSynchronizationContext(outer); }
+                return context.done.Task.WaitAsync(TimeSpan.FromSeconds(30));
+            }
+        }
 
-            var (db, sync) = await Device(auth, miniPos, new StoreSettings { TaxNumber = "02400529", BusinessUnitCode = "wq129pk864", TcrCode = registered.TcrCode, Demo = true });
-            await sync.MakeSynchronize();
+        [Fact]
+        public async Task A_new_device_logs_in_registers_and_syncs_through_its_view_models()
+        {
+            DbContext.LocalFilePath = Directory.CreateTempSubdirectory("device").FullName;
+            TestPlatform.Start();
+            GlobalSettings.User = null;
+            Preferences.Set(SystemConstant.LastedSyncKey, DateTime.Now.AddYears(-10));
 
+            var tenant = ViewModelLocator.Resolve<ServerTenantViewModel>();
+            (tenant.Server, tenant.ServerAuth, tenant.Pretplata, tenant.Pib, tenant.Demo) = (Url, Url, Servers.SeedTenant, Servers.SeedPib, false);
+            await Finished.Run(tenant.ChangeTenantCommand);
+            var login = ViewModelLocator.Resolve<LoginViewModel>();
+            login.UserName.Value = Servers.SeedUser;
+            login.Password.Value = "wrong";
+            await Finished.Run(login.SignInCommand);
+            Assert.Contains("Invalid username or password", Assert.Single(TestPlatform.Alerts));
+            Assert.Null(GlobalSettings.User);
+            login.Password.Value = Servers.SeedPassword;
+            await Finished.Run(login.SignInCommand);
+            Assert.True(ViewModelLocator.Resolve<IAuthenticationService>().IsAuthenticated);
+            Assert.Equal(Servers.SeedUser, GlobalSettings.User.Name);
+
+            var register = ViewModelLocator.Resolve<RegistracijaViewModel>();
+            register.Pib = Servers.SeedPib;
+            await Finished.Run(register.GetTcrSettingCommand);
+            await Finished.Run(register.GetTcrSettingCommand);
+            var row = await ViewModelLocator.Resolve<ISettingsService>().GetSettingAsync(x => x.SettingType == (int)SettingType.Store);
+            var store = JsonConvert.DeserializeObject<StoreSettings>(row.Data);
+            Assert.Equal((Servers.SeedPib, Servers.SeedBusinessUnit, "K01", register.TcrCode), (store.TaxNumber, store.BusinessUnitCode, store.InternalCode, store.TcrCode));
+            Assert.NotNull(await ViewModelLocator.Resolve<IFiscalSettingsRepository>().GetByTcr(Servers.SeedPib, store.TcrCode));
+            var cert = await ViewModelLocator.Resolve<ICertificateRepository>().GetSertifikat(Servers.SeedPib, false);
+            using (var x509 = new X509Certificate2(Convert.FromBase64String(cert.Base64), cert.Password))
+                Assert.True(x509.HasPrivateKey);
+
+            await Finished.Run(ViewModelLocator.Resolve<SyncViewModel>().SyncCommand);
+            var db = ViewModelLocator.Resolve<DbContext>();
             Assert.Equal(4, await db.Set<Product>().CountAsync());
             Assert.Equal(3, await db.Set<Tax>().CountAsync());
-            Assert.Equal(1, await db.Set<Operater>().CountAsync());
-            Assert.True(Preferences.Get(SystemConstant.LastedSyncKey, DateTime.MinValue) > DateTime.Now.AddMinutes(-1));
+            Assert.Equal(store.OperaterCode, (await db.Set<Operater>().ToListAsync()).Single().OperaterCode);
+            Assert.Single(TestPlatform.Alerts);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using MiniPOS.Services;
 using MiniPOS.Services.Impl;
@@ -25,7 +26,7 @@ namespace MiniPOS.Tests.Backend
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", dir);
             Servers.DataDir = Path.Combine(dir, "servers");
             Servers.BackendPort = FreePort();
-            if (!Listening(Servers.EfiPort)) Servers.EfiPort = FreePort();
+            if (typeof(Servers).GetField("_efi", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) == null) Servers.EfiPort = FreePort();
             Servers.PrinterPort = FreePort();
             Servers.StartAll();
             Url = $"http://127.0.0.1:{Servers.BackendPort}";
@@ -39,12 +40,6 @@ namespace MiniPOS.Tests.Backend
             var port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             return port;
-        }
-
-        static bool Listening(int port)
-        {
-            try { using (new TcpClient("127.0.0.1", port)) return true; }
-            catch (SocketException) { return false; }
         }
 
         class Dialogs : IDialogService
