@@ -72,10 +72,10 @@ namespace PosServers
             var kg = Row(sync.Units, new UnitDto { Name = "kg", Description = "kilogram" });
             var pica = Row(sync.Categories, new CategoryDto { Name = "Pića", Description = "Pića" });
             var hrana = Row(sync.Categories, new CategoryDto { Name = "Hrana", Description = "Hrana" });
-            Row(sync.Products, new ProductDto { Code = "1001", Name = "Voda 0,5l", Price = 1.00m, PurchasePrice = 0.40m, TaxRate = 21, TaxId = pdv21.Id, UnitId = kom.Id, CategoryId = pica.Id });
-            Row(sync.Products, new ProductDto { Code = "1002", Name = "Kafa", Price = 1.50m, PurchasePrice = 0.50m, TaxRate = 21, TaxId = pdv21.Id, UnitId = kom.Id, CategoryId = pica.Id });
-            Row(sync.Products, new ProductDto { Code = "2001", Name = "Hljeb", Price = 0.80m, PurchasePrice = 0.50m, TaxRate = 7, TaxId = pdv7.Id, UnitId = kom.Id, CategoryId = hrana.Id });
-            Row(sync.Products, new ProductDto { Code = "2002", Name = "Sir", Price = 9.00m, PurchasePrice = 6.00m, TaxRate = 7, TaxId = pdv7.Id, UnitId = kg.Id, CategoryId = hrana.Id });
+            Row(sync.Products, new ProductDto { Code = "3890000100018", Name = "Voda 0,5l", Price = 1.00m, PurchasePrice = 0.40m, TaxRate = 21, TaxId = pdv21.Id, UnitId = kom.Id, CategoryId = pica.Id });
+            Row(sync.Products, new ProductDto { Code = "3890000100025", Name = "Kafa", Price = 1.50m, PurchasePrice = 0.50m, TaxRate = 21, TaxId = pdv21.Id, UnitId = kom.Id, CategoryId = pica.Id });
+            Row(sync.Products, new ProductDto { Code = "3890000200015", Name = "Hljeb", Price = 0.80m, PurchasePrice = 0.50m, TaxRate = 7, TaxId = pdv7.Id, UnitId = kom.Id, CategoryId = hrana.Id });
+            Row(sync.Products, new ProductDto { Code = "3890000200022", Name = "Sir", Price = 9.00m, PurchasePrice = 6.00m, TaxRate = 7, TaxId = pdv7.Id, UnitId = kg.Id, CategoryId = hrana.Id });
             Row(sync.Customers, new CustomerDto { Name = "Kupac", Code = "K1", IsDefault = true, Town = "Podgorica" });
         }
 

@@ -102,13 +102,29 @@ namespace Syncfusion.ListView.XForms
 
         public void ResetSwipe(bool animated = true) => swipeView.Children.Clear();
 
-        // Touch on row `index`: the tap, then the selection the mode allows.
+        // Touch on row `index`: the tap, then the selection the mode allows when the selection gesture is a tap.
         public void ScreenTapRow(int index)
         {
             var item = Rows[index];
             CurrentItem = item;
             ResetSwipe();
             ItemTapped?.Invoke(this, new ItemTappedEventArgs(item, index));
+            if (SelectionGesture == TouchGesture.Tap)
+                Select(item);
+        }
+
+        // Long press on row `index`: the selection when the selection gesture is a hold.
+        public void ScreenHoldRow(int index)
+        {
+            var item = Rows[index];
+            CurrentItem = item;
+            ResetSwipe();
+            if (SelectionGesture == TouchGesture.Hold)
+                Select(item);
+        }
+
+        void Select(object item)
+        {
             if (SelectionMode == SelectionMode.None)
                 return;
 

@@ -17,7 +17,7 @@ namespace Xamarin.Forms.Platform.Android
     /// <summary>
     /// After each command the main thread runs until it is quiet, then the screen prints the top page: popup, else
     /// modal page, else the flyout when presented, else the detail page. Every element gets a number the commands use:
-    /// tap N, type N TEXT, pick N ITEM, row N I, swipe N I, scan CODE, answer TEXT, back, menu, show, quit.
+    /// tap N, type N TEXT, pick N ITEM, row N I, hold N I, swipe N I, scan CODE, answer TEXT, back, menu, show, quit.
     /// </summary>
     sealed class Screen
     {
@@ -538,6 +538,7 @@ namespace Xamarin.Forms.Platform.Android
                 case "type": TypeText(Target<VisualElement>(Arg(1)), Rest(2)); return;
                 case "pick": Pick(Target<Picker>(Arg(1)), Arg(2)); return;
                 case "row": TapRow(Target<ListTarget>(Arg(1)), Arg(2)); return;
+                case "hold": HoldRow(Target<ListTarget>(Arg(1)), Arg(2)); return;
                 case "swipe": Swipe(Target<ListTarget>(Arg(1)), Arg(2)); return;
                 case "scan": MessagingCenter.Send<object, string>(this, "Screen.Scan", Rest(1)); return;
                 case "answer": Answer(line.Length > 7 ? line.Substring(7) : ""); return;
@@ -692,6 +693,14 @@ namespace Xamarin.Forms.Platform.Android
                     return;
             }
             throw new Refused("nothing happens on a tap there");
+        }
+
+        void HoldRow(ListTarget list, string number)
+        {
+            RowOf(list, number);
+            swiped.Clear();
+            var hold = list.Control.GetType().GetMethod("ScreenHoldRow") ?? throw new Refused("nothing happens on a long press there");
+            hold.Invoke(list.Control, new object[] { int.Parse(number) });
         }
 
         void Swipe(ListTarget list, string number)

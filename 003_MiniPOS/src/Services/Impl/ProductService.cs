@@ -346,14 +346,12 @@ namespace MiniPOS.Services.Impl
                 }
                 else
                 {
-                    // No balance yet: the item's quantity is stored as given even for a
-                    // subtraction, so removing 3 from a missing row creates +3, not -3.
                     var stock = new StockBalance
                     {
                         Id = item.Id,
                         ProductId = item.ProductId,
                         UnitId = item.UnitId,
-                        Quantity = item.Quantity,
+                        Quantity = item.UpdateType == DataModel.Enums.UpdateType.Increase ? item.Quantity : -item.Quantity,
                     };
 
                     await _stockBalanceRepository.AddAsync(stock);

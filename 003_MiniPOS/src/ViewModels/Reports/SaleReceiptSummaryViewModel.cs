@@ -112,7 +112,7 @@ namespace MiniPOS.ViewModels.Reports
             HeaderName = _reportPeriod.FromDate.Date == _reportPeriod.ToDate.Date
                 ? _reportPeriod.FromDate.ToString("d")
                 : $"{_reportPeriod.FromDate:d} - {_reportPeriod.ToDate:d}";
-            _allOrders = await _orderService.GetOrderListByPeriodAsync(_reportPeriod.FromDate, _reportPeriod.ToDate) ?? new List<Order>();
+            _allOrders = await _orderService.GetOrderByPeriodAsync(_reportPeriod.FromDate, _reportPeriod.ToDate) ?? new List<Order>();
             RevenueStr = _allOrders.Where(x => !x.Stornirano).Sum(x => x.FinalPrice).FormatPriceWithoutSymbol();
             ShowOrders(IsFiscalize);
             IsBusy = false;
