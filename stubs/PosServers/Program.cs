@@ -26,6 +26,7 @@ namespace PosServers
         public static void Main(string[] args)
         {
             if (args.Length > 0) DataDir = args[0];
+            int.TryParse(Environment.GetEnvironmentVariable("EFI_FAULT_CODE"), out EfiFaultCode);
             StartAll();
             Console.WriteLine($"backend http://127.0.0.1:{BackendPort}/  EFI http://127.0.0.1:{EfiPort}/  printer 127.0.0.1:{PrinterPort}  data {DataDir}");
             Thread.Sleep(Timeout.Infinite);

@@ -6,7 +6,7 @@ using MiniPOS.Views;
 namespace MiniPOS.ViewModels
 {
     /// <summary>
-    /// The list of setting pages: the store and the receipt printer.
+    /// The list of setting pages: the store, the receipt printer and the application.
     /// </summary>
     public class SettingViewModel : ViewModelBase
     {
@@ -27,6 +27,13 @@ namespace MiniPOS.ViewModels
                     Description = "Povezivanje štampača, papir, zaglavlje i podnožje računa",
                     Icon = "printer.png",
                     Type = typeof(ReceiptPrinterView)
+                },
+                new SettingItem
+                {
+                    Title = "Aplikacija",
+                    Description = "Zalihe, cijene, slike artikala i EFI server",
+                    Icon = "settings.png",
+                    Type = typeof(ApplicationSettingView)
                 }
             };
         }
