@@ -30,14 +30,14 @@ namespace MiniPOS.Tests.Database
                 new PurchaseOrderRepository(db), new PurchaseOrderDetailRepository(db), stock, new CategoryRepository(db),
                 new UnitRepository(db), new SupplierRepository(db), new CustomerRepository(db), new SettingRepository(db));
 
-            StockBalanceItem Item(float qty, UpdateType type) =>
-                new StockBalanceItem { Id = Guid.NewGuid().ToString(), ProductId = "p1", UnitId = "kom", Quantity = qty, UpdateType = type };
+            StockBalanceItem Item(float qty, UpdateType type, string unit = "kom") =>
+                new StockBalanceItem { Id = Guid.NewGuid().ToString(), ProductId = "p1", UnitId = unit, Quantity = qty, UpdateType = type };
 
             await products.UpdateStockBalanceAsync(new List<StockBalanceItem> { Item(10, UpdateType.Increase) });
-            await products.UpdateStockBalanceAsync(new List<StockBalanceItem> { Item(3, UpdateType.Descrease), Item(0.5f, UpdateType.Increase) });
+            await products.UpdateStockBalanceAsync(new List<StockBalanceItem> { Item(3, UpdateType.Descrease), Item(0.5f, UpdateType.Increase), Item(3, UpdateType.Descrease, "kg") });
 
             Assert.Equal(7.5f, (await products.GetStockBalanceByProduct("p1", "kom")).Quantity);
-            Assert.Null(await products.GetStockBalanceByProduct("p1", "kg"));
+            Assert.Equal(-3f, (await products.GetStockBalanceByProduct("p1", "kg")).Quantity);
         }
 
         [Fact]

@@ -21,9 +21,14 @@ using MiniPOS.Infrastructure;
 using MiniPOS.Infrastructure.Repository.FiscalImpl;
 using MiniPOS.Infrastructure.Repository.Impl;
 using MiniPOS.Models;
+using MiniPOS.Services;
 using MiniPOS.Services.Impl;
 using MiniPOS.ViewModels;
+using MiniPOS.ViewModels.Base;
+using MiniPOS.Views;
 using Newtonsoft.Json;
+using Rg.Plugins.Popup.Services;
+using Syncfusion.SfNumericTextBox.XForms;
 using Xamarin.Forms;
 using Xunit;
 
@@ -105,15 +110,85 @@ namespace MiniPOS.Tests.Sale
                 new DepositService(new DepositRepository(db)), new SequentialGuidGenerator(), null));
         }
 
+        static ProductService Products(DbContext db) =>
+            new ProductService(new ProductRepository(db), new OrderRepository(db), new OrderDetailRepository(db),
+                new PurchaseOrderRepository(db), new PurchaseOrderDetailRepository(db), new StockBalanceRepository(db), new CategoryRepository(db),
+                new UnitRepository(db), new SupplierRepository(db), new CustomerRepository(db), new SettingRepository(db));
+
+        [Fact]
+        public async Task The_same_product_adds_to_its_line_and_with_the_stock_rule_on_no_more_than_the_stock_is_sold()
+        {
+            DbContext.LocalFilePath = Directory.CreateTempSubdirectory("dldpos").FullName;
+            var db = new DbContext();
+            TestPlatform.Start();
+            var products = Products(db);
+            await products.UpdateStockBalanceAsync(new()
+            {
+                new StockBalanceItem { Id = "i0", ProductId = "b", UnitId = "kom", Quantity = 0, UpdateType = UpdateType.Increase },
+                new StockBalanceItem { Id = "i1", ProductId = "c", UnitId = "kom", Quantity = 1, UpdateType = UpdateType.Increase },
+            });
+            var vm = new MainViewModel(products, null, new SettingsService(new SettingRepository(db)), null, null, null, null)
+            { ProductInSaleOrders = new ObservableCollection<ProductInSaleOrder>() };
+            Product P(string id) => new Product { Id = id, Code = id, Name = id, UnitId = "kom", Unit = new Unit { Name = "kom" }, Price = 2 };
+
+            await vm.AddProductToSaleOrders(P("a"));
+            await vm.AddProductToSaleOrders(P("a"));
+            Assert.Equal(2, vm.ProductInSaleOrders.Single().Quantity);
+
+            typeof(MainViewModel).GetProperty("ApplicationSettings", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(vm, new ApplicationSettings { IsPreventSellWhenNegative = true });
+            await vm.AddProductToSaleOrders(P("b"));
+            await vm.AddProductToSaleOrders(P("c"));
+            await vm.AddProductToSaleOrders(P("c"));
+            Assert.Equal(new[] { "a", "c" }, vm.ProductInSaleOrders.Select(x => x.Code));
+            Assert.Equal(1, vm.ProductInSaleOrders[1].Quantity);
+        }
+
+        [Fact]
+        public async Task A_bill_discount_over_100_percent_or_over_the_total_keeps_the_popup_open()
+        {
+            TestPlatform.Start();
+            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(Application.Current, typeof(App));
+            var navigation = ViewModelLocator.Resolve<INavigationService>();
+            var ok = typeof(PopupDiscountView).GetMethod("Handle_Clicked", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            async Task<bool> Closes(DiscountType type, string typed)
+            {
+                var page = await navigation.NavigateToPopupAsync<PopupDiscountViewModel>(new PopupDiscountInfo { DiscountType = type, TotalMoney = 200 });
+                page.FindByName<SfNumericTextBox>(type == DiscountType.Percentage ? "numPercentage" : "numMoney").Text = typed;
+                ok.Invoke(page, new object[] { null, EventArgs.Empty });
+                var open = PopupNavigation.Instance.PopupStack.Contains(page);
+                if (open)
+                    await PopupNavigation.Instance.RemovePageAsync(page);
+                return !open;
+            }
+
+            Assert.False(await Closes(DiscountType.Percentage, "101"));
+            Assert.True(await Closes(DiscountType.Percentage, "100"));
+            Assert.False(await Closes(DiscountType.DiscountAmount, "201"));
+            Assert.True(await Closes(DiscountType.DiscountAmount, "200"));
+        }
+
+        [Fact]
+        public async Task A_line_discount_above_99_percent_is_cut_to_99()
+        {
+            TestPlatform.Start();
+            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(Application.Current, typeof(App));
+            var line = Line("a", 10, 1);
+            var page = await ViewModelLocator.Resolve<INavigationService>().NavigateToPopupAsync<PopupUpdateItemInSaleOrderViewModel>(line);
+            var discount = (SfNumericTextBox)typeof(PopupUpdateItemInSaleOrderView).GetField("NumericTextBoxDisount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+
+            discount.Text = "150";
+            await PopupNavigation.Instance.RemovePageAsync(page);
+            Assert.Equal(99, line.Discount);
+        }
+
         [Fact]
         public async Task A_cash_and_a_wire_transfer_sale_are_saved_fiscalized_and_numbered_apart()
         {
             var (db, settings, manager) = await Fiscalizing();
-            var stock = new StockBalanceRepository(db);
             var orderRepository = new OrderRepository(db);
-            var products = new ProductService(new ProductRepository(db), orderRepository, new OrderDetailRepository(db),
-                new PurchaseOrderRepository(db), new PurchaseOrderDetailRepository(db), stock, new CategoryRepository(db),
-                new UnitRepository(db), new SupplierRepository(db), new CustomerRepository(db), new SettingRepository(db));
+            var products = Products(db);
             await products.InsertProductAsync(new Product { Id = "a", Code = "a", Name = "Kafa", UnitId = "kom", Price = 1.5f, TaxRate = 21 });
             await products.UpdateStockBalanceAsync(new() { new StockBalanceItem { Id = "i1", ProductId = "a", UnitId = "kom", Quantity = 10, UpdateType = UpdateType.Increase } });
 
