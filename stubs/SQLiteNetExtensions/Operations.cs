@@ -85,16 +85,18 @@ namespace SQLiteNetExtensions.Extensions
         }
 
         /// <summary>
-        /// Fills every relationship property of the element from the database. When recursive, the
-        /// related objects of the relationships that cascade reads get theirs too.
+        /// Fills every relationship property of the element from the database. When recursive, each
+        /// related object gets its relationships that cascade reads, and so on down.
         /// </summary>
-        public static void GetChildren<T>(this SQLiteConnection conn, T element, bool recursive = false)
+        public static void GetChildren<T>(this SQLiteConnection conn, T element, bool recursive = false) => GetChildren(conn, element, recursive, false);
+
+        static void GetChildren(SQLiteConnection conn, object element, bool recursive, bool cascadeOnly)
         {
             if (element == null)
                 return;
             var type = element.GetType();
             var pk = conn.GetMapping(type).PK;
-            foreach (var relationship in Relationship.Of(type))
+            foreach (var relationship in Relationship.Of(type).Where(r => !cascadeOnly || r.Attribute.IsCascadeRead))
             {
                 var relatedMapping = conn.GetMapping(relationship.RelatedType);
                 var loaded = new List<object>();
@@ -130,9 +132,9 @@ namespace SQLiteNetExtensions.Extensions
                         loaded.Add(related);
                     relationship.Property.SetValue(element, related);
                 }
-                if (recursive && relationship.Attribute.IsCascadeRead)
+                if (recursive)
                     foreach (var related in loaded)
-                        conn.GetChildren(related, true);
+                        GetChildren(conn, related, true, true);
             }
         }
     }

@@ -29,6 +29,7 @@ namespace MiniPOS.ViewModels.Reports
         private string _revenueStr;
         private int _numberOfOrder;
         private bool _isFiscalize = true;
+        private bool _showAll = true;
         private bool _canFiscalizeOffLine;
 
         public SaleReceiptSummaryViewModel(IOrderService orderService, IFiskalizacijaManager fiskalizacijaManager)
@@ -62,7 +63,7 @@ namespace MiniPOS.ViewModels.Reports
         }
 
         /// <summary>
-        /// True while all bills are shown, false while only the bills without JIKR are shown.
+        /// False while the bills without JIKR are being sent, which keeps the list's buttons off.
         /// </summary>
         public bool IsFiscalize
         {
@@ -114,13 +115,13 @@ namespace MiniPOS.ViewModels.Reports
                 : $"{_reportPeriod.FromDate:d} - {_reportPeriod.ToDate:d}";
             _allOrders = await _orderService.GetOrderByPeriodAsync(_reportPeriod.FromDate, _reportPeriod.ToDate) ?? new List<Order>();
             RevenueStr = _allOrders.Where(x => !x.Stornirano).Sum(x => x.FinalPrice).FormatPriceWithoutSymbol();
-            ShowOrders(IsFiscalize);
+            ShowOrders(_showAll);
             IsBusy = false;
         }
 
         private void ShowOrders(bool all)
         {
-            IsFiscalize = all;
+            _showAll = all;
             var orders = all ? _allOrders : _allOrders.Where(x => string.IsNullOrEmpty(x.Jikr)).ToList();
             Orders = new ObservableCollection<Order>(orders.OrderByDescending(x => x.OrderDate));
             NumberOfOrder = Orders.Count;
@@ -130,6 +131,7 @@ namespace MiniPOS.ViewModels.Reports
         private async Task FiscalizeOffLineAsync()
         {
             IsBusy = true;
+            IsFiscalize = false;
             var greske = 0;
             foreach (var order in _allOrders.Where(x => string.IsNullOrEmpty(x.Jikr)).ToList())
             {
@@ -143,6 +145,7 @@ namespace MiniPOS.ViewModels.Reports
                 }
             }
             IsBusy = false;
+            IsFiscalize = true;
             if (greske > 0)
             {
                 await DialogService.ShowAlertAsync(AppResources.ErrorSendingDataToEfi, AppResources.Warning, AppResources.DialogOk);
