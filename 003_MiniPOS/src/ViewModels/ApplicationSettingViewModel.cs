@@ -2,8 +2,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using DataModel;
 using DataModel.Enums;
-using MiniPOS.Entity;
-using MiniPOS.Helpers;
 using MiniPOS.Services;
 using MiniPOS.ViewModels.Base;
 using Newtonsoft.Json;
@@ -71,21 +69,7 @@ namespace MiniPOS.ViewModels
         private async Task SaveAsync()
         {
             IsBusy = true;
-            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Application);
-            if (setting != null)
-            {
-                setting.Data = JsonConvert.SerializeObject(_applicationSettings);
-                await _settingsService.UpdateSettingAsync(setting);
-            }
-            else
-            {
-                await _settingsService.InsertSettingAsync(new Setting
-                {
-                    Id = Generator.GenerateKey(),
-                    SettingType = (int)SettingType.Application,
-                    Data = JsonConvert.SerializeObject(_applicationSettings)
-                });
-            }
+            await _settingsService.SaveSettingAsync(SettingType.Application, _applicationSettings);
             IsBusy = false;
             await DialogService.ShowAlertAsync("Podešavanja aplikacije su sačuvana", "Aplikacija", "OK");
         }

@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using DataModel;
 using DataModel.Enums;
-using MiniPOS.Entity;
-using MiniPOS.Helpers;
 using MiniPOS.Services;
 using MiniPOS.ViewModels.Base;
 using Newtonsoft.Json;
@@ -127,21 +125,7 @@ namespace MiniPOS.ViewModels
         private async Task SaveAsync()
         {
             IsBusy = true;
-            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.PrinterSetting);
-            if (setting != null)
-            {
-                setting.Data = JsonConvert.SerializeObject(_printerSettings);
-                await _settingsService.UpdateSettingAsync(setting);
-            }
-            else
-            {
-                await _settingsService.InsertSettingAsync(new Setting
-                {
-                    Id = Generator.GenerateKey(),
-                    SettingType = (int)SettingType.PrinterSetting,
-                    Data = JsonConvert.SerializeObject(_printerSettings)
-                });
-            }
+            await _settingsService.SaveSettingAsync(SettingType.PrinterSetting, _printerSettings);
             IsBusy = false;
             await DialogService.ShowAlertAsync("Podešavanja štampača su sačuvana", "Štampač", "OK");
         }

@@ -3,8 +3,6 @@ using System.Windows.Input;
 using DataModel;
 using DataModel.Enums;
 using MiniPOS.AppSettings;
-using MiniPOS.Entity;
-using MiniPOS.Helpers;
 using MiniPOS.Services;
 using MiniPOS.ViewModels.Base;
 using Newtonsoft.Json;
@@ -52,21 +50,7 @@ namespace MiniPOS.ViewModels
         private async Task SaveAsync()
         {
             IsBusy = true;
-            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Store);
-            if (setting != null)
-            {
-                setting.Data = JsonConvert.SerializeObject(StoreSettings);
-                await _settingsService.UpdateSettingAsync(setting);
-            }
-            else
-            {
-                await _settingsService.InsertSettingAsync(new Setting
-                {
-                    Id = Generator.GenerateKey(),
-                    SettingType = (int)SettingType.Store,
-                    Data = JsonConvert.SerializeObject(StoreSettings)
-                });
-            }
+            await _settingsService.SaveSettingAsync(SettingType.Store, StoreSettings);
             MessagingCenter.Send<string>("", Settings.StoreSettingView);
             MessagingCenter.Send<string>("", "StoreLogoChanged");
             IsBusy = false;
