@@ -1,14 +1,8 @@
-using System;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using MiniPOS.Entity;
-using MiniPOS.Resources.Texts;
 using MiniPOS.Services;
-using MiniPOS.ViewModels.Base;
-using Syncfusion.ListView.XForms;
-using Xamarin.Forms;
 
 namespace MiniPOS.ViewModels.Managements
 {
@@ -16,99 +10,57 @@ namespace MiniPOS.ViewModels.Managements
     /// The suppliers, searched by name and sorted by name; a swiped row is edited or deleted.
     /// Opened with the current supplier, which is shown selected.
     /// </summary>
-    public class SuppliersViewModel : ViewModelBase
+    public class SuppliersViewModel : ListItemsViewModel<Supplier>
     {
         private readonly ISupplierService _supplierService;
-        private ObservableCollection<Supplier> _suppliers = new ObservableCollection<Supplier>();
-        private Supplier _selectedSupplier;
-        private string _scannedText;
-        private bool _sortDescending;
 
         public SuppliersViewModel(ISupplierService supplierService)
+            : base(nameof(Suppliers), nameof(SelectedSupplier), x => x.Name)
         {
             _supplierService = supplierService;
         }
 
-        public SfListView ListView { get; set; }
-
         public ObservableCollection<Supplier> Suppliers
         {
-            get { return _suppliers; }
-            set { _suppliers = value; RaisePropertyChanged(() => Suppliers); }
+            get { return Items; }
+            set { Items = value; }
         }
 
         public Supplier SelectedSupplier
         {
-            get { return _selectedSupplier; }
-            set { _selectedSupplier = value; RaisePropertyChanged(() => SelectedSupplier); }
+            get { return SelectedItem; }
+            set { SelectedItem = value; }
         }
 
-        public string ScannedText
-        {
-            get { return _scannedText; }
-            set { _scannedText = value; RaisePropertyChanged(() => ScannedText); }
-        }
+        public ICommand AddSupplierCommand => AddItemCommand;
 
-        public string NameSortValue => _sortDescending ? "Z - A" : "A - Z";
+        public ICommand UpdateSupplierCommand => UpdateItemCommand;
 
-        public override async Task InitializeAsync(object navigationData)
-        {
-            await SearchSupplier(ScannedText);
-            if (navigationData is Supplier supplier)
-            {
-                SelectedSupplier = Suppliers.FirstOrDefault(x => x.Id == supplier.Id);
-            }
-        }
+        public ICommand DeleteSupplierCommand => DeleteItemCommand;
 
-        public async Task SearchSupplier(string text)
+        public Task SearchSupplier(string text)
         {
-            IsBusy = true;
-            var suppliers = await _supplierService.GetAllSupplierAsync(x => x.Deleted == 0);
-            var found = (suppliers ?? new ObservableCollection<Supplier>()).Where(x => string.IsNullOrWhiteSpace(text) || (x.Name ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
-            Suppliers = new ObservableCollection<Supplier>(_sortDescending ? found.OrderByDescending(x => x.Name) : found.OrderBy(x => x.Name));
-            IsBusy = false;
+            return SearchItemsAsync(text);
         }
 
         public Task LoadData()
         {
-            return SearchSupplier(ScannedText);
+            return SearchItemsAsync(ScannedText);
         }
 
-        public async Task GoBack()
+        protected override Task<ObservableCollection<Supplier>> GetItemsAsync()
         {
-            await NavigationService.RemoveLastFromBackStackAsync();
+            return _supplierService.GetAllSupplierAsync(x => x.Deleted == 0);
         }
 
-        public ICommand NameSortingCommand => new Command(async () =>
+        protected override Task DeleteAsync(Supplier supplier)
         {
-            _sortDescending = !_sortDescending;
-            RaisePropertyChanged(() => NameSortValue);
-            await SearchSupplier(ScannedText);
-        });
-
-        public ICommand AddSupplierCommand => new Command(async () => await EditSupplierAsync(null));
-
-        public ICommand UpdateSupplierCommand => new Command(async () => await EditSupplierAsync(SwipedSupplier));
-
-        public ICommand DeleteSupplierCommand => new Command(async () => await DeleteSupplierAsync());
-
-        private Supplier SwipedSupplier => ItemIndex >= 0 && ItemIndex < Suppliers.Count ? Suppliers[ItemIndex] : null;
-
-        private async Task EditSupplierAsync(Supplier supplier)
-        {
-            ListView?.ResetSwipe();
-            await NavigationService.NavigateToAsync<AddSupplierViewModel>(supplier);
+            return _supplierService.DeleteSupplierAsync(supplier);
         }
 
-        private async Task DeleteSupplierAsync()
+        protected override Task OpenEditorAsync(Supplier supplier)
         {
-            var supplier = SwipedSupplier;
-            ListView?.ResetSwipe();
-            if (supplier != null && await DialogService.ShowConfirmedAsync(string.Format(AppResources.ConfirmRemoveItem, supplier.Name), AppResources.Warning, AppResources.Yes, AppResources.No))
-            {
-                await _supplierService.DeleteSupplierAsync(supplier);
-                Suppliers.Remove(supplier);
-            }
+            return NavigationService.NavigateToAsync<AddSupplierViewModel>(supplier);
         }
     }
 }
