@@ -139,7 +139,7 @@ namespace MiniPOS.ViewModels
                 Price = PurchasePrice = 0;
             }
             IsBusy = false;
-            DialogService.ShowToast(isEditMode ? AppResources.UpdateSuccess : AppResources.ItemAdded, 3000);
+            DialogService.ShowToast(AppResources.UpdateSuccess, 3000);
         }
 
         public override async Task InitializeAsync(object navigationData)

@@ -136,7 +136,7 @@ namespace MiniPOS.ViewModels
                 SupplierName = SupplierCode = SupplierPhoneNumber = SupplierEmail = SupplierAddress = SupplierTaxNumber = SupplierDescriptions = string.Empty;
             }
             IsBusy = false;
-            DialogService.ShowToast(isEditMode ? AppResources.UpdateSuccess : AppResources.ItemAdded, 3000);
+            DialogService.ShowToast(AppResources.UpdateSuccess, 3000);
         }
 
         public override Task InitializeAsync(object navigationData)

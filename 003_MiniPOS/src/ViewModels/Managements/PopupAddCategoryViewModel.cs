@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using MiniPOS.Entity;
+using MiniPOS.Helpers;
 using MiniPOS.Resources.Texts;
 using MiniPOS.Services;
 using MiniPOS.ViewModels.Base;
@@ -54,7 +55,8 @@ namespace MiniPOS.ViewModels.Managements
             {
                 return;
             }
-            var category = _category ?? new Category();
+            var category = _category ?? new Category { Id = Generator.GenerateKey() };
+            category.UpdatedDate = DateTimeHelpers.GetDate();
             category.Name = CategoryName;
             category.Description = Notes;
             if (_category == null)

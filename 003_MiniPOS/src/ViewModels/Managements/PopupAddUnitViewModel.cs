@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using MiniPOS.Entity;
+using MiniPOS.Helpers;
 using MiniPOS.Resources.Texts;
 using MiniPOS.Services;
 using MiniPOS.ViewModels.Base;
@@ -54,7 +55,8 @@ namespace MiniPOS.ViewModels.Managements
             {
                 return;
             }
-            var unit = _unit ?? new Unit();
+            var unit = _unit ?? new Unit { Id = Generator.GenerateKey() };
+            unit.UpdatedDate = DateTimeHelpers.GetDate();
             unit.Name = UnitName;
             unit.Description = Notes;
             if (_unit == null)
