@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -15,11 +16,12 @@ namespace MiniPOS.ViewModels
     /// <summary>
     /// View model for the add/edit product page. It switches to edit mode when a
     /// ProductItemViewModel is passed as navigation data; category, unit and supplier are picked
-    /// on their list pages, which send the choice back.
+    /// on their list pages, which send the choice back, and the VAT rate from the synced taxes.
     /// </summary>
     public class AddProductViewModel : ViewModelBase
     {
         private readonly IProductService _productService;
+        private readonly ITaxService _taxService;
 
         private Product _product;
         private string _productName;
@@ -30,11 +32,14 @@ namespace MiniPOS.ViewModels
         private Category _selectedCategory;
         private Unit _selectedUnit;
         private Supplier _selectedSupplier;
+        private ObservableCollection<Tax> _taxes = new ObservableCollection<Tax>();
+        private Tax _selectedTax;
         private bool _isProductNameInValid;
 
-        public AddProductViewModel(IProductService productService)
+        public AddProductViewModel(IProductService productService, ITaxService taxService)
         {
             _productService = productService;
+            _taxService = taxService;
             MessagingCenter.Unsubscribe<Category>(this, Settings.SelectedCategoryAddProductView);
             MessagingCenter.Subscribe<Category>(this, Settings.SelectedCategoryAddProductView, args => SelectedCategory = args);
             MessagingCenter.Unsubscribe<Unit>(this, Settings.SelectedUnitAddProductView);
@@ -91,6 +96,18 @@ namespace MiniPOS.ViewModels
             set { _selectedSupplier = value; RaisePropertyChanged(() => SelectedSupplier); }
         }
 
+        public ObservableCollection<Tax> Taxes
+        {
+            get { return _taxes; }
+            set { _taxes = value; RaisePropertyChanged(() => Taxes); }
+        }
+
+        public Tax SelectedTax
+        {
+            get { return _selectedTax; }
+            set { _selectedTax = value; RaisePropertyChanged(() => SelectedTax); }
+        }
+
         public bool IsProductNameInValid
         {
             get { return _isProductNameInValid; }
@@ -114,6 +131,13 @@ namespace MiniPOS.ViewModels
             {
                 return;
             }
+            // The sale finds a product by its code and shows it by category and unit, and the bill
+            // takes its VAT rate, so none of them may be missing.
+            if (string.IsNullOrWhiteSpace(ProductCode) || SelectedCategory?.Id == null || SelectedUnit?.Id == null || SelectedTax == null)
+            {
+                await DialogService.ShowAlertAsync("Unesite šifru, kategoriju, jedinicu mjere i PDV", AppResources.Warning, AppResources.DialogOk);
+                return;
+            }
             IsBusy = true;
             bool isEditMode = _product != null;
             var product = _product ?? new Product { Id = Generator.GenerateKey() };
@@ -125,6 +149,8 @@ namespace MiniPOS.ViewModels
             product.CategoryId = SelectedCategory?.Id;
             product.UnitId = SelectedUnit?.Id;
             product.SupplierId = SelectedSupplier?.Id;
+            product.TaxId = SelectedTax.Id;
+            product.TaxRate = SelectedTax.TaxRate;
             if (isEditMode)
             {
                 product.UpdatedBy = GlobalSettings.User?.Id;
@@ -145,6 +171,7 @@ namespace MiniPOS.ViewModels
         public override async Task InitializeAsync(object navigationData)
         {
             IsBusy = true;
+            Taxes = await _taxService.GetAllTaxAsync(x => x.Deleted == 0);
             if (navigationData is ProductItemViewModel item)
             {
                 _product = (await _productService.GetProductWithChildrenAsync(x => x.Id == item.Id)).FirstOrDefault();
@@ -159,6 +186,7 @@ namespace MiniPOS.ViewModels
                 SelectedCategory = _product.Category;
                 SelectedUnit = _product.Unit;
                 SelectedSupplier = _product.Supplier;
+                SelectedTax = Taxes.FirstOrDefault(x => x.Id == _product.TaxId);
             }
             PageTitle = _product?.Name ?? string.Empty;
             IsBusy = false;
