@@ -1,4 +1,5 @@
-// Stands in for Android.Content of Mono.Android: Context (assets, app files, starting activities), Intent, the package manager and resources.
+// Stands in for Android.Content of Mono.Android: Context (assets, app files, starting activities, system services), Intent,
+// broadcast receivers, the package manager and resources.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +24,10 @@ namespace Android.Content
         public abstract PackageManager PackageManager { get; }
         public abstract string PackageName { get; }
         public abstract Resources Resources { get; }
+        public abstract Java.Lang.Object GetSystemService(string name);
+
+        public const string AlarmService = "alarm";
+        public const string NotificationService = "notification";
     }
 
     public class ContextWrapper : Context
@@ -54,6 +59,24 @@ namespace Android.Content
         public override string PackageName => (string)manifest.Attribute("package");
 
         public override Resources Resources { get; } = new Resources();
+
+        static readonly Android.App.AlarmManager alarmManager = new Android.App.AlarmManager();
+        static readonly Android.App.NotificationManager notificationManager = new Android.App.NotificationManager();
+
+        public override Java.Lang.Object GetSystemService(string name) =>
+            name == AlarmService ? alarmManager : name == NotificationService ? notificationManager : null;
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class BroadcastReceiverAttribute : Attribute
+    {
+        public bool Enabled { get; set; }
+        public bool Exported { get; set; }
+    }
+
+    public abstract class BroadcastReceiver : Java.Lang.Object
+    {
+        public abstract void OnReceive(Context context, Intent intent);
     }
 
     public class Intent : Java.Lang.Object
@@ -80,6 +103,12 @@ namespace Android.Content
         public Intent PutExtra(string name, Android.OS.IParcelable value) { Extras[name] = value; return this; }
 
         public Intent PutExtra(string name, string value) { Extras[name] = value; return this; }
+
+        public Intent PutExtra(string name, int value) { Extras[name] = value; return this; }
+
+        public string GetStringExtra(string name) => Extras.TryGetValue(name, out var value) ? value as string : null;
+
+        public int GetIntExtra(string name, int defaultValue) => Extras.TryGetValue(name, out var value) && value is int i ? i : defaultValue;
 
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
 

@@ -1,4 +1,4 @@
-// Stands in for the Android display and touchscreen: prints the top page as text and takes touches as commands from standard input.
+// Stands in for the Android display and touchscreen: prints the top page as text, and a notification when it is posted, and takes touches as commands from standard input.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -72,6 +72,7 @@ namespace Xamarin.Forms.Platform.Android
             MessagingCenter.Subscribe<object, string>(this, "Screen.Toast", (sender, message) => Notice(message));
             MessagingCenter.Subscribe<object, string>(this, "Screen.Loading", (sender, title) => loading = title);
             Activity.Unresolved += intent => Notice($"intent {intent}");
+            global::Android.App.NotificationManager.Posted += (title, body) => Console.WriteLine($"   notification {Quote(title)} {Quote(body)}");
             new Thread(Run) { IsBackground = true, Name = "Screen" }.Start();
         }
 

@@ -16,6 +16,7 @@ namespace MiniPOS.AppSettings
         public const string LoginView = "LoginView";
         public const string PurchaseOrderItemsChanged = "PurchaseOrderItemsChanged";
         public const string SaleOrderItemsChanged = "SaleOrderItemsChanged";
+        public const string SavedProductMainView = "SavedProductMainView";
         public const string SearchBarFocus = "SearchBarFocus";
         public const string SelectedCategoryAddProductView = "SelectedCategoryAddProductView";
         public const string SelectedCategoryInventoryView = "SelectedCategoryInventoryView";

@@ -164,6 +164,7 @@ namespace MiniPOS.ViewModels
                 ProductName = ProductCode = Description = string.Empty;
                 Price = PurchasePrice = 0;
             }
+            MessagingCenter.Send(product, Settings.SavedProductMainView);
             IsBusy = false;
             DialogService.ShowToast(AppResources.UpdateSuccess, 3000);
         }

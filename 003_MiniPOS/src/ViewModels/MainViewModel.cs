@@ -125,6 +125,12 @@ namespace MiniPOS.ViewModels
                 });
             });
 
+            MessagingCenter.Unsubscribe<Product>(this, Settings.SavedProductMainView);
+            MessagingCenter.Subscribe<Product>(this, Settings.SavedProductMainView, async (args) =>
+            {
+                Products = await _productService.SearchProductAsync(this.SearchRequest);
+            });
+
             MessagingCenter.Unsubscribe<Customer>(this, Settings.SelectedCustomerMainView);
             MessagingCenter.Subscribe<Customer>(this, Settings.SelectedCustomerMainView, (args) =>
             {
@@ -780,7 +786,7 @@ namespace MiniPOS.ViewModels
             await NavigationService.NavigateToAsync<RemindViewModel>();
         }
 
-        public ICommand ViewProductCommand => new Command<ProductItemViewModel>(async product => { await ProductViewTapped(product); });
+        public ICommand ViewProductCommand => new Command<Product>(async product => { await ProductViewTapped(new ProductItemViewModel { Id = product.Id }); });
 
         public async Task ProductViewTapped(ProductItemViewModel data)
         {
