@@ -60,7 +60,7 @@ namespace MiniPOS.Tests.Sale
             return Convert.ToBase64String(cert.Export(X509ContentType.Pkcs12, "pw"));
         }
 
-        static ProductInSaleOrder Line(string id, float price, float qty, float discount = 0) =>
+        internal static ProductInSaleOrder Line(string id, float price, float qty, float discount = 0) =>
             new ProductInSaleOrder { Id = id, Code = id, Name = "Artikal " + id, UnitId = "kom", Price = price, Quantity = qty, Discount = discount, TaxRate = 21 };
 
         [Fact]
@@ -83,7 +83,7 @@ namespace MiniPOS.Tests.Sale
             Assert.Equal(50, vm.ReturnMoney);
         }
 
-        static async Task<(DbContext, SettingsService, FiskalizacijaManager)> Fiscalizing()
+        internal static async Task<(DbContext, SettingsService, FiskalizacijaManager)> Fiscalizing()
         {
             Fiscalization.SERVICE_URL_PRODUCTION = StartEfi();
             DbContext.LocalFilePath = Directory.CreateTempSubdirectory("dldpos").FullName;
@@ -110,7 +110,7 @@ namespace MiniPOS.Tests.Sale
                 new DepositService(new DepositRepository(db)), new SequentialGuidGenerator(), null));
         }
 
-        static ProductService Products(DbContext db) =>
+        internal static ProductService Products(DbContext db) =>
             new ProductService(new ProductRepository(db), new OrderRepository(db), new OrderDetailRepository(db),
                 new PurchaseOrderRepository(db), new PurchaseOrderDetailRepository(db), new StockBalanceRepository(db), new CategoryRepository(db),
                 new UnitRepository(db), new SupplierRepository(db), new CustomerRepository(db), new SettingRepository(db));

@@ -426,6 +426,7 @@ namespace MiniPOS.Services.Impl
                     var orderDate = bill.OrderDate.FixDate();
                     order.Ikof = odgovor.Ikof;
                     order.Jikr = odgovor.Jikr;
+                    order.IsOffLine = string.IsNullOrWhiteSpace(odgovor.Jikr);
                     order.DateFiscalized = DateTimeHelpers.GetDate(odgovor.Date);
                     // The date returned by the service takes precedence over the bill date, so the
                     // stored order date matches what was registered.
