@@ -40,7 +40,7 @@ namespace MiniPOS.Tests.Backend
         }
 
         /// <summary>Runs a view model's command; the task ends when the command's async work has ended.</summary>
-        sealed class Finished : SynchronizationContext
+        internal sealed class Finished : SynchronizationContext
         {
             int running;
             readonly TaskCompletionSource done = new TaskCompletionSource();

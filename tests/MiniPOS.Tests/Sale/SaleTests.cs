@@ -83,7 +83,7 @@ namespace MiniPOS.Tests.Sale
             Assert.Equal(50, vm.ReturnMoney);
         }
 
-        static async Task<(DbContext, SettingsService, FiskalizacijaManager)> Fiscalizing()
+        internal static async Task<(DbContext, SettingsService, FiskalizacijaManager)> Fiscalizing()
         {
             Fiscalization.SERVICE_URL_PRODUCTION = StartEfi();
             DbContext.LocalFilePath = Directory.CreateTempSubdirectory("dldpos").FullName;
@@ -110,7 +110,7 @@ namespace MiniPOS.Tests.Sale
                 new DepositService(new DepositRepository(db)), new SequentialGuidGenerator(), null));
         }
 
-        static ProductService Products(DbContext db) =>
+        internal static ProductService Products(DbContext db) =>
             new ProductService(new ProductRepository(db), new OrderRepository(db), new OrderDetailRepository(db),
                 new PurchaseOrderRepository(db), new PurchaseOrderDetailRepository(db), new StockBalanceRepository(db), new CategoryRepository(db),
                 new UnitRepository(db), new SupplierRepository(db), new CustomerRepository(db), new SettingRepository(db));
