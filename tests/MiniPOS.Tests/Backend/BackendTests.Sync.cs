@@ -48,12 +48,12 @@ namespace MiniPOS.Tests.Backend
             public override void OperationCompleted() { if (Interlocked.Decrement(ref running) == 0) done.TrySetResult(); }
             public override void Post(SendOrPostCallback d, object state) => base.Post(_ => { try { d(state); } catch (Exception e) { done.TrySetException(e); } }, null);
 
-            public static Task Run(ICommand command)
+            public static Task Run(ICommand command, object parameter = null)
             {
                 var outer = Current;
                 var context = new Finished();
                 SetSynchronizationContext(context);
-                try { command.Execute(null); }
+                try { command.Execute(parameter); }
                 finally { SetSynchronizationContext(outer); }
                 return context.done.Task.WaitAsync(TimeSpan.FromSeconds(30));
             }

@@ -131,6 +131,54 @@ namespace MiniPOS.Tests.Management
         }
 
         [Fact]
+        public async Task A_customer_is_added_from_the_list_with_a_valid_e_mail_and_a_code_of_its_own()
+        {
+            Screen();
+            var key = Guid.NewGuid().ToString("N").Substring(0, 8);
+            var list = new CustomersView();
+            await Finished.Run(list.ToolbarItems.Single(x => x.Text == "+").Command);
+            var add = (AddCustomerViewModel)Top.BindingContext;
+            (add.CustomerCode, add.CustomerName, add.CustomerTaxNumber, add.CustomerEmail) = (key, "Kupac Dva", "02999999", "kupac@");
+            await Finished.Run(add.AddCustomer_SaveCommand);
+            Assert.True(add.IsEmailInValid);
+            add.CustomerEmail = "kupac@firma.me";
+            await Finished.Run(add.AddCustomer_SaveCommand);
+            (add.CustomerCode, add.CustomerName) = (key, "Kupac Tri");
+            await Finished.Run(add.AddCustomer_SaveCommand);
+            Assert.True(add.IsCustomerCodeInValid);
+
+            await list.Context.LoadData();
+            var saved = list.Context.Customers.Single(x => x.Code == key);
+            Assert.Equal(("Kupac Dva", "02999999", "kupac@firma.me"), (saved.Name, saved.TaxNumber, saved.Email));
+        }
+
+        [Fact]
+        public async Task A_product_tile_opens_its_product_and_its_saved_price_reaches_the_tiles()
+        {
+            Screen();
+            var key = Guid.NewGuid().ToString("N").Substring(0, 8);
+            var category = new Category { Id = "c" + key, Name = "Pića" };
+            await ViewModelLocator.Resolve<ICategoryService>().InsertCategoryAsync(category);
+            await ViewModelLocator.Resolve<IUnitService>().InsertUnitAsync(new Unit { Id = "u" + key, Name = "kom" });
+            await ViewModelLocator.Resolve<ITaxService>().InsertTaxAsync(new Tax { Id = "t" + key, Name = "PDV 21", TaxRate = 21 });
+            var coffee = new Product { Id = "p" + key, Code = key, Name = "Kafa", CategoryId = category.Id, UnitId = "u" + key, TaxId = "t" + key, Price = 1.5f };
+            var products = ViewModelLocator.Resolve<IProductService>();
+            await products.InsertProductAsync(coffee);
+            var main = ViewModelLocator.Resolve<MainViewModel>();
+            (main.SelectedCategory, main.Products, main.ProductInSaleOrders) = (category, new ObservableCollection<Product> { coffee }, new ObservableCollection<ProductInSaleOrder>());
+            var reloaded = new TaskCompletionSource();
+            main.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(main.Products)) reloaded.TrySetResult(); };
+
+            await Finished.Run(main.ViewProductCommand, coffee);
+            var product = (AddProductViewModel)Top.BindingContext;
+            Assert.Equal(("Kafa", key, 1.5f, "Pića", "kom", 21f), (product.ProductName, product.ProductCode, product.Price, product.SelectedCategory.Name, product.SelectedUnit.Name, product.SelectedTax.TaxRate));
+            product.Price = 1.6f;
+            await Finished.Run(product.AddProduct_SaveCommand);
+            await reloaded.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.Equal(1.6f, main.Products.Single().Price);
+        }
+
+        [Fact]
         public async Task The_inventory_lists_the_stock_left_after_a_sale_and_its_search_filters_it()
         {
             var (db, settings, manager) = await SaleTests.Fiscalizing();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -45,7 +46,7 @@ namespace MiniPOS.Tests.Sale
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
         public void BeginInvokeOnMainThread(Action action) => action();
         public Ticker CreateTicker() => null;
-        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies().Append(typeof(MiniPOS.Droid.MainActivity).Assembly).Distinct().ToArray(); // the Android head's services, as at the app's start
         public string GetHash(string input) => input;
         public string GetMD5Hash(string input) => input;
         public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
