@@ -9,11 +9,9 @@ using System.Threading.Tasks;
 using DataModel;
 using DataModel.Enums;
 using Fiskalizacija.Efi;
-using MiniPOS.Droid.Platform;
 using MiniPOS.Entity;
 using MiniPOS.Infrastructure;
 using MiniPOS.Infrastructure.Repository.Impl;
-using MiniPOS.Interfaces;
 using MiniPOS.Models;
 using MiniPOS.Services;
 using MiniPOS.Services.Impl;
@@ -53,7 +51,6 @@ namespace MiniPOS.Tests.Sale
             printer.Start();
             var setting = new PrinterSettings { ConnectionType = ConnectionType.Network, IpAddress = "127.0.0.1", Port = ((IPEndPoint)printer.LocalEndpoint).Port.ToString() };
             await settings.InsertSettingAsync(new Setting { Id = "s2", SettingType = (int)SettingType.Printer, Data = JsonConvert.SerializeObject(setting) });
-            DependencyService.Register<IPrinterNetwork, PrinterNetwork>();
             return printer;
         }
 
@@ -149,7 +146,6 @@ namespace MiniPOS.Tests.Sale
             Assert.Contains("DUPLIKAT", receipt);
             Assert.Contains(bill.Jikr, receipt);
 
-            DependencyService.Register<ISave, SaveAndroid>();
             await Finished.Run(vm.ToolbarSavePdfCommand);
             var pdf = PdfReader.Open(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), $"Racun_{bill.Broj}_cc123cc123.pdf"), PdfDocumentOpenMode.Import);
             var text = Encoding.Latin1.GetString(pdf.Pages[0].Contents.CreateSingleContent().Stream.UnfilteredValue);
