@@ -457,7 +457,8 @@ namespace Fiskalizacija.Services
                         return new FiscalBillOutput
                         {
                             Fiskalized = true,
-                            OffLine = true,
+                            OffLine = false,
+                            Jikr = postojeciRacun.Jikr,
                             InvNum = order.InvNum,
                             InvOrdNum = order.InvOrdNum,
                             Date = DateTime.Now.FixDate(),
@@ -594,8 +595,12 @@ namespace Fiskalizacija.Services
                     var existing = await _billRepostitory.GetBillAsync(order.Ikof);
                     if (!String.IsNullOrEmpty(existing.Jikr))
                     {
-                        var resp10 = await GetOfflineResponse(invoice, order, delivType: SubseqDelivTypeSType.TECHNICALERROR);
-                        resp10.OffLine = false;
+                        var resp10 = resp;
+                        resp10.InvNum = invoice.InvNum;
+                        resp10.InvOrdNum = invoice.InvOrdNum;
+                        resp10.QrCode = order.QrCode;
+                        resp10.Jikr = existing.Jikr;
+                        resp10.Fiskalized = true;
                         _logger.LogInformation($"Račun već ima IKOF i Jikr prethodno fiskalizovan postoji u evidenciji računa {order.Ikof}");
                         return resp10;
                     }
@@ -647,8 +652,10 @@ namespace Fiskalizacija.Services
                         if (!String.IsNullOrEmpty(prethodno.Jikr))
                         {
 
-                            var resp10 = await GetOfflineResponse(invoice, order, delivType: Efi.SubseqDelivTypeSType.TECHNICALERROR);
-                            resp10.OffLine = false;
+                            var resp10 = resp;
+                            resp10.InvNum = invoice.InvNum;
+                            resp10.InvOrdNum = invoice.InvOrdNum;
+                            resp10.QrCode = order.QrCode;
                             resp10.Jikr = prethodno.Jikr;
                             resp10.ErrorMessage = "The invoice was previously fiscalized";
                             resp10.ErrorCode = 0;
@@ -1073,12 +1080,12 @@ namespace Fiskalizacija.Services
         /// <summary>
         /// Looks up the certificate of the requested kind (stamp or not) first and falls back to
         /// the other kind. The file path wins over Base64, which wins over a thumbprint from the
-        /// CurrentUser\My store. The loaded record is cached in _sertifikat for the life of this
-        /// instance, so later PIBs reuse the first one.
+        /// CurrentUser\My store. The loaded record is kept in _sertifikat and looked up again when
+        /// the PIB or the kind asked for changes.
         /// </summary>
         public async Task LoadCertificateData(bool pecat)
         {
-            if (_sertifikat == null)
+            if (_sertifikat == null || _sertifikat.Pib != Settings.Pib || _sertifikat.Stamp != pecat)
                 _sertifikat = await _certificateRepository.GetSertifikat(Settings.Pib, pecat);
             if (_sertifikat == null)
                 _sertifikat = await _certificateRepository.GetSertifikat(Settings.Pib, !pecat);

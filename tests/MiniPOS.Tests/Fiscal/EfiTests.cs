@@ -25,10 +25,10 @@ namespace MiniPOS.Tests.Fiscal
         static readonly X509Certificate2 Cert = MakeCert();
         static readonly string Url = StartEfi();
 
-        static X509Certificate2 MakeCert()
+        static X509Certificate2 MakeCert(string pib = Pib)
         {
             using var rsa = RSA.Create(2048);
-            var req = new CertificateRequest("CN=Test d.o.o., SERIALNUMBER=" + Pib + ", C=ME", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var req = new CertificateRequest("CN=Test d.o.o., SERIALNUMBER=" + pib + ", C=ME", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             using var cert = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
             return X509CertificateLoader.LoadPkcs12(cert.Export(X509ContentType.Pkcs12, "pw"), "pw", X509KeyStorageFlags.Exportable);
         }
@@ -112,13 +112,48 @@ namespace MiniPOS.Tests.Fiscal
             }
         }
 
-        static FiskalizacijaService Service()
+        [Fact]
+        public async Task A_bill_already_confirmed_is_answered_with_its_jikr_and_stays_confirmed()
+        {
+            Fiscalization.SERVICE_URL_PRODUCTION = Url;
+            var bills = new BillRepostitory(null);
+            var issued = DateTime.Now.AddSeconds(-30).FixDate();
+            BillDto Same(string ikof = null) { var bill = Bill(); bill.OrderDate = issued; bill.InvOrdNum = 7; bill.Ikof = ikof; return bill; }
+            var first = await Service(bills).FiskalizujRacun(Same());
+            Assert.False(string.IsNullOrEmpty(first.Jikr));
+
+            var resent = await Service(bills).FiskalizujRacun(Same(first.Ikof));
+            Assert.Equal((true, false, first.Jikr), (resent.Fiskalized, resent.OffLine, resent.Jikr));
+
+            var copy = await Service(bills).FiskalizujRacun(Same());
+            Assert.Equal((true, first.Ikof, first.Jikr), (copy.Fiskalized, copy.Ikof, copy.Jikr));
+            var stored = bills.GetBill(first.Ikof);
+            Assert.Equal((false, first.Jikr), (stored.IsOffLine, stored.Jikr));
+        }
+
+        [Fact]
+        public async Task Each_company_and_certificate_kind_on_one_service_is_signed_with_its_own_certificate()
+        {
+            var settings = new FiscalSettingsRepository();
+            var certificates = new CertificateRepository();
+            var service = new FiskalizacijaService(NullLogger<FiskalizacijaService>.Instance, settings, certificates, null, null, null, Options.Create(new FiscalOptions()));
+            foreach (var (pib, stamp) in new[] { (Pib, true), ("87654321", true), ("87654321", false) })
+            {
+                var cert = pib == Pib ? Cert : MakeCert(pib);
+                await settings.Add(new FiscalSettings("bb123bb123", "oo123oo123", "cc123cc123", pib));
+                await certificates.Add(new Sertifikat { Pib = pib, Stamp = stamp, Password = "pw", Base64 = Convert.ToBase64String(cert.Export(X509ContentType.Pkcs12, "pw")) });
+                await service.GetSettings("cc123cc123", pib, stamp);
+                Assert.Equal(cert.Thumbprint, service.Certificate.Thumbprint);
+            }
+        }
+
+        static FiskalizacijaService Service(IBillRepostitory bills = null)
         {
             var settings = new FiscalSettingsRepository();
             settings.Add(new FiscalSettings("bb123bb123", "oo123oo123", "cc123cc123", Pib) { SoftwareCode = "ss123ss123", Demo = false });
             var certificates = new CertificateRepository();
             certificates.Add(new Sertifikat { Pib = Pib, Stamp = true, Password = "pw", Base64 = Convert.ToBase64String(Cert.Export(X509ContentType.Pkcs12, "pw")) });
-            return new FiskalizacijaService(NullLogger<FiskalizacijaService>.Instance, settings, certificates, null, null, null,
+            return new FiskalizacijaService(NullLogger<FiskalizacijaService>.Instance, settings, certificates, bills, null, null,
                 Options.Create(new FiscalOptions { InternetProbeAddress = "127.0.0.1" }));
         }
 
