@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using DataModel;
 using DataModel.Enums;
 using MiniPOS.Entity;
+using MiniPOS.Helpers;
 using MiniPOS.Infrastructure;
 using MiniPOS.Infrastructure.Repository.FiscalImpl;
 using MiniPOS.Infrastructure.Repository.Impl;
@@ -41,7 +42,7 @@ namespace MiniPOS.Tests.Database
         }
 
         [Fact]
-        public async Task Next_invoice_number_counts_cash_and_non_cash_apart_per_register()
+        public async Task Next_invoice_number_counts_cash_and_non_cash_apart_per_register_and_year()
         {
             var db = NewDatabase();
             var orders = new OrderRepository(db);
@@ -49,16 +50,19 @@ namespace MiniPOS.Tests.Database
 
             Assert.Equal(1, await bills.GetNextInvNo(true, "tcr1", "bu1", 2026));
 
+            var maj = DateTimeHelpers.GetDate(new DateTime(2026, 5, 1));
             await orders.AddRangeAsync(new[]
             {
-                new Order { Id = "o1", TcrCode = "tcr1", BusinessUnitCode = "bu1", Cash = true, Broj = 41 },
-                new Order { Id = "o2", TcrCode = "tcr1", BusinessUnitCode = "bu1", Cash = false, BrojNoCash = 5 },
-                new Order { Id = "o3", TcrCode = "tcr1", BusinessUnitCode = "bu2", Cash = true, Broj = 90 },
+                new Order { Id = "o1", TcrCode = "tcr1", BusinessUnitCode = "bu1", Cash = true, Broj = 41, OrderDate = maj },
+                new Order { Id = "o2", TcrCode = "tcr1", BusinessUnitCode = "bu1", Cash = false, BrojNoCash = 5, OrderDate = maj },
+                new Order { Id = "o3", TcrCode = "tcr1", BusinessUnitCode = "bu2", Cash = true, Broj = 90, OrderDate = maj },
+                new Order { Id = "o4", TcrCode = "tcr1", BusinessUnitCode = "bu1", Cash = true, Broj = 99, OrderDate = DateTimeHelpers.GetDate(new DateTime(2025, 12, 31)) },
             });
 
             Assert.Equal(42, await bills.GetNextInvNo(true, "tcr1", "bu1", 2026));
             Assert.Equal(6, await bills.GetNextInvNo(false, "tcr1", "bu1", 2026));
             Assert.Equal(1, await bills.GetNextInvNo(true, "tcr2", "bu1", 2026));
+            Assert.Equal(1, await bills.GetNextInvNo(true, "tcr1", "bu1", 2027));
         }
 
         [Fact]

@@ -188,6 +188,7 @@ namespace MiniPOS.Tests.Sale
         {
             var (db, settings, manager) = await Fiscalizing();
             var orderRepository = new OrderRepository(db);
+            await orderRepository.AddAsync(new Order { Id = "lani", TcrCode = "cc123cc123", BusinessUnitCode = "bb123bb123", Cash = true, Broj = 41, OrderDate = DateTimeHelpers.GetDate(DateTime.Now.AddYears(-1)) });
             var products = Products(db);
             await products.InsertProductAsync(new Product { Id = "a", Code = "a", Name = "Kafa", UnitId = "kom", Price = 1.5f, TaxRate = 21 });
             await products.UpdateStockBalanceAsync(new() { new StockBalanceItem { Id = "i1", ProductId = "a", UnitId = "kom", Quantity = 10, UpdateType = UpdateType.Increase } });

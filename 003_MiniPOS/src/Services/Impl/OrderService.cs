@@ -55,19 +55,21 @@ namespace MiniPOS.Services.Impl
         }
 
         /// <summary>
-        /// Cash and non-cash orders keep separate counters, Broj and BrojNoCash, as in
-        /// BillRepostitory.GetNextInvNo.
+        /// Cash and non-cash orders keep separate counters, Broj and BrojNoCash, within the year,
+        /// as in BillRepostitory.GetNextInvNo.
         /// </summary>
         public async Task<int> GetNextBroj(bool cash, string tcrCode, string businessUnitCode, int year)
         {
+            var pocetak = DateTimeHelpers.GetDate(new DateTime(year, 1, 1));
+            var kraj = DateTimeHelpers.GetDate(new DateTime(year + 1, 1, 1));
             Order order;
             if (cash)
             {
-                order = await _orderRepository.GetMax(x => x.TcrCode == tcrCode && x.BusinessUnitCode == businessUnitCode && x.Cash == true, o => o.Broj);
+                order = await _orderRepository.GetMax(x => x.TcrCode == tcrCode && x.BusinessUnitCode == businessUnitCode && x.Cash == true && x.OrderDate >= pocetak && x.OrderDate < kraj, o => o.Broj);
             }
             else
             {
-                order = await _orderRepository.GetMax(x => x.TcrCode == tcrCode && x.BusinessUnitCode == businessUnitCode && x.Cash == false, o => o.BrojNoCash);
+                order = await _orderRepository.GetMax(x => x.TcrCode == tcrCode && x.BusinessUnitCode == businessUnitCode && x.Cash == false && x.OrderDate >= pocetak && x.OrderDate < kraj, o => o.BrojNoCash);
             }
 
             if (order == null)

@@ -3,6 +3,7 @@ using Fiskalizacija;
 using Fiskalizacija.Data;
 using Fiskalizacija.Models;
 using MiniPOS.Entity;
+using MiniPOS.Helpers;
 using MiniPOS.Infrastructure.Repository.Impl;
 using System.Collections.Generic;
 using System.Linq;
@@ -86,8 +87,11 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
 
         public async Task<int> GetNextInvNo(bool cash, string tcrCode, string businessUnitCode, int year)
         {
-            // Returns 1 when the repository holds no orders for this TCR and business unit.
-            if (await _orderRepository.CountAsync(x => x.TcrCode == tcrCode && x.BusinessUnitCode == businessUnitCode) == 0)
+            // Returns 1 when the repository holds no orders for this TCR and business unit in that
+            // year, so numbering restarts every year.
+            var pocetak = DateTimeHelpers.GetDate(new System.DateTime(year, 1, 1));
+            var kraj = DateTimeHelpers.GetDate(new System.DateTime(year + 1, 1, 1));
+            if (await _orderRepository.CountAsync(x => x.TcrCode == tcrCode && x.BusinessUnitCode == businessUnitCode && x.OrderDate >= pocetak && x.OrderDate < kraj) == 0)
             {
                 return 1;
             }
@@ -97,11 +101,11 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
             // the highest order of its own kind.
             if (cash)
             {
-                order = await _orderRepository.GetMax(x => x.TcrCode == tcrCode && x.BusinessUnitCode == businessUnitCode && x.Cash == true, o => o.Broj);
+                order = await _orderRepository.GetMax(x => x.TcrCode == tcrCode && x.BusinessUnitCode == businessUnitCode && x.Cash == true && x.OrderDate >= pocetak && x.OrderDate < kraj, o => o.Broj);
             }
             else
             {
-                order = await _orderRepository.GetMax(x => x.TcrCode == tcrCode && x.BusinessUnitCode == businessUnitCode && x.Cash == false, o => o.BrojNoCash);
+                order = await _orderRepository.GetMax(x => x.TcrCode == tcrCode && x.BusinessUnitCode == businessUnitCode && x.Cash == false && x.OrderDate >= pocetak && x.OrderDate < kraj, o => o.BrojNoCash);
             }
 
             var result = 0;
