@@ -227,15 +227,37 @@ namespace MiniPOS.Tests.Sale
         public async Task A_cash_in_deposit_is_fiscalized_and_saved_with_its_code()
         {
             var (db, settings, manager) = await Fiscalizing();
+            var deposits = new DepositRepository(db);
+            await deposits.AddAsync(new Deposit { Id = "d0", TCRCode = "aa111aa111", CashAmt = 100, Operation = CashDepositOperationType.CashIn, ChangeDateTime = DateTime.Today.AddSeconds(1) }); // another register's
             var vm = new AddDepositViewModel(manager, settings);
             await vm.InitializeAsync(null);
             vm.PopupDepositInfo.Amount = 250;
             await vm.OkCommandAsync();
 
-            var deposit = (await new DepositRepository(db).GetAsync(x => x.TCRCode == "cc123cc123")).Single();
+            var deposit = (await deposits.GetAsync(x => x.TCRCode == "cc123cc123")).Single();
             Assert.Equal(250, deposit.CashAmt);
             Assert.Equal(CashDepositOperationType.CashIn, deposit.Operation);
             Assert.False(string.IsNullOrEmpty(deposit.Description));
+            Assert.Equal(100, (await deposits.GetAsync(x => x.TCRCode == "aa111aa111")).Single().CashAmt);
+        }
+
+        [Fact]
+        public async Task A_register_added_after_the_only_one_was_removed_updates_the_one_settings_row()
+        {
+            var (db, settings, _) = await Fiscalizing();
+            var fiscal = new FiscalSettingsRepository(settings);
+            var rows = new SettingRepository(db);
+            async Task Saved(Func<Setting, bool> row)
+            {
+                for (int i = 0; i < 100 && !(await rows.GetAsync(x => x.SettingType == (int)SettingType.FiscalSettings)).Any(row); i++)
+                    await Task.Delay(20); // the repository saves in the background
+            }
+
+            await fiscal.RemoveTcr("cc123cc123");
+            await Saved(x => x.Data == "null");
+            await fiscal.Add(new FiscalSettings("bb123bb123", "oo123oo123", "dd456dd456", Pib));
+            await Saved(x => x.Data.Contains("dd456dd456"));
+            Assert.Single(await rows.GetAsync(x => x.SettingType == (int)SettingType.FiscalSettings));
         }
 
         [Fact]

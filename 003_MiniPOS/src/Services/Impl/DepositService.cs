@@ -53,9 +53,9 @@ namespace MiniPOS.Services.Impl
         {
             var danas = DateTime.Today;
             // New entries are stamped one second after today's midnight, and the lookup matches
-            // entries from that moment onwards with the same operation, regardless of register.
+            // entries from that moment onwards with the same operation and register.
             danas = new DateTime(danas.Year, danas.Month, danas.Day).AddSeconds(1);
-            var depozit = await _depositRepository.FindAsync(x => x.ChangeDateTime >= danas && x.Operation == deposit.Operation);
+            var depozit = await _depositRepository.FindAsync(x => x.ChangeDateTime >= danas && x.Operation == deposit.Operation && x.TCRCode == deposit.TCRCode);
             if(depozit == null)
             {
                 deposit.ChangeDateTime = danas;

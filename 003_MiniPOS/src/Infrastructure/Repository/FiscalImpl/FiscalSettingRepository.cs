@@ -57,7 +57,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
                     return result;
                 }
             }
-            _isSettingExists = false;
+            _isSettingExists = exists != null;
             return null;
         }
         public async Task<List<FiscalSettings>> GetSettings()
