@@ -104,6 +104,18 @@ namespace MiniPOS.Tests.Sale
         }
 
         [Fact]
+        public async Task Fiscalizing_a_fiscalized_bill_again_leaves_it_as_stored_and_an_unknown_bill_is_not_found()
+        {
+            var (db, settings, manager, orders) = await Shop();
+            var bill = await Sell(db, settings, manager, PaymentMethodEnum.Cash, SaleTests.Line("a", 1.5f, 2));
+
+            Assert.Equal(-100, (await manager.FiskalizujAsync(bill.Id)).ErrorCode);
+            var stored = await orders.GetAsync(bill.Id);
+            Assert.Equal((3f, bill.TaxAmount, 1, bill.Jikr), (stored.TotalPrice, stored.TaxAmount, stored.Broj, stored.Jikr));
+            Assert.Equal(-200, (await manager.FiskalizujAsync("nema")).ErrorCode);
+        }
+
+        [Fact]
         public async Task A_bill_kept_offline_gets_its_jikr_from_the_offline_list()
         {
             var (db, settings, manager, orders) = await Shop();

@@ -65,7 +65,7 @@ namespace MiniPOS.Services.Impl
             }
             // A bill that already has a Jikr is not sent again. It is reported as fiscalized with
             // code -100, so callers must check ErrorCode to tell this apart from a new
-            // registration.
+            // registration; the stored order is left as it is.
             if (!string.IsNullOrEmpty(bill.Jikr))
             {
                 return new FiscalBillOutput
@@ -100,8 +100,8 @@ namespace MiniPOS.Services.Impl
         {
             var bill = await GetBill(order);
             var odgovor = await FiskalizujAsync(bill);
-            // ObradiOdgovor also runs for the -100 case. It writes the stored codes back to the
-            // order and can rebuild Notes from the existing number.
+            // ObradiOdgovor leaves the order as stored for the -100 case, whose answer carries no
+            // number or totals.
             await ObradiOdgovor(bill, odgovor, order);
             return odgovor;
         }
@@ -268,6 +268,8 @@ namespace MiniPOS.Services.Impl
 
         public async Task<BillDto> GetBill(Order racun)
         {
+            if (racun == null)
+                return null;
             if (StoreSettings == null)
             {
                 await LoadSettings();
@@ -411,7 +413,7 @@ namespace MiniPOS.Services.Impl
         {
             if (odgovor != null)
             {
-                if (odgovor.Fiskalized)
+                if (odgovor.Fiskalized && odgovor.ErrorCode != -100)
                 {
                     var PPP = "";
                     if (!bill.CashInvoice)

@@ -226,15 +226,15 @@ namespace MiniPOS.Services.Impl
 
             var subsequenDelivery = false;
             string lastTaxPeriod = null;
-            SubseqDelivTypeSType? delivType = SubseqDelivTypeSType.S;
+            SubseqDelivTypeSType? delivType = null;
             /* provjeravamo da li se poklapaju datumi računara i datum poslat na request ako nisu sumjnja da je neko izmjenio datum na računaru */
 
             var dateTime = DateTime.Parse(DateTime.Now.ToString("yyyy-MM-ddTHH:mm:sszzz"));
             var diff = dateTime - bill.OrderDate;
 
-            // A year mismatch is rejected outright. The month comparisons below rely on both dates
-            // being in the same year.
-            if (bill.OrderDate.Year != dateTime.Year)
+            // A bill from another year is accepted only within the 45 days before now, e.g. a bill
+            // of 28 December sent on 3 January; any other year mismatch is rejected outright.
+            if (bill.OrderDate.Year != dateTime.Year && (diff.TotalDays < 0 || diff.TotalDays > 45))
             {
                 throw new FiskalizacijaException("Neispravan datum, godina nije ispravna, provjerite sat na uređaju");
             }
@@ -386,8 +386,8 @@ namespace MiniPOS.Services.Impl
                     };
                 }
 
-                // The delivery type S is always passed here, whether or not the bill is a late
-                // submission.
+                // The delivery type S is passed only for a late submission; an on-time bill goes
+                // without one.
                 string s = Fiscalization.InvoiceSignedString(invoice, base.Certificate, null, delivType);
                 string posturl = Fiscalization.SERVICE_URL_PRODUCTION;
                 // A demo configuration posts to the tax authority's test endpoint instead of
