@@ -1,7 +1,9 @@
 #region
 
+using MiniPOS.Resources.Texts;
 using MiniPOS.Services;
 using MiniPOS.Services.Impl;
+using System;
 using MiniPOS.ViewModels.Base;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -129,9 +131,14 @@ namespace MiniPOS.ViewModels
             MessagingCenter.Send<string>(
                    "",
                    AppSettings.Settings.TimerRequestStop);
-            // If this throws, the restart message and IsBusy = false below never run, leaving the
-            // timer stopped and the screen busy.
-            await _syncDataManager.MakeSynchronize();
+            try
+            {
+                await _syncDataManager.MakeSynchronize();
+            }
+            catch (Exception ex)
+            {
+                await DialogService.ShowAlertAsync(AppResources.Error + " " + ex.Message, AppResources.Warning, AppResources.DialogOk);
+            }
 
             MessagingCenter.Send<string>(
                  "",
@@ -151,7 +158,14 @@ namespace MiniPOS.ViewModels
                       "",
                       AppSettings.Settings.TimerRequestStop);
             // BrojDana is passed as entered, with no range check here.
-            await _syncDataManager.PullSynchronize(BrojDana);
+            try
+            {
+                await _syncDataManager.PullSynchronize(BrojDana);
+            }
+            catch (Exception ex)
+            {
+                await DialogService.ShowAlertAsync(AppResources.Error + " " + ex.Message, AppResources.Warning, AppResources.DialogOk);
+            }
 
             // Restarts the timer only after the pull has completed.
             MessagingCenter.Send<string>(

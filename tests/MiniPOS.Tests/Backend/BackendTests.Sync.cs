@@ -121,5 +121,31 @@ namespace MiniPOS.Tests.Backend
             Assert.Contains(category.Id, pulled.Categories.RemovedIds);
             Assert.DoesNotContain(pulled.Categories.ObjectsToBeUpdated, x => x.Id == category.Id);
         }
+
+        [Fact]
+        public async Task A_sync_pulls_what_another_register_pushed_since_the_last_sync_and_a_pull_without_a_date_keeps_the_PIB()
+        {
+            var auth = await SignIn(Servers.SeedTenant, Servers.SeedPib, false, Servers.SeedUser, Servers.SeedPassword);
+            var miniPos = new MiniPosService(new RequestService(), new Dialogs());
+            var (db, sync) = await Device(auth, miniPos, new StoreSettings { TaxNumber = Servers.SeedPib, BusinessUnitCode = Servers.SeedBusinessUnit });
+            await sync.MakeSynchronize();
+            var key = Guid.NewGuid().ToString("N");
+            await miniPos.PushData(new SynchronizeObjectResult
+            {
+                SyncParams = new SynchronizeObjectParams { SyncDate = DateTime.Now, Pib = Servers.SeedPib, TenantId = GlobalSettings.Sesija.Tenant.Id },
+                Categories = new SynchronizeCategory { ObjectsToBeUpdated = new() { new DataModel.DTO.Apis.CategoryDto { Id = key, Name = "Druga kasa" } } },
+                Deposits = new SynchronizeDeposit { ObjectsToBeUpdated = new() { new DataModel.DTO.Apis.DepositDto { Id = key, Pib = "99999999", Amount = 10 } } }
+            });
+            await Task.Delay(1100);
+            var unit = await db.Set<Unit>().FirstAsync();
+            unit.UpdatedDate = DateTimeHelpers.GetDate();
+            await db.Database.UpdateAsync(unit);
+            await sync.MakeSynchronize();
+
+            Assert.Equal(1, await db.Set<Category>().Where(x => x.Id == key).CountAsync());
+            var pulled = await miniPos.GetSyncData(new SynchronizeObjectParams { Pib = Servers.SeedPib, TenantId = GlobalSettings.Sesija.Tenant.Id });
+            Assert.Contains(pulled.Categories.ObjectsToBeUpdated, x => x.Id == key);
+            Assert.DoesNotContain(pulled.Deposits.ObjectsToBeUpdated, x => x.Id == key);
+        }
     }
 }

@@ -128,6 +128,9 @@ namespace MiniPOS.Tests.Management
             product = await products.GetProductAsync(x => x.Code == key);
             Assert.Equal((3f, category.Id, "t" + key), (product.Price, product.CategoryId, product.TaxId));
             Assert.Same(vm, Top.BindingContext);
+
+            await products.InsertProductAsync(new Product { Id = "b" + key, Code = "EAN" + key, Name = "Voda" });
+            Assert.Equal("b" + key, (await products.SearchProductBarcodeAsync(new SearchProductInput { ProductName = "EAN" + key }))?.Id);
         }
 
         [Fact]
@@ -150,6 +153,16 @@ namespace MiniPOS.Tests.Management
             await list.Context.LoadData();
             var saved = list.Context.Customers.Single(x => x.Code == key);
             Assert.Equal(("Kupac Dva", "02999999", "kupac@firma.me"), (saved.Name, saved.TaxNumber, saved.Email));
+
+            var customers = ViewModelLocator.Resolve<ICustomerService>();
+            var next = int.Parse(await customers.GetNextCustomerCodeAsync());
+            var deleted = new Customer { Id = "d" + key, Code = next.ToString("0000"), Name = "Kupac Četiri" };
+            await customers.InsertCustomerAsync(deleted);
+            await customers.InsertCustomerAsync(new Customer { Id = "e" + key, Code = (next + 1).ToString("0000"), Name = "Kupac Pet" });
+            await customers.DeleteCustomerAsync(deleted);
+            await Finished.Run(list.ToolbarItems.Single(x => x.Text == "+").Command);
+            var code = ((AddCustomerViewModel)Top.BindingContext).CustomerCode;
+            Assert.Null(await customers.GetCustomerAsync(x => x.Code == code));
         }
 
         [Fact]

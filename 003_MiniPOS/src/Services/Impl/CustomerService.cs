@@ -39,8 +39,8 @@ namespace MiniPOS.Services.Impl {
     }
 
     /// <summary>
-    /// Soft delete: the row stays with Deleted = 1 and a local-time update stamp; it no longer
-    /// counts toward the next code.
+    /// Soft delete: the row stays with Deleted = 1 and a local-time update stamp; its code still
+    /// counts toward the next code, since no other customer may take it.
     /// </summary>
     public async Task DeleteCustomerAsync(Customer customer) {
       customer.Deleted = 1;
@@ -53,11 +53,12 @@ namespace MiniPOS.Services.Impl {
     }
 
     /// <summary>
-    /// The next code is the number of non-deleted customers plus one, padded to four digits: 41
-    /// gives "0042", while 12345 gives "12346" with no truncation.
+    /// The next code is the highest numeric code of the customers, deleted ones too, plus one,
+    /// padded to four digits: 41 gives "0042", while 12345 gives "12346" with no truncation.
     /// </summary>
     public async Task<string> GetNextCustomerCodeAsync() {
-      int count = await _customerRepository.CountAsync(x => x.Deleted == 0);
+      var customers = await _customerRepository.GetAsync(x => true);
+      int count = customers.Select(x => int.TryParse(x.Code, out var code) ? code : 0).DefaultIfEmpty(0).Max();
       count = count + 1;
       return count.ToString("0000");
     }

@@ -92,33 +92,33 @@ namespace MiniPOS.Services.Impl
 
                 var syncDate = syncParams.SyncDate;
                 var builder = new UriBuilder(GlobalSettings.SyncDataEndpoint);
-                // The filter parameters are added only when a SyncDate is given. Without one, the
-                // PIB, business unit and tenant are never sent.
+                // The syncDate parameter is added only when a SyncDate is given; the PIB, business
+                // unit and tenant are sent either way.
                 if (syncDate != null)
                 {
                     // UriBuilder's Query setter handles a leading "?", and each "+=" appends to
                     // the current query, so the parameters build up in order. For example:
                     // ?syncDate=2024-01-05T10:00:00&pib=123.
                     builder.Query = "?syncDate=" + syncDate.Value.ToString(DefaultDateFormat);
-                    if(!string.IsNullOrEmpty(syncParams.Pib))
-                    {
-                        builder.Query += "&pib=" + syncParams.Pib;
-                    }
-                    if (!string.IsNullOrEmpty(syncParams.BussinesUnitCode))
-                    {
-                        builder.Query += "&bussinesUnitCode=" + syncParams.BussinesUnitCode;
-                    }
+                }
+                if(!string.IsNullOrEmpty(syncParams.Pib))
+                {
+                    builder.Query += "&pib=" + syncParams.Pib;
+                }
+                if (!string.IsNullOrEmpty(syncParams.BussinesUnitCode))
+                {
+                    builder.Query += "&bussinesUnitCode=" + syncParams.BussinesUnitCode;
+                }
 
-                    /*
-                     * multitenat params
-                     */
-                    if (!string.IsNullOrEmpty(syncParams.TenantId))
-                    {
-                        // The tenant is sent twice, once as tenantId and once as __tenant, so it
-                        // can be resolved by either parameter name.
-                        builder.Query += "&tenantId=" + syncParams.TenantId;
-                        builder.Query += "&__tenant=" + syncParams.TenantId;
-                    }
+                /*
+                 * multitenat params
+                 */
+                if (!string.IsNullOrEmpty(syncParams.TenantId))
+                {
+                    // The tenant is sent twice, once as tenantId and once as __tenant, so it
+                    // can be resolved by either parameter name.
+                    builder.Query += "&tenantId=" + syncParams.TenantId;
+                    builder.Query += "&__tenant=" + syncParams.TenantId;
                 }
 
                 var url = builder.ToString();

@@ -72,8 +72,8 @@ namespace MiniPOS.Services.Impl
         }
 
         /// <summary>
-        /// Matches the search text exactly against Code after lowercasing it, so a code stored with
-        /// upper-case letters is not found here. Returns the first non-deleted match, or null.
+        /// Matches the search text exactly against Code, ignoring case. Returns the first non-deleted
+        /// match, or null.
         /// </summary>
         public async Task<Product> SearchProductBarcodeAsync(SearchProductInput searchProductInput)
         {
@@ -83,7 +83,7 @@ namespace MiniPOS.Services.Impl
 
             if (!string.IsNullOrWhiteSpace(searchProductInput.ProductName))
             {
-                expression = expression.And(x => x.Code == searchProductInput.ProductName.ToLower());
+                expression = expression.And(x => x.Code.ToLower() == searchProductInput.ProductName.ToLower());
             }
 
             var products = await _productRepository.GetTableWithAllChildrenAsync(expression);

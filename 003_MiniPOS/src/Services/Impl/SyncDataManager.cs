@@ -92,10 +92,11 @@ namespace MiniPOS.Services.Impl
             }
 
             // sync local to remote
+            var lastedSyncDate = Preferences.Get(SystemConstant.LastedSyncKey, DateTime.UtcNow.AddYears(-10));
             await PushData();
 
-            // sync remote to local
-            await PullData();
+            // sync remote to local, from the sync time before the push
+            await PullData(lastedSyncDate);
         }
 
         /// <summary>
@@ -255,10 +256,10 @@ namespace MiniPOS.Services.Impl
         }
 
         /// <summary>
-        /// Fetches server changes newer than the stored sync time and writes them to the local
-        /// tables.
+        /// Fetches server changes newer than syncDate, or the stored sync time, and writes them to
+        /// the local tables.
         /// </summary>
-        private async Task PullData()
+        private async Task PullData(DateTime? syncDate = null)
         {
             try
             {
@@ -269,7 +270,7 @@ namespace MiniPOS.Services.Impl
                 _isLoading = true;
                 // The stored time is sent unchanged, without the 15-second overlap that the push
                 // uses.
-                var lastedSyncDate = Preferences.Get(SystemConstant.LastedSyncKey, DateTime.UtcNow.AddYears(-10));
+                var lastedSyncDate = syncDate ?? Preferences.Get(SystemConstant.LastedSyncKey, DateTime.UtcNow.AddYears(-10));
                 // pull data from server
                 var syncDataParams = new SynchronizeObjectParams()
                 {
@@ -524,7 +525,7 @@ namespace MiniPOS.Services.Impl
             try
             {
                 var orders =
-                    await _dbContext.Database.GetAsync<Order>(x => x.OrderDate > fromDateTicks && x.OrderDate < toDateTicks);
+                    await _dbContext.Database.GetAllWithChildrenAsync<Order>(x => x.OrderDate > fromDateTicks && x.OrderDate < toDateTicks, recursive: true);
                 return new SynchronizeOrder()
                 {
                     ObjectsToBeAdded = Mapper.Map<List<DataModel.DTO.Apis.OrderDto>>(orders)

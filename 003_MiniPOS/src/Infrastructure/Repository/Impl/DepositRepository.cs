@@ -8,17 +8,16 @@ namespace MiniPOS.Infrastructure.Repository.Impl
     public class DepositRepository : GenericSqliteRepository<Deposit>, IDepositRepository
     {
         /// <summary>
-        /// DbContext has created the table already; CreateTable repeats it without waiting.
+        /// DbContext has created the table already; CreateTable repeats it before the first query.
         /// </summary>
         public DepositRepository(DbContext context) : base(context)
         {
             CreateTable();
         }
 
-        async void CreateTable()
+        void CreateTable()
         {
-            await _context.Database.CreateTableAsync<Entity.Deposit>()
-                .ConfigureAwait(false);
+            _context.connection.CreateTable<Entity.Deposit>();
         }
     }
 }

@@ -8,17 +8,16 @@ namespace MiniPOS.Infrastructure.Repository.Impl
     public class OrderPaymentRepository : GenericSqliteRepository<OrderPayment>, IOrderPaymentRepository
     {
         /// <summary>
-        /// DbContext has created the table already; CreateTable repeats it without waiting.
+        /// DbContext has created the table already; CreateTable repeats it before the first query.
         /// </summary>
         public OrderPaymentRepository(DbContext context) : base(context)
         {
             CreateTable();
         }
 
-        async void CreateTable()
+        void CreateTable()
         {
-            await _context.Database.CreateTableAsync<Entity.OrderPayment>()
-                .ConfigureAwait(false);
+            _context.connection.CreateTable<Entity.OrderPayment>();
         }
     }
 }
