@@ -122,7 +122,7 @@ namespace MiniPOS
             }
             catch (Exception e)
             {
-                Crashes.TrackError(e, GlobalSettings.Sesija.GetAppInfo());
+                Crashes.TrackError(e, GlobalSettings.Sesija?.GetAppInfo());
                 throw;
             }
         }

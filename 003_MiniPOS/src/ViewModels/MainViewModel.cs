@@ -81,7 +81,7 @@ namespace MiniPOS.ViewModels
             _syncDataManager = syncDataManager;
             // The sync interval is GlobalSettings.TimeForSync seconds. The timer is started and
             // stopped through the TimerRequestStart and TimerRequestStop messages.
-            _timer = new MiniPOSTimer(TimeSpan.FromSeconds(GlobalSettings.TimeForSync), SynchronizeData);
+            _timer = new MiniPOSTimer(TimeSpan.FromSeconds(GlobalSettings.TimeForSync), () => _ = SynchronizeData());
             // The product list starts visible on tablets and desktops and hidden on phones.
             // ShowListCommand toggles it.
             _listVisible = Device.Idiom != TargetIdiom.Phone;
@@ -279,14 +279,20 @@ namespace MiniPOS.ViewModels
                 Task.Run(async () =>
                 {
                     MessagingCenter.Send<string>("", Settings.TimerRequestStop);
-                    await _syncDataManager.MakeSynchronize();
-                    Products = await _productService.SearchProductAsync(this.SearchRequest);
-                    if (ApplicationSettings.IsEnableDisplayProductImage)
+                    try
                     {
-                        await StartDownloadProductImage();
+                        await _syncDataManager.MakeSynchronize();
+                        Products = await _productService.SearchProductAsync(this.SearchRequest);
+                        if (ApplicationSettings.IsEnableDisplayProductImage)
+                        {
+                            await StartDownloadProductImage();
+                        }
                     }
-                    MessagingCenter.Send<string>("", Settings.TimerRequestStart);
-                    IsBusy = false;
+                    finally
+                    {
+                        MessagingCenter.Send<string>("", Settings.TimerRequestStart);
+                        IsBusy = false;
+                    }
                 });
             }
         }
@@ -320,14 +326,20 @@ namespace MiniPOS.ViewModels
         /// This is the timer callback. The timer is stopped while MakeSynchronize runs and
         /// restarted afterwards, so a slow sync is not re-entered.
         /// </summary>
-        private async void SynchronizeData()
+        private async Task SynchronizeData()
         {
             Console.WriteLine("Execute sync on background process: " + DateTime.UtcNow.ToLocalTime().ToString("dd/MM/yyyy hh:mm ss"));
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
                 MessagingCenter.Send<string>("", Settings.TimerRequestStop);
-                await _syncDataManager.MakeSynchronize();
-                MessagingCenter.Send<string>("", Settings.TimerRequestStart);
+                try
+                {
+                    await _syncDataManager.MakeSynchronize();
+                }
+                finally
+                {
+                    MessagingCenter.Send<string>("", Settings.TimerRequestStart);
+                }
             }
         }
 
@@ -594,7 +606,7 @@ namespace MiniPOS.ViewModels
                 // list.
                 if (SearchRequest.ProductName?.Length > 7 && long.TryParse(SearchRequest.ProductName, out var x))
                 {
-                    SearchRequest.ProductName = null;
+                    ScannedText = null;
                     await AddProductToSaleOrders(Products.FirstOrDefault());
                     MessagingCenter.Send("", Settings.SearchBarFocus);
                 }
@@ -812,13 +824,13 @@ namespace MiniPOS.ViewModels
             if (ItemIndex >= 0)
             {
                 var kol = ProductInSaleOrders.Sum(x => x.Quantity);
-                var iznos = ProductInSaleOrders.Sum(x => x.Quantity * x.Price);
+                var iznos = ProductInSaleOrders.Sum(x => (x.Quantity * x.Price) * (1 - (x.Discount / 100)));
                 var selectedItem = ProductInSaleOrders.ElementAt(ItemIndex);
                 if (selectedItem != null)
                     if (await DialogService.ShowConfirmedAsync(string.Format(AppResources.ConfirmRemoveItem, selectedItem.Name), AppResources.LegalInfo, AppResources.DialogOk, AppResources.Cancel))
                     {
                         kol -= selectedItem.Quantity;
-                        iznos -= (selectedItem.Quantity * selectedItem.Price);
+                        iznos -= (selectedItem.Quantity * selectedItem.Price) * (1 - (selectedItem.Discount / 100));
                         ProductInSaleOrders.Remove(selectedItem);
                         ItemIndex = -1;
                         // The summary is updated through the message, not directly. A remaining
@@ -853,7 +865,7 @@ namespace MiniPOS.ViewModels
             _timer.Stop();
             try
             {
-                SynchronizeData();
+                await SynchronizeData();
             }
             catch (Exception)
             {

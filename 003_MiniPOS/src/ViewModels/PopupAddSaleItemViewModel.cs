@@ -21,6 +21,7 @@ namespace MiniPOS.ViewModels
         ProductInSaleOrder _productInSaleOrder;
         readonly IProductService _productService;
         readonly ISettingsService _settingsService;
+        readonly Task _loadSettings;
         float _stockBalanceQty;
         bool _showStockBalance;
 
@@ -31,11 +32,10 @@ namespace MiniPOS.ViewModels
             _productService = productService;
             _settingsService = settingsService;
 
-            // Settings load in the background without being awaited, so until it finishes the
-            // defaults of a new ApplicationSettings apply to the checks below.
-            Task.Run(async () => {
+            // Settings load in the background; the checks below wait for it to finish.
+            _loadSettings = Task.Run(async () => {
                 await LoadApplicationSettings();
-            }); // Ne ceka se na require da se ucita odmah a to je bitan settings koji se prosledjuje kada se updatuje!
+            });
         }
 
         public ProductInSaleOrder ProductInSaleOrder
@@ -81,6 +81,7 @@ namespace MiniPOS.ViewModels
 
         public async Task<bool> IsQuantityValid(int quantity)
         {
+            await _loadSettings;
             // Stock is checked only when selling into negative stock is blocked.
             if (ApplicationSettings.IsPreventSellWhenNegative)
             {
@@ -111,13 +112,13 @@ namespace MiniPOS.ViewModels
         public override async Task InitializeAsync(object navigationData)
         {
             IsBusy = true;
+            await _loadSettings;
 
             if (navigationData is ProductInSaleOrder productInSaleOrder)
             {
                 if (productInSaleOrder != null)
                 {
-                    // The stock figure is fetched and shown only when the display setting is on,
-                    // which may not yet be loaded on the first opening.
+                    // The stock figure is fetched and shown only when the display setting is on.
                     if (ApplicationSettings.IsDisplayStockBalanceQty)
                     {
                         StockBalanceQty = await GetStockBalanceByProduct(productInSaleOrder.Id, productInSaleOrder.UnitId);

@@ -18,6 +18,7 @@ namespace MiniPOS.ViewModels
         private ProductInSaleOrder _productInSaleOrder;
         private readonly IProductService _productService;
         private readonly ISettingsService _settingsService;
+        private readonly Task _loadSettings;
 
         public ApplicationSettings ApplicationSettings { get; set; } = new ApplicationSettings();
 
@@ -30,10 +31,8 @@ namespace MiniPOS.ViewModels
         {
             _productService = productService;
             _settingsService = settingsService;
-            // Settings load in the background without being awaited. Until they arrive,
-            // ApplicationSettings holds a default-constructed instance, so early checks read its
-            // defaults.
-            _ = Task.Run(async () =>
+            // Settings load in the background; the checks below wait for them.
+            _loadSettings = Task.Run(async () =>
             {
                 await LoadApplicationSettings();
             });
@@ -56,6 +55,7 @@ namespace MiniPOS.ViewModels
         /// </summary>
         public async Task<bool> IsQuantityValid(int quantity)
         {
+            await _loadSettings;
             if (ApplicationSettings.IsPreventSellWhenNegative)
             {
                 var stockBalance =  await _productService.GetStockBalanceByProduct(ProductInSaleOrder.Id, ProductInSaleOrder.UnitId);
@@ -128,6 +128,8 @@ namespace MiniPOS.ViewModels
         public override async Task InitializeAsync(object navigationData)
         {
             IsBusy = true;
+            await _loadSettings;
+            RaisePropertyChanged(() => CanChangePrice);
             var productInSaleOrder = navigationData as ProductInSaleOrder;
             if (productInSaleOrder != null)
             {

@@ -196,7 +196,7 @@ namespace MiniPOS.Views
         {
             if (e.AddedItems != null)
             {
-                var firstProd = e.AddedItems[0];
+                var firstProd = e.AddedItems.FirstOrDefault();
                 Product product = firstProd as Product;
 
                 if (product != null)

@@ -77,7 +77,7 @@ namespace MiniPOS.Views
 			if (result == false)
 			{
 				// An invalid quantity puts the previous value back and gives no vibration.
-				QuantityNumericUpDown.Value = (int)e.OldValue;
+				QuantityNumericUpDown.Value = e.OldValue;
 				return;
 			}
 

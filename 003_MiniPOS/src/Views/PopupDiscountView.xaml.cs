@@ -113,9 +113,7 @@ namespace MiniPOS.Views
             }
             else
             {
-                // This compares an Int32 conversion while the money handler above converts to
-                // Int64, so very large amounts are read differently by the two checks.
-                if (Convert.ToInt32(numMoney.Value) <= Context.PopupDiscountInfo.TotalMoney)
+                if (Convert.ToInt64(numMoney.Value) <= Context.PopupDiscountInfo.TotalMoney)
                 {
                     await Context.OkCommandAsync();
                 }

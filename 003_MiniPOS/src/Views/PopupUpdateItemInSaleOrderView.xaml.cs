@@ -85,7 +85,7 @@ namespace MiniPOS.Views
             var isValid = await Context.IsQuantityValid(selectedValue);
             if (!isValid)
             {
-                QuantityNumericUpDown.Value = (int)e.OldValue;
+                QuantityNumericUpDown.Value = e.OldValue;
             }
             else
             {
