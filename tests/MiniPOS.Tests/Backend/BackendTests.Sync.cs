@@ -14,6 +14,7 @@ using MiniPOS.Entity;
 using MiniPOS.Helpers;
 using MiniPOS.Infrastructure;
 using MiniPOS.Infrastructure.Repository.Impl;
+using MiniPOS.Resources.Texts;
 using MiniPOS.Services;
 using MiniPOS.Services.Impl;
 using MiniPOS.Tests.Sale;
@@ -99,6 +100,37 @@ namespace MiniPOS.Tests.Backend
             Assert.Equal(3, await db.Set<Tax>().CountAsync());
             Assert.Equal(store.OperaterCode, (await db.Set<Operater>().ToListAsync()).Single().OperaterCode);
             Assert.Single(TestPlatform.Alerts);
+        }
+
+        [Fact]
+        public async Task The_drawer_greys_out_the_settings_for_a_user_neither_admin_nor_manager()
+        {
+            TestPlatform.Start();
+            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(Xamarin.Forms.Application.Current, typeof(App));
+            GlobalSettings.User = new MiniPOS.Models.User { Name = "Ana", Roles = new[] { "blagajnik" } };
+            try
+            {
+                var master = new MiniPOS.Views.MasterView();
+                var settings = master.menuList.Single(x => x.Title == AppResources.SettingsTitle);
+                var row = (Xamarin.Forms.View)((Syncfusion.ListView.XForms.SfListView)master.FindByName("navigationDrawerList")).ItemTemplate.CreateContent();
+                row.BindingContext = settings;
+                ((Xamarin.Forms.IPageController)master).SendAppearing();
+                for (int i = 0; i < 250 && settings.Enabled; i++)
+                    await Task.Delay(20);
+                Assert.False(row.IsEnabled);
+            }
+            finally { GlobalSettings.User = null; }
+        }
+
+        [Fact]
+        public async Task The_sale_screen_refresh_shows_the_products_its_sync_brings()
+        {
+            var auth = await SignIn(Servers.SeedTenant, Servers.SeedPib, false, Servers.SeedUser, Servers.SeedPassword);
+            var (db, sync) = await Device(auth, new MiniPosService(new RequestService(), new Dialogs()), new StoreSettings { TaxNumber = Servers.SeedPib, BusinessUnitCode = Servers.SeedBusinessUnit });
+            TestPlatform.Start();
+            var vm = new MainViewModel(SaleTests.Products(db), null, null, null, null, null, sync);
+            await Finished.Run(vm.RefreshCommand);
+            Assert.NotEmpty(vm.Products);
         }
 
         [Fact]

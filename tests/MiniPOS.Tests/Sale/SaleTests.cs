@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using System.Threading.Tasks;
 using DataModel;
 using DataModel.Enums;
@@ -21,6 +23,7 @@ using MiniPOS.Infrastructure;
 using MiniPOS.Infrastructure.Repository.FiscalImpl;
 using MiniPOS.Infrastructure.Repository.Impl;
 using MiniPOS.Models;
+using MiniPOS.Resources.Texts;
 using MiniPOS.Services;
 using MiniPOS.Services.Impl;
 using MiniPOS.ViewModels;
@@ -31,6 +34,7 @@ using Rg.Plugins.Popup.Services;
 using Syncfusion.SfNumericTextBox.XForms;
 using Xamarin.Forms;
 using Xunit;
+using Finished = MiniPOS.Tests.Backend.BackendTests.Finished;
 
 namespace MiniPOS.Tests.Sale
 {
@@ -60,6 +64,23 @@ namespace MiniPOS.Tests.Sale
             return Convert.ToBase64String(cert.Export(X509ContentType.Pkcs12, "pw"));
         }
 
+        /// <summary>Runs an async void handler; the exception it ends with before it first waits, else null.</summary>
+        static Exception Raised(Action handler)
+        {
+            var outer = SynchronizationContext.Current;
+            var caught = new Caught();
+            SynchronizationContext.SetSynchronizationContext(caught);
+            try { handler(); }
+            finally { SynchronizationContext.SetSynchronizationContext(outer); }
+            return caught.Error;
+        }
+
+        sealed class Caught : SynchronizationContext
+        {
+            public Exception Error;
+            public override void Post(SendOrPostCallback d, object state) { try { d(state); } catch (Exception e) { Error = e; } }
+        }
+
         internal static ProductInSaleOrder Line(string id, float price, float qty, float discount = 0) =>
             new ProductInSaleOrder { Id = id, Code = id, Name = "Artikal " + id, UnitId = "kom", Price = price, Quantity = qty, Discount = discount, TaxRate = 21 };
 
@@ -81,6 +102,26 @@ namespace MiniPOS.Tests.Sale
             vm.RecalculateReturnMoney();
             Assert.Equal(450, vm.FinalPrice);
             Assert.Equal(50, vm.ReturnMoney);
+        }
+
+        [Fact]
+        public async Task Removing_a_line_leaves_the_discounted_total_of_the_rest_in_the_summary()
+        {
+            TestPlatform.Start();
+            var vm = new MainViewModel(null, null, null, null, null, null, null)
+            { ProductInSaleOrders = new ObservableCollection<ProductInSaleOrder> { Line("a", 100, 1, 50), Line("b", 10, 2) }, ItemIndex = 1 };
+            await Finished.Run(vm.DeleteItemInSaleOrderCommand);
+            Assert.Equal(string.Format(AppResources.ItemAdded, 1, 50f.FormatPrice()), vm.ProductInSaleOrderSummary);
+        }
+
+        [Fact]
+        public void A_deselected_product_tile_opens_nothing()
+        {
+            TestPlatform.Start();
+            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(Application.Current, typeof(App));
+            var changed = typeof(MainView).GetMethod("ProductList_SelectionChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+            var deselected = new Syncfusion.ListView.XForms.ItemSelectionChangedEventArgs(new List<object>(), new List<object> { new Product() });
+            Assert.Null(Raised(() => changed.Invoke(new MainView(), new object[] { null, deselected })));
         }
 
         internal static async Task<(DbContext, SettingsService, FiskalizacijaManager)> Fiscalizing()
@@ -156,7 +197,7 @@ namespace MiniPOS.Tests.Sale
             {
                 var page = await navigation.NavigateToPopupAsync<PopupDiscountViewModel>(new PopupDiscountInfo { DiscountType = type, TotalMoney = 200 });
                 page.FindByName<SfNumericTextBox>(type == DiscountType.Percentage ? "numPercentage" : "numMoney").Text = typed;
-                ok.Invoke(page, new object[] { null, EventArgs.Empty });
+                Assert.Null(Raised(() => ok.Invoke(page, new object[] { null, EventArgs.Empty })));
                 var open = PopupNavigation.Instance.PopupStack.Contains(page);
                 if (open)
                     await PopupNavigation.Instance.RemovePageAsync(page);
@@ -167,6 +208,39 @@ namespace MiniPOS.Tests.Sale
             Assert.True(await Closes(DiscountType.Percentage, "100"));
             Assert.False(await Closes(DiscountType.DiscountAmount, "201"));
             Assert.True(await Closes(DiscountType.DiscountAmount, "200"));
+            Assert.False(await Closes(DiscountType.DiscountAmount, "3000000000"));
+        }
+
+        [Fact]
+        public async Task The_sale_popups_show_the_stock_from_their_first_opening_and_put_back_a_quantity_above_it()
+        {
+            TestPlatform.Start();
+            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(Application.Current, typeof(App));
+            var id = Guid.NewGuid().ToString("N");
+            await ViewModelLocator.Resolve<IProductService>().UpdateStockBalanceAsync(new() { new StockBalanceItem { Id = id, ProductId = id, UnitId = "kom", Quantity = 3, UpdateType = UpdateType.Increase } });
+            var settings = ViewModelLocator.Resolve<ApplicationSettingViewModel>();
+            await settings.InitializeAsync(null);
+            (settings.IsPreventSellWhenNegative, settings.IsDisplayStockBalanceQty, settings.IsEnableStaffCannotAdjustSalePrice) = (true, true, true);
+            await Finished.Run(settings.SaveCommand);
+            var navigation = ViewModelLocator.Resolve<INavigationService>();
+            T Field<T>(object page, string name) => (T)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+
+            var add = (PopupAddSaleItemView)await navigation.NavigateToPopupAsync<PopupAddSaleItemViewModel>(Line(id, 2, 1));
+            var update = (PopupUpdateItemInSaleOrderView)await navigation.NavigateToPopupAsync<PopupUpdateItemInSaleOrderViewModel>(Line(id, 2, 1));
+            var typed = new List<object>();
+            foreach (var popup in new Rg.Plugins.Popup.Pages.PopupPage[] { add, update })
+            {
+                var quantity = Field<Syncfusion.SfNumericUpDown.XForms.SfNumericUpDown>(popup, "QuantityNumericUpDown");
+                await Finished.Run(new Command(() => quantity.Text = "5"));
+                typed.Add(quantity.Value);
+                await PopupNavigation.Instance.RemovePageAsync(popup);
+            }
+            var shown = (add.Context.ShowStockBalance, add.Context.StockBalanceQty, update.Context.ShowStockBalance, update.Context.StockBalanceQty,
+                Field<VisualElement>(update, "NumericTextBoxPrice").IsEnabled, typed[0], typed[1]);
+
+            (settings.IsPreventSellWhenNegative, settings.IsDisplayStockBalanceQty, settings.IsEnableStaffCannotAdjustSalePrice) = (false, false, false);
+            await Finished.Run(settings.SaveCommand);
+            Assert.Equal((true, 3f, true, 3f, true, (object)1f, (object)1f), shown);
         }
 
         [Fact]
