@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
@@ -128,7 +129,8 @@ namespace MiniPOS.Tests.Backend
             var auth = await SignIn(Servers.SeedTenant, Servers.SeedPib, false, Servers.SeedUser, Servers.SeedPassword);
             var (db, sync) = await Device(auth, new MiniPosService(new RequestService(), new Dialogs()), new StoreSettings { TaxNumber = Servers.SeedPib, BusinessUnitCode = Servers.SeedBusinessUnit });
             TestPlatform.Start();
-            var vm = new MainViewModel(SaleTests.Products(db), null, null, null, null, null, sync);
+            var vm = new MainViewModel(SaleTests.Products(db), null, new SettingsService(new SettingRepository(db)), null, null, null, sync)
+            { ProductInSaleOrders = new ObservableCollection<MiniPOS.Models.ProductInSaleOrder>() };
             await Finished.Run(vm.RefreshCommand);
             Assert.NotEmpty(vm.Products);
         }

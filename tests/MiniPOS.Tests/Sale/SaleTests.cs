@@ -108,8 +108,8 @@ namespace MiniPOS.Tests.Sale
         public async Task Removing_a_line_leaves_the_discounted_total_of_the_rest_in_the_summary()
         {
             TestPlatform.Start();
-            var vm = new MainViewModel(null, null, null, null, null, null, null)
-            { ProductInSaleOrders = new ObservableCollection<ProductInSaleOrder> { Line("a", 100, 1, 50), Line("b", 10, 2) }, ItemIndex = 1 };
+            var vm = ViewModelLocator.Resolve<MainViewModel>();
+            (vm.ProductInSaleOrders, vm.ItemIndex) = (new ObservableCollection<ProductInSaleOrder> { Line("a", 100, 1, 50), Line("b", 10, 2) }, 1);
             await Finished.Run(vm.DeleteItemInSaleOrderCommand);
             Assert.Equal(string.Format(AppResources.ItemAdded, 1, 50f.FormatPrice()), vm.ProductInSaleOrderSummary);
         }
