@@ -17,9 +17,8 @@ namespace MiniPOS.Models
             set
             {
                 _total = value;
-                // The int cast truncates, so a total of 0.75 gives false while 1.20 gives true;
-                // zero and negatives give false.
-                HasDiscount = (int)value > 0 ? true : false;
+                // Any total above zero, such as 0.75, gives true; zero and negatives give false.
+                HasDiscount = value > 0 ? true : false;
                 RaisePropertyChanged(() => Total);
                 RaisePropertyChanged(() => TotalStr);
             }

@@ -17,9 +17,9 @@ namespace MiniPOS.Models
             set
             {
                 _amount = value;
-                // Truncating to int means amounts under 1, such as 0.50, leave HasPayment false.
+                // Any amount above zero, such as 0.50, makes HasPayment true.
                 // It is set before Amount's notifications fire.
-                HasPayment = (int)value > 0 ? true : false;
+                HasPayment = value > 0 ? true : false;
                 RaisePropertyChanged(() => Amount);
                 RaisePropertyChanged(() => AmountStr);
             }

@@ -90,6 +90,7 @@ namespace MiniPOS.ViewModels
             }
         }
         private List<Order> _orders;
+        private Task _report = Task.CompletedTask;
         private List<ReportItem> _reportItems;
         private int _totalOrders;
         private List<Product> _products;
@@ -151,9 +152,12 @@ namespace MiniPOS.ViewModels
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    // Report generation runs on the thread pool, and IsBusy covers the whole run.
-                    Task.Run(async () =>
+                    // Report generation runs on the thread pool after the run before it, and IsBusy
+                    // covers the whole run.
+                    var previous = _report;
+                    _report = Task.Run(async () =>
                     {
+                        await previous;
                         IsBusy = true;
                         ReportPeriod = args;
                         ReportTypeHeader = GenerateReportTypeHeader.GetReportHeader(args.PeriodType, args.FromDate, args.ToDate);
@@ -345,7 +349,7 @@ namespace MiniPOS.ViewModels
         {
             // IsBusy is set before the background work starts so the screen shows busy at once.
             IsBusy = true;
-            Task.Run(async () =>
+            _report = Task.Run(async () =>
             {
                 // The default period runs from today to the start of tomorrow.
                 ReportPeriod = new SelectReportPeriod

@@ -17,8 +17,11 @@ using MiniPOS.Services;
 using MiniPOS.Services.Impl;
 using MiniPOS.ViewModels;
 using MiniPOS.ViewModels.Reports;
+using MiniPOS.Views.Reports;
 using Newtonsoft.Json;
 using PdfSharp.Pdf.IO;
+using Rg.Plugins.Popup.Services;
+using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xunit;
 using Finished = MiniPOS.Tests.Backend.BackendTests.Finished;
@@ -113,10 +116,20 @@ namespace MiniPOS.Tests.Sale
             down.Stop();
             Fiscalization.SERVICE_URL_PRODUCTION = $"http://127.0.0.1:{((IPEndPoint)down.LocalEndpoint).Port}/fs-v1";
             var bill = await Sell(db, settings, manager, PaymentMethodEnum.Cash, SaleTests.Line("a", 1.5f, 2));
+            var other = await Sell(db, settings, manager, PaymentMethodEnum.Cash, SaleTests.Line("b", 2.5f, 1));
             Fiscalization.SERVICE_URL_PRODUCTION = efi;
             Assert.True(bill.IsOffLine);
             Assert.False(string.IsNullOrEmpty(bill.Ikof));
             Assert.True(string.IsNullOrEmpty(bill.Jikr));
+
+            // one is sent from its receipt page, which then offers its storno
+            var detail = new SaleReceiptDetailViewModel(settings, manager);
+            await detail.InitializeAsync(other);
+            var buttons = ((StackLayout)new SaleReceiptDetailView { BindingContext = detail }.Content).Children.OfType<Button>().ToDictionary(x => x.Text);
+            await Finished.Run(detail.FiscalizeCommand);
+            Assert.False(string.IsNullOrEmpty(detail.Order.Jikr));
+            Assert.Equal((true, false), (buttons["Storno"].IsVisible, buttons["Fiskalizuj"].IsVisible));
+            TestPlatform.Alerts.Clear(); // its confirm
 
             var list = new SaleReceiptSummaryViewModel(orders, manager);
             await list.InitializeAsync(null);
@@ -199,6 +212,36 @@ namespace MiniPOS.Tests.Sale
             var z = await Printed(printer);
             Assert.Contains("DNEVNI IZVJESTAJ", z);
             Assert.Matches(@"Depozit +250[.,]00", z);
+
+            // a bill paid by a voucher of 0,75 with a discount, as it reaches the register's database
+            var voucher = await Sell(db, settings, manager, PaymentMethodEnum.Cash, SaleTests.Line("a", 1.5f, 1, 50));
+            voucher.Discount = 0.1f;
+            await new OrderRepository(db).UpdateAsync(voucher);
+            voucher.OrderPayments[0].PaymentType = (int)PaymentMethodEnum.Voucher;
+            await new OrderPaymentRepository(db).UpdateAsync(voucher.OrderPayments[0]);
+            var payments = new[] { ("Gotovina", 3m, true), ("Kartica", 10m, true), ("Vaucer", 0.75m, true) };
+            await vm.InitializeAsync(DateTime.Now); // the whole day, opened at the current moment
+            Assert.Equal(payments, vm.ZReportData.PaymentReports.Select(x => (x.PaymentName, x.Amount, x.HasPayment)));
+            Assert.True(vm.ZReportData.DiscountReport.HasDiscount);
+
+            // the page's rows show their tax and payment items
+            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(Application.Current, typeof(App));
+            var page = new DailySaleReportView { BindingContext = vm };
+            string[] Row(string list, object item) => ((Grid)new ContentView { BindingContext = item, Content = (View)page.FindByName<SfListView>(list).ItemTemplate.CreateContent() }.Content)
+                .Children.OfType<Label>().Select(x => x.Text).ToArray();
+            Assert.Equal(new[] { 21m, 11.36m, 2.39m, 13.75m }.Select(x => x.ToString("n2")), Row("listViewTax", vm.ZReportData.TaxReports.Single()).Skip(1));
+            Assert.Equal(new[] { "Vaucer", vm.ZReportData.PaymentReports[2].AmountStr }, Row("listViewPayment", vm.ZReportData.PaymentReports[2]));
+
+            // a period picked in its popup is built on the UI thread before the popup's OK is done
+            await Finished.Run(vm.PrintPeriodReportCommand); // "Za Period"
+            var popup = (PopupSelectDateRangeViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+            var ui = Environment.CurrentManagedThreadId;
+            var busy = new System.Collections.Generic.List<int>();
+            vm.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(vm.IsBusy) && vm.IsBusy) busy.Add(Environment.CurrentManagedThreadId); };
+            await Finished.Run(popup.OkCommand);
+            Assert.Equal(new[] { ui }, busy);
+            Assert.True(vm.IsPeriodical && !vm.IsBusy);
+            Assert.Equal(payments, vm.ZReportData.PaymentReports.Select(x => (x.PaymentName, x.Amount, x.HasPayment)));
         }
     }
 }

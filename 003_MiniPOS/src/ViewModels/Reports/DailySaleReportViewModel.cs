@@ -50,18 +50,25 @@ namespace MiniPOS.ViewModels.Reports
             MessagingCenter.Unsubscribe<SelectReportPeriod>(this, "SelectReportPeriod");
             MessagingCenter.Subscribe<SelectReportPeriod>(this, "SelectReportPeriod", (args) =>
             {
-                // Runs on a worker task, so IsBusy and the report properties are set off the UI
-                // thread.
-                Task.Run(async () =>
+                // Runs on the UI thread, so IsBusy and the report properties are set there; a
+                // failure is shown and the busy flag is cleared either way.
+                Device.BeginInvokeOnMainThread(async () =>
                 {
                     IsBusy = true;
-                    // Widens the chosen range to whole days: the start moves to midnight and the
-                    // end to 23:59:59 of the last day.
-                    args.FromDate = args.FromDate.Date;
-                    args.ToDate = new DateTime(args.ToDate.Year, args.ToDate.Month, args.ToDate.Day, 23, 59, 59);
-                    ReportPeriod = args;
-                    await GenerateZReportPeriod(args.FromDate, args.ToDate);
-                    IsPeriodical = true;
+                    try
+                    {
+                        // Widens the chosen range to whole days: the start moves to midnight and the
+                        // end to 23:59:59 of the last day.
+                        args.FromDate = args.FromDate.Date;
+                        args.ToDate = new DateTime(args.ToDate.Year, args.ToDate.Month, args.ToDate.Day, 23, 59, 59);
+                        ReportPeriod = args;
+                        await GenerateZReportPeriod(args.FromDate, args.ToDate);
+                        IsPeriodical = true;
+                    }
+                    catch (Exception e)
+                    {
+                        await DialogService.ShowAlertAsync(e.Message, AppResources.Warning, AppResources.DialogOk);
+                    }
                     IsBusy = false;
                 });
             });
@@ -517,7 +524,7 @@ namespace MiniPOS.ViewModels.Reports
         {
             EndDate = SelectDate.Date.AddHours(23).AddMinutes(59).AddSeconds(59);
 
-            var orders = await _orderService.GetOrderByPeriodAsync(SelectDate, EndDate);
+            var orders = await _orderService.GetOrderByPeriodAsync(SelectDate.Date, EndDate);
             var deposites = await _depositService.GetDepositeForDay(StoreSettings.TcrCode, SelectDate);
             var withdraw = await _depositService.GetWithdrawForDay(StoreSettings.TcrCode, SelectDate);
             var zreport = GetZReportFromOrders(orders);
@@ -620,16 +627,14 @@ namespace MiniPOS.ViewModels.Reports
 
 
             var paymentList = new System.Collections.Generic.List<DataModel.PaymentReport>();
-            // Builds one entry for each payment method value 0 to 10, then keeps only those with
-            // an amount above zero. Only CASH, CARD, CHECK, OTHER and CREDIT copy a total from the
-            // grouped payments; the other methods always keep zero and are filtered out, so their
-            // payments never reach the report.
+            // Builds one entry for each payment method value 0 to 10, each with the total of its
+            // grouped payments, then keeps only those with an amount above zero.
             for (int i = 0; i < 11; i++)
             {
                 var type = (PaymentFiskMethodType)i;
                 var paymentItem = new DataModel.PaymentReport
                 {
-                    Amount = decimal.Zero,
+                    Amount = payments.FirstOrDefault(x => x.PaymentInt == i)?.Amount ?? decimal.Zero,
                     Payment = type.ToString(),
                     PaymentInt = i
                 };

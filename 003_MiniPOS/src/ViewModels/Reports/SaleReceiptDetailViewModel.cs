@@ -368,6 +368,8 @@ namespace MiniPOS.ViewModels.Reports
                     Order.Jikr = responseFiscalize.Jikr;
                     Order.IsOffLine = false;
                     RaisePropertyChanged(() => Order);
+                    RaisePropertyChanged(() => IsOffLine);
+                    RaisePropertyChanged(() => CanStorno);
                 }
 
                 IsBusy = false;

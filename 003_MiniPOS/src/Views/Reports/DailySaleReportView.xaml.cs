@@ -38,9 +38,7 @@ namespace MiniPOS.Views.Reports
         private Grid LoadDataTemplate()
         {
             Grid grid = new Grid();
-            // Row labels bind to paths on this context, so each path must exist on whatever object
-            // this grid ends up bound to.
-            grid.BindingContext = listViewTax;
+            // Row labels bind to paths on the row's tax item, which the grid takes from its row.
             // Star widths are relative to their sum of 0.9, so the 0.15 columns each get about
             // 16.7% of the row and the 0.20 columns about 22.2%.
             grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(0.15, GridUnitType.Star) });
@@ -109,7 +107,6 @@ namespace MiniPOS.Views.Reports
             return new DataTemplate(() =>
             {
                 var itemGrid = new Grid();
-                itemGrid.BindingContext = this.FindByName("listView");
                 // Star widths are relative: 0.5, 0.15 and 0.35 sum to 1, so a 300-wide row splits
                 // into 150, 45 and 105.
                 itemGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.5, GridUnitType.Star) });
@@ -193,10 +190,7 @@ Width = (global::Xamarin.Forms.GridLength)new global::Xamarin.Forms.GridLengthTy
 }
 ;
 global::Xamarin.Forms.Internals.NameScope.SetNameScope (grid, new global::Xamarin.Forms.Internals.NameScope ());
-// The row's data context is the named payment list, not the item, so each row binds PaymentName
-// and AmountStr against that list object; FindReference returns null if no parent scope holds that
-// name.
-grid.BindingContext = FindReference ("listViewPayment");
+// The row's data context is its payment item, so PaymentName and AmountStr bind against it.
 
 var paymentNameLabel = new global::Xamarin.Forms.Label {
 HorizontalOptions = global::Xamarin.Forms.LayoutOptions.StartAndExpand,
