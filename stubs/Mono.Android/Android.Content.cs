@@ -34,7 +34,7 @@ namespace Android.Content
     {
         /// <summary>The installed app: the program's folder holds Assets/ and AndroidManifest.xml.</summary>
         internal static readonly string AppDir = AppContext.BaseDirectory;
-        static readonly XElement manifest = XElement.Load(Path.Combine(AppDir, "AndroidManifest.xml"));
+        internal static readonly XElement manifest = XElement.Load(Path.Combine(AppDir, "AndroidManifest.xml"));
         internal static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
 
         public override AssetManager Assets { get; } = new AssetManager(Path.Combine(AppDir, "Assets"));
@@ -51,6 +51,10 @@ namespace Android.Content
         {
             if (!(this is Android.App.Activity) && !intent.Flags.HasFlag(ActivityFlags.NewTask))
                 throw new Java.Lang.Throwable("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag.");
+            // Android 7 and later, for an app targeting 24 or later, as this one does.
+            var target = intent.Extras.TryGetValue(Intent.ExtraIntent, out var chosen) ? (Intent)chosen : intent;
+            if (target.Extras.TryGetValue(Intent.ExtraStream, out var stream) && stream.ToString().StartsWith("file://"))
+                throw new Java.Lang.Throwable($"android.os.FileUriExposedException: {stream} exposed beyond app through ClipData.Item.getUri()");
             Android.App.Activity.Launch(intent);
         }
 

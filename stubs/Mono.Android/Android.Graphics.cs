@@ -1,5 +1,7 @@
-// Stands in for Android.Graphics, Android.Graphics.Drawables, Android.Net and AndroidX of Mono.Android: colours, bitmaps and drawables the renderers build.
+// Stands in for Android.Graphics, Android.Graphics.Drawables, Android.Net and AndroidX of Mono.Android: colours, bitmaps and drawables the renderers build, and the file provider that shares a file.
 using System;
+using System.Linq;
+using System.Xml.Linq;
 using Android.Content;
 using Android.Content.Res;
 using Android.Views;
@@ -105,6 +107,17 @@ namespace AndroidX.AppCompat.App
 
 namespace AndroidX.Core.Content
 {
+    public class FileProvider
+    {
+        /// <summary>A content URI of a provider that the manifest declares; its paths name the app's files folder "files".</summary>
+        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
+        {
+            if (!ContextWrapper.manifest.Descendants("provider").Any(p => (string)p.Attribute(ContextWrapper.AndroidNs + "authorities") == authority))
+                throw new Java.Lang.Throwable("Couldn't find meta-data for provider with authority " + authority);
+            return Android.Net.Uri.Parse("content://" + authority + "/files/" + System.Uri.EscapeDataString(System.IO.Path.GetFileName(file.Path)));
+        }
+    }
+
     public class ContextCompat
     {
         /// <summary>The app ships no drawable resources, so every id is unknown.</summary>

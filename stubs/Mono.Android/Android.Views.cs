@@ -1,4 +1,4 @@
-// Stands in for Android.Views and Android.Widget of Mono.Android: the view members the head's renderers and splash screen set.
+// Stands in for Android.Views and Android.Widget of Mono.Android: the view members the head's renderers and splash screen set, and the text size units.
 using System;
 using Android.Content;
 using Android.Content.Res;
@@ -87,6 +87,11 @@ namespace Android.Views
     }
 }
 
+namespace Android.Util
+{
+    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
+}
+
 namespace Android.Widget
 {
     public class TextView : Android.Views.View
@@ -98,6 +103,9 @@ namespace Android.Widget
         float lineSpacingExtra, lineSpacingMultiplier = 1;
 
         public virtual void SetLineSpacing(float add, float mult) { lineSpacingExtra = add; lineSpacingMultiplier = mult; }
+
+        /// <summary>The screen has density 1, so a pixel is a scaled pixel.</summary>
+        public virtual void SetTextSize(Android.Util.ComplexUnitType unit, float size) => TextSize = size;
     }
 
     public class EditText : TextView

@@ -1,4 +1,4 @@
-// Stands in for Java.Lang, Java.IO and Java.Net of Mono.Android: the HTTP download that DownloadImageTask makes.
+// Stands in for Java.Lang, Java.IO and Java.Net of Mono.Android: the HTTP download that DownloadImageTask makes, and the file that ShareFile shares.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -22,6 +22,13 @@ namespace Java.IO
     public class IOException : Java.Lang.Throwable
     {
         public IOException(string message) : base(message) { }
+    }
+
+    public class File : Java.Lang.Object
+    {
+        public File(string pathname) { Path = pathname; }
+
+        public string Path { get; }
     }
 
     public abstract class InputStream : Java.Lang.Object

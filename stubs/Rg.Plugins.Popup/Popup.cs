@@ -16,13 +16,19 @@ namespace Rg.Plugins.Popup
         }
 
         /// <summary>
-        /// With a popup open the back press belongs to it (true, the caller pops it); else the handler runs.
+        /// With a popup open the back press belongs to it (true): the top popup is removed on the main thread
+        /// unless it handles the press itself; else the handler runs.
         /// </summary>
         public static bool SendBackPressed(Action backPressedHandler = null)
         {
-            var stack = Services.PopupNavigation.Instance.PopupStack;
-            if (stack.Count > 0)
-                return !stack[stack.Count - 1].SendBackButtonPressed();
+            var navigation = Services.PopupNavigation.Instance;
+            if (navigation.PopupStack.Count > 0)
+            {
+                var lastPage = navigation.PopupStack[navigation.PopupStack.Count - 1];
+                if (!lastPage.SendBackButtonPressed())
+                    Device.BeginInvokeOnMainThread(async () => await navigation.RemovePageAsync(lastPage));
+                return true;
+            }
             backPressedHandler?.Invoke();
             return false;
         }

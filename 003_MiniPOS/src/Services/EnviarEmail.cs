@@ -1,12 +1,20 @@
 using System;
 using System.Net;
 using System.Net.Mail;
+using System.Security.Cryptography;
+using System.Threading.Tasks;
 
 namespace MiniPOS.Services
 {
     public static class EnviarEmail
     {
-        public static async void EnviarCadastro(string Email)
+        private static string emailEnviado;
+        private static int codigoEnviado;
+
+        /// <summary>
+        /// Sends a random access code to the address; false when the mail could not be sent.
+        /// </summary>
+        public static async Task<bool> EnviarCadastro(string Email)
         {
             try
             {
@@ -27,7 +35,7 @@ namespace MiniPOS.Services
                 smtp.EnableSsl = true;
 
                 Email_.IsBodyHtml = true;
-                int chaveSeguraca = Email.Length + 10870;
+                int chaveSeguraca = RandomNumberGenerator.GetInt32(100000, 1000000);
                 string assunto = "Código de seguraça MelleVex APP";
                 string corpo = "Obrigado por se cadastrar no MelleVex App, seu código de acesso é :" + chaveSeguraca.ToString();
                 String body = "";
@@ -35,12 +43,23 @@ namespace MiniPOS.Services
                 body += "<header> <h3> " + corpo + " </h3> </header>";
                 Email_.Body = body;
 
-                smtp.Send(Email_);
+                await smtp.SendMailAsync(Email_);
+                emailEnviado = Email;
+                codigoEnviado = chaveSeguraca;
+                return true;
             }
             catch (Exception ex)
             {
-
+                return false;
             }
+        }
+
+        /// <summary>
+        /// True for the code last sent to this address.
+        /// </summary>
+        public static bool CodigoValido(string Email, int codigo)
+        {
+            return codigoEnviado != 0 && Email == emailEnviado && codigo == codigoEnviado;
         }
     }
 }

@@ -52,7 +52,7 @@ namespace MiniPOS.ViewModels
         {
             get => _businessUnitCode;
             set { _businessUnitCode = value;
-                }
+                RaisePropertyChanged(() => BusinessUnitCode); }
         }
 
 

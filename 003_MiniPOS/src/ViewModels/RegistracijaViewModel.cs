@@ -480,7 +480,7 @@ namespace MiniPOS.ViewModels
                                 InternalCode = _storeSetting.InternalCode,
                                 Email = _storeSetting.Email,
                                 Mobile = _storeSetting.Mobile,
-                                OperaterCode = _operateri.FirstOrDefault().OperaterCode,
+                                OperaterCode = _operateri?.FirstOrDefault()?.OperaterCode,
                                 Demo = _storeSetting.Demo,
                                 IsNotVatPayer = _storeSetting.IsNotVatPayer
 

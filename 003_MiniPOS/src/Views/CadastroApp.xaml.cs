@@ -84,7 +84,12 @@ namespace MiniPOS.Views
                     return;
                 }
 
-                EnviarEmail.EnviarCadastro(txtEmail.Text);
+                if (!await EnviarEmail.EnviarCadastro(txtEmail.Text))
+                {
+                    btnConfirmado.Text = "Confirmar";
+                    await DisplayAlert("Erro", "Não foi possível enviar o código para o email!", "ok");
+                    return;
+                }
 
                 await EnviarCodigo();
 
@@ -112,8 +117,7 @@ namespace MiniPOS.Views
              
                 int codigo;
                 int.TryParse(prompt.Text, out codigo);
-                int codigoConfirmado = txtEmail.Text.Length + 10870;
-                if (codigo == codigoConfirmado)
+                if (EnviarEmail.CodigoValido(txtEmail.Text, codigo))
                 {
                     Application.Current.MainPage = new NavigationView();
                 }

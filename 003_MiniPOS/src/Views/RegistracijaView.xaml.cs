@@ -35,8 +35,7 @@ namespace MiniPOS.Views
         {
             if (e.Value != null && (!(e.Value is string) || !string.IsNullOrEmpty(e.Value as string)))
             {
-                // A non-string, non-null value must be a StoreSettingDto, or this cast throws.
-                Context.SelectedTcr = (StoreSettingDto)e.Value;
+                Context.SelectedTcr = e.Value as StoreSettingDto;
             }
             else
             {

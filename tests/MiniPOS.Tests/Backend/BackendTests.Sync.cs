@@ -99,6 +99,12 @@ namespace MiniPOS.Tests.Backend
             Assert.Equal(3, await db.Set<Tax>().CountAsync());
             Assert.Equal(store.OperaterCode, (await db.Set<Operater>().ToListAsync()).Single().OperaterCode);
             Assert.Single(TestPlatform.Alerts);
+
+            (register.Demo, register.InternalCode) = (true, "K02"); // a demo register, for which the subscription has no operator
+            await Finished.Run(register.RegisterTcrCommand);
+            row = await ViewModelLocator.Resolve<ISettingsService>().GetSettingAsync(x => x.SettingType == (int)SettingType.Store);
+            store = JsonConvert.DeserializeObject<StoreSettings>(row.Data);
+            Assert.Equal((register.TcrCode, true, null), (store.TcrCode, store.Demo, store.OperaterCode));
         }
 
         [Fact]

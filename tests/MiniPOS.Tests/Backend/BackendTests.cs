@@ -4,10 +4,16 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Linq;
 using System.Threading.Tasks;
+using DataModel.DTO;
 using MiniPOS.Services;
 using MiniPOS.Services.Impl;
+using MiniPOS.Tests.Sale;
+using MiniPOS.Views;
 using PosServers;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace MiniPOS.Tests.Backend
@@ -81,6 +87,51 @@ namespace MiniPOS.Tests.Backend
             using var http = new HttpClient();
             var again = await http.PostAsync(Url + "/connect/token", new StringContent("grant_type=refresh_token&refresh_token=" + oldRefresh));
             Assert.Equal(HttpStatusCode.BadRequest, again.StatusCode);
+        }
+
+        [Fact]
+        public async Task A_sign_up_code_made_from_the_e_mail_address_does_not_open_the_app()
+        {
+            TestPlatform.Start();
+            var page = new CadastroApp();
+            Application.Current.MainPage = page;
+            typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, true);
+            page.FindByName<Entry>("txtEmail").Text = "ana@firma.me";
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (p, prompt) => prompt.SetResult(("ana@firma.me".Length + 10870).ToString()));
+            var alreadyHaveCode = typeof(CadastroApp).GetMethod("BtnCodigo_Clicked", BindingFlags.NonPublic | BindingFlags.Instance);
+            try { await Finished.Run(new Command(() => alreadyHaveCode.Invoke(page, new object[] { null, EventArgs.Empty }))); }
+            finally { MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName); }
+
+            Assert.Equal("Código de segurança é inválido!", TestPlatform.Alerts.Last());
+            Assert.Same(page, Application.Current.MainPage);
+        }
+
+        [Fact]
+        public async Task A_product_image_sent_without_a_length_is_downloaded()
+        {
+            TestPlatform.Start();
+            var server = new HttpListener();
+            var url = $"http://127.0.0.1:{FreePort()}/";
+            server.Prefixes.Add(url);
+            server.Start();
+            var image = new byte[] { 0x89, 0x50, 0x4E, 0x47 };
+            _ = Task.Run(async () =>
+            {
+                for (int i = 0; i < 2; i++) // the length is asked, then the image is read
+                {
+                    var ctx = await server.GetContextAsync();
+                    ctx.Response.SendChunked = true;
+                    ctx.Response.OutputStream.Write(image);
+                    ctx.Response.Close();
+                }
+            });
+            DownloadItem downloaded = null;
+            MessagingCenter.Subscribe<DownloadItem>(this, MiniPOS.AppSettings.Settings.ImageDonwloadCompleted, x => downloaded = x);
+            try { await DependencyService.Get<IDownloadImageService>().DownloadImage(url + "p1.png", "p1"); }
+            finally { MessagingCenter.Unsubscribe<DownloadItem>(this, MiniPOS.AppSettings.Settings.ImageDonwloadCompleted); server.Stop(); }
+
+            Assert.Equal("p1", downloaded?.Id);
+            Assert.Equal(image, downloaded.Data);
         }
     }
 }

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using DataModel;
 using DataModel.Enums;
@@ -230,6 +232,22 @@ namespace MiniPOS.Tests.Management
             Assert.Equal((true, "127.0.0.1", "9100", "Hvala"), (printer.IsNetwork, printer.IpAddress, printer.Port, printer.SaleOrderFooter));
             Assert.Equal((true, "http://127.0.0.1:1/fs-v1"), (application.IsPreventSellWhenNegative, application.EfiTaxProductionServer));
             Assert.Equal(3, (await settings.GetAllSettingsAsync()).Count());
+        }
+
+        [Fact]
+        public async Task The_exported_tables_are_shared_as_a_content_uri_of_the_app()
+        {
+            var navigation = Screen();
+            var export = ((ExportDataPopupView)await navigation.NavigateToPopupAsync<ExportDataPopupViewModel>()).Context;
+            (export.AllowExportCustomers, export.AllowExportSuppliers) = (false, false); // an empty table is read as null
+            var shared = new List<string>();
+            Action<Android.Content.Intent> chooser = intent => shared.Add(intent.ToString());
+            var unresolved = typeof(Android.App.Activity).GetEvent("Unresolved", BindingFlags.NonPublic | BindingFlags.Static);
+            unresolved.GetAddMethod(true).Invoke(null, new object[] { chooser });
+            try { await Finished.Run(export.OkCommand); }
+            finally { unresolved.GetRemoveMethod(true).Invoke(null, new object[] { chooser }); }
+
+            Assert.Contains("STREAM=content://com.studiodld.dldpos.fileprovider/files/dldpos_data.xlsx", Assert.Single(shared));
         }
 
         [Fact]

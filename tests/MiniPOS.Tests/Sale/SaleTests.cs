@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -27,10 +28,12 @@ using MiniPOS.ViewModels;
 using MiniPOS.ViewModels.Base;
 using MiniPOS.Views;
 using Newtonsoft.Json;
+using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.SfNumericTextBox.XForms;
 using Xamarin.Forms;
 using Xunit;
+using Finished = MiniPOS.Tests.Backend.BackendTests.Finished;
 
 namespace MiniPOS.Tests.Sale
 {
@@ -170,6 +173,25 @@ namespace MiniPOS.Tests.Sale
         }
 
         [Fact]
+        public async Task Back_closes_the_top_popup_only()
+        {
+            TestPlatform.Start();
+            var under = new PopupPage();
+            await PopupNavigation.Instance.PushAsync(under);
+            await PopupNavigation.Instance.PushAsync(new PopupPage());
+            try
+            {
+                new MiniPOS.Droid.MainActivity().OnBackPressed();
+                Assert.Same(under, Assert.Single(PopupNavigation.Instance.PopupStack));
+            }
+            finally
+            {
+                while (PopupNavigation.Instance.PopupStack.Count > 0)
+                    await PopupNavigation.Instance.PopAsync();
+            }
+        }
+
+        [Fact]
         public async Task A_line_discount_above_99_percent_is_cut_to_99()
         {
             TestPlatform.Start();
@@ -220,6 +242,19 @@ namespace MiniPOS.Tests.Sale
             Assert.Equal(1, transfer.BrojNoCash);
             Assert.Equal($"AB-R0001/{DateTime.Now:yy}", transfer.Notes);
             Assert.Equal(6, (await products.GetStockBalanceByProduct("a", "kom")).Quantity);
+        }
+
+        [Fact]
+        public async Task The_protection_code_screen_shows_the_business_unit_and_register_codes()
+        {
+            var (_, _, manager) = await Fiscalizing();
+            var vm = new KreirajIkofViewModel(manager) { Datum = new DateTime(2024, 5, 6, 10, 0, 0), BrojRacuna = "1", Iznos = 12.5m };
+            var changed = new List<string>();
+            vm.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            await Finished.Run(vm.KreirajIkofCommand);
+
+            Assert.Equal(("bb123bb123", "cc123cc123", 32), (vm.BusinessUnitCode, vm.TcrCode, vm.Ikof.Length));
+            Assert.Contains(nameof(vm.BusinessUnitCode), changed);
         }
 
         [Fact]

@@ -462,14 +462,14 @@ namespace MiniPOS.Services.Impl
         }
 
         /// <summary>
-        /// The returned tax number and TCR code come from the store settings, not from any order,
-        /// so they identify this device's register.
+        /// The returned business unit and TCR codes come from the store settings, not from any
+        /// order, so they identify this device's register.
         /// </summary>
         public async Task<(string,string,string)> GenerateIkofAsync(DateTime issueDateTime,string invNum,decimal total)
         {
             if(StoreSettings==null)await LoadSettings();
             var ikof = await _fiskalizacijaService.GenerateIkof(StoreSettings.TaxNumber, StoreSettings.TcrCode, issueDateTime, invNum, total); 
-            return(ikof, StoreSettings.TaxNumber, StoreSettings.TcrCode);
+            return(ikof, StoreSettings.BusinessUnitCode, StoreSettings.TcrCode);
 
         }
     }

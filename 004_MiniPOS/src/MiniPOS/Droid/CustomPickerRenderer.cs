@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
+using Android.Util;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Core.Content;
@@ -32,7 +33,7 @@ namespace MiniPOS.Droid
                 Control?.SetPadding(10, 0, 0, 10);
                 // FontSize acts as a percentage of the native text size. For example, FontSize 150
                 // turns 20px into 30px, and 100 keeps it unchanged.
-                Control.TextSize = Control.TextSize * (view.FontSize * 0.01f);
+                Control.SetTextSize(ComplexUnitType.Px, Control.TextSize * (view.FontSize * 0.01f));
 
                 var layout = new ViewGroup.MarginLayoutParams(Control.LayoutParameters);
                 layout.SetMargins(0, 0, 0, 0);

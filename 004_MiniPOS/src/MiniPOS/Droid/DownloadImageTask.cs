@@ -22,9 +22,10 @@ namespace MiniPOS.Droid
                 connection.Connect();
                 int lenghtOfFile = connection.ContentLength;
 
-                // download the file
+                // download the file; a response without a length (-1), e.g. a chunked one, is read
+                // through the default 8 KB buffer
                 InputStream input = new BufferedInputStream(url.OpenStream(),
-                        lenghtOfFile);
+                        lenghtOfFile > 0 ? lenghtOfFile : 8192);
 
                 ByteArrayOutputStream output = new ByteArrayOutputStream();
 

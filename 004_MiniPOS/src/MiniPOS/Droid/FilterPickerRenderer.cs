@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
+using Android.Util;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Core.Content;
@@ -36,7 +37,7 @@ namespace MiniPOS.Droid
                 if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     Control?.SetPadding(10, 0, 0, 10);
-                    Control.TextSize = Control.TextSize * (view.FontSize * 0.01f);
+                    Control.SetTextSize(ComplexUnitType.Px, Control.TextSize * (view.FontSize * 0.01f));
                     
                     var layout = new ViewGroup.MarginLayoutParams(Control.LayoutParameters);
                     layout.SetMargins(0, 0, 0, 0);
@@ -51,7 +52,7 @@ namespace MiniPOS.Droid
                 {
                     // Before Lollipop the factor is larger: FontSize 100 turns 20px into 24px. A
                     // 10px bottom margin and padding are kept.
-                    Control.TextSize = Control.TextSize * (view.FontSize * 0.012f);
+                    Control.SetTextSize(ComplexUnitType.Px, Control.TextSize * (view.FontSize * 0.012f));
 
                     var layout = new ViewGroup.MarginLayoutParams(Control.LayoutParameters);
                     layout.SetMargins(0, 0, 0, 10);

@@ -136,12 +136,9 @@ namespace MiniPOS.Droid
 
         public override void OnBackPressed()
         {
-            // When a popup is open, the top popup is closed. Otherwise the base back handling
-            // passed in runs.
-            if (Popup.SendBackPressed(base.OnBackPressed))
-            {
-                Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync().Wait();
-            }
+            // When a popup is open, the plugin closes the top popup. Otherwise the base back
+            // handling passed in runs.
+            Popup.SendBackPressed(base.OnBackPressed);
         }
     }
 }

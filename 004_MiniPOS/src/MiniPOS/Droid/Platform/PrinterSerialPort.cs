@@ -66,18 +66,17 @@ namespace MiniPOS.Droid.Platform
             }
             finally
             {
-                // Closing here disposes the underlying file stream while the field still holds the
-                // object. A later call reusing this instance without creating a new PrinterStream
-                // would write to a closed stream.
+                // The closed stream is dropped, so the next print opens the device again.
                 printer.Close();
+                printer = null;
             }
 
             return await tcs.Task;
         }
 
         /// <summary>
-        /// Bill printing. The serial port name is used only when no stream exists yet. Otherwise
-        /// the device chosen in Init, or in an earlier call, is kept.
+        /// Bill printing. The serial port name is used only when no stream is open yet. Otherwise
+        /// the device opened by Init is used.
         /// </summary>
         public async Task<bool> Print(string serialPortName, BillInfo billInfo)
         {
@@ -126,6 +125,7 @@ namespace MiniPOS.Droid.Platform
             finally
             {
                 printer.Close();
+                printer = null;
             }
 
             return await tcs.Task;
@@ -167,6 +167,7 @@ namespace MiniPOS.Droid.Platform
             finally
             {
                 printer.Close();
+                printer = null;
             }
 
             return await tcs.Task;
@@ -204,6 +205,7 @@ namespace MiniPOS.Droid.Platform
             finally
             {
                 printer.Close();
+                printer = null;
             }
 
             return await tcs.Task;

@@ -1,6 +1,8 @@
 using EscPos;
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -17,6 +19,16 @@ namespace MiniPOS.Droid.Platform
         protected BinaryWriter Writer { get; set; }
         protected BinaryReader Reader { get; set; }
         private int _speed = 9600;
+        // Speeds as the terminal constants B1200 to B230400.
+        private static readonly Dictionary<int, uint> Brzine = new Dictionary<int, uint>
+        {
+            { 1200, 9 }, { 2400, 11 }, { 4800, 12 }, { 9600, 13 }, { 19200, 14 }, { 38400, 15 }, { 57600, 4097 }, { 115200, 4098 }, { 230400, 4099 }
+        };
+
+        [DllImport("libc")] private static extern int tcgetattr(int fd, byte[] termios);
+        [DllImport("libc")] private static extern int cfsetspeed(byte[] termios, uint speed);
+        [DllImport("libc")] private static extern int tcsetattr(int fd, int optionalActions, byte[] termios);
+
         public PrinterStream(string printerName) :base(printerName, "windows-1250")
         {
             if (string.IsNullOrWhiteSpace(printerName))
@@ -43,6 +55,16 @@ namespace MiniPOS.Droid.Platform
 
             Writer = new BinaryWriter(pSocket);
             Reader = new BinaryReader(pSocket);
+
+            // A speed in the name is set on the serial port; without one, or on a device that is no
+            // terminal, the port keeps its own settings.
+            var termios = new byte[256];
+            int fd = (int)pSocket.SafeFileHandle.DangerousGetHandle();
+            if (printerName != null && printerName.Contains(":") && Brzine.TryGetValue(_speed, out uint brzina) && tcgetattr(fd, termios) == 0)
+            {
+                cfsetspeed(termios, brzina);
+                tcsetattr(fd, 0, termios);
+            }
         }
 
         /// <summary>

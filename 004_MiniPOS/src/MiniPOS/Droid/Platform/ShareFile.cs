@@ -44,7 +44,9 @@ namespace MiniPOS.Droid.Platform
 
             var sendIntent = new Intent(Intent.ActionSend);
             sendIntent.SetType(mimeType);
-            sendIntent.PutExtra(Intent.ExtraStream, Android.Net.Uri.Parse("file://" + filePath));
+            // A file:// URI may not leave the app from Android 7 on, so the file goes out as a
+            // content URI of the app's file provider (see AndroidManifest.xml).
+            sendIntent.PutExtra(Intent.ExtraStream, AndroidX.Core.Content.FileProvider.GetUriForFile(_context, _context.PackageName + ".fileprovider", new Java.IO.File(filePath)));
             sendIntent.PutExtra(Intent.ExtraText, message ?? string.Empty);
             sendIntent.PutExtra(Intent.ExtraSubject, title ?? string.Empty);
 
