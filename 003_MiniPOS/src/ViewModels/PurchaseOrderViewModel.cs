@@ -55,6 +55,7 @@ namespace MiniPOS.ViewModels
         private string _taxAmountStr;
         private int _listViewHeight;
         private bool _allowInputReceivedMoney = true;
+        private readonly Task _settingsLoaded;
 
         public PurchaseOrderViewModel(IPurchaseOrderService purchaseorderService,
                                       IPurchaseOrderDetailService purchaseorderDetailService,
@@ -96,9 +97,9 @@ namespace MiniPOS.ViewModels
             });
 
             // The constructor does not wait for this load. StoreSettings and PrinterSettings keep
-            // their default instances until it completes, so VAT, print options and IsChecked read
-            // before then come from those defaults.
-            Task.Run(async () =>
+            // their default instances until it completes, so VAT and print options read before
+            // then come from those defaults. InitializeAsync waits for it.
+            _settingsLoaded = Task.Run(async () =>
             {
                 await LoadSettings();
             });
@@ -428,6 +429,7 @@ namespace MiniPOS.ViewModels
             // Cleared on entry and set only when a save reaches its end, so it tells whether this
             // screen completed an order.
             App.IsOrderCompleted = false;
+            await _settingsLoaded;
 
             // If navigationData is not a PurchaseOrderInfo, the list stays empty and no supplier
             // is selected, so Validate blocks saving.
@@ -444,8 +446,7 @@ namespace MiniPOS.ViewModels
                     Suppliers = poInfo.Suppliers;
                     SelectedSupplier = poInfo.SelectedSupplier;
                 }
-                // Reads the print-copy flag from PrinterSettings as it stands now, which may still
-                // be the default instance.
+                // Reads the print-copy flag from the loaded PrinterSettings.
                 IsChecked = PrinterSettings.IsEnablePrintCopy;
             });
         }
@@ -642,9 +643,9 @@ namespace MiniPOS.ViewModels
                     if (!((PopupUpdateItemInPurchaseOrderView)sender).IsCancel)
                     {
                         ProductInPurchaseOrder updatedItem = ((PopupUpdateItemInPurchaseOrderView)sender).PopupResult;
-                        // Lines are matched by product Id, so if two lines share an Id the first
-                        // one receives the edit.
-                        var existItem = ProductInPurchaseOrders.FirstOrDefault(x => x.Id == updatedItem.Id);
+                        // The swiped line receives the edit, also when another line has the same
+                        // product.
+                        var existItem = selectedItem;
                         if (existItem != null)
                         {
                             existItem.PurchaseQuantity = updatedItem.PurchaseQuantity;

@@ -404,6 +404,7 @@ namespace MiniPOS.ViewModels
 		{
 			IsBusy = true;
 			Products = await _productService.SearchProductAsync(SearchRequest);
+			IsRefreshing = false;
 			IsBusy = false;
 		}
 
@@ -431,7 +432,10 @@ namespace MiniPOS.ViewModels
 			}
 
 			IsBusy = true;
-			Products = await _productService.SearchProductAsync(SearchRequest);
+			// The search request carries no sort, so the found products are sorted by name here:
+			// "0" ascending, "1" descending.
+			var products = await _productService.SearchProductAsync(SearchRequest);
+			Products = new ObservableCollection<Product>(NameSortValue == "0" ? products.OrderBy(x => x.Name) : products.OrderByDescending(x => x.Name));
 			IsBusy = false;
 		}
 

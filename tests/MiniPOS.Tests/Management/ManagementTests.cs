@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using DataModel;
 using DataModel.Enums;
@@ -203,6 +204,42 @@ namespace MiniPOS.Tests.Management
             vm.ScannedText = "kaf";
             await vm.SearchStockBalance();
             Assert.Equal(("Kafa", 8f), vm.StockBalances.Select(x => (x.Product.Name, x.Quantity)).Single());
+        }
+
+        [Fact]
+        public async Task Stock_in_sorts_its_products_by_name_a_refresh_stops_its_spinner_and_a_swiped_purchase_line_is_edited_alone()
+        {
+            var navigation = Screen();
+            var key = Guid.NewGuid().ToString("N").Substring(0, 8);
+            var products = ViewModelLocator.Resolve<IProductService>();
+            foreach (var (id, name) in new[] { ("1", "Kafa"), ("2", "Voda"), ("3", "Sok") })
+                await products.InsertProductAsync(new Product { Id = key + id, Code = key + id, Name = name, CategoryId = "c", UnitId = "kom" });
+            var stockIn = ViewModelLocator.Resolve<StockInViewModel>();
+            stockIn.ScannedText = key;
+            await Finished.Run(stockIn.NameSortingCommand);
+            Assert.Equal(new[] { "Kafa", "Sok", "Voda" }, stockIn.Products.Select(x => x.Name));
+            await Finished.Run(stockIn.NameSortingCommand);
+            Assert.Equal(new[] { "Voda", "Sok", "Kafa" }, stockIn.Products.Select(x => x.Name));
+            stockIn.IsRefreshing = true;
+            await Finished.Run(stockIn.RefreshCommand);
+            Assert.False(stockIn.IsRefreshing);
+
+            var lines = new ObservableCollection<ProductInPurchaseOrder>
+            {
+                new ProductInPurchaseOrder { Id = key + "3", Name = "Sok", UnitId = "kom", PurchaseQuantity = 1, PurchasePrice = 1 },
+                new ProductInPurchaseOrder { Id = key + "3", Name = "Sok", UnitId = "gaj", PurchaseQuantity = 1, PurchasePrice = 6 },
+            };
+            await navigation.NavigateToAsync<PurchaseOrderViewModel>(new PurchaseOrderInfo { ProductInPurchaseOrder = lines });
+            Top.SendAppearing();
+            var order = (PurchaseOrderViewModel)Top.BindingContext;
+            order.ItemIndex = 1;
+            _ = order.UpdateItemAsync();
+            var popup = (PopupUpdateItemInPurchaseOrderView)PopupNavigation.Instance.PopupStack.Last();
+            while (popup.CloseButtonEventHandler == null)
+                await Task.Delay(10);
+            popup.Context.ProductInPurchaseOrder.PurchaseQuantity = 4;
+            typeof(PopupUpdateItemInPurchaseOrderView).GetMethod("Ok_Clicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(popup, new object[] { null, EventArgs.Empty });
+            Assert.Equal(new[] { 1, 4 }, lines.Select(x => x.PurchaseQuantity));
         }
 
         [Fact]

@@ -39,9 +39,9 @@ namespace MiniPOS.Views.Managements
 
             supplierListView?.ResetSwipe(false);
             
-            // Loading runs off the UI thread so the page can appear at once. IsBusy is set from
-            // that background thread.
-            Task.Run(async () =>
+            // Loading is queued on the UI thread so the page can appear at once, and IsBusy and
+            // the loaded list change on that thread.
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 IsBusy = true;
 
