@@ -122,7 +122,10 @@ namespace MiniPOS.Tests.Sale
             Xamarin.Forms.Xaml.Extensions.LoadFromXaml(Application.Current, typeof(App));
             var changed = typeof(MainView).GetMethod("ProductList_SelectionChanged", BindingFlags.NonPublic | BindingFlags.Instance);
             var deselected = new Syncfusion.ListView.XForms.ItemSelectionChangedEventArgs(new List<object>(), new List<object> { new Product() });
-            Assert.Null(Raised(() => changed.Invoke(new MainView(), new object[] { null, deselected })));
+            var view = new MainView();
+            // The page's view model hears the later tests' bills, as an initialized one does.
+            ((MainViewModel)view.BindingContext).ProductInSaleOrders = new ObservableCollection<ProductInSaleOrder>();
+            Assert.Null(Raised(() => changed.Invoke(view, new object[] { null, deselected })));
         }
 
         internal static async Task<(DbContext, SettingsService, FiskalizacijaManager)> Fiscalizing()
