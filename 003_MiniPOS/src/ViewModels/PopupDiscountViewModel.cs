@@ -51,7 +51,8 @@ namespace MiniPOS.ViewModels
         {
             if (navigationData is PopupDiscountInfo popupDiscountInfo)
             {
-                PopupDiscountInfo = popupDiscountInfo;
+                // A copy: the bill keeps its discount until OK sends the new one.
+                PopupDiscountInfo = new PopupDiscountInfo { DiscountType = popupDiscountInfo.DiscountType, DiscountAmount = popupDiscountInfo.DiscountAmount, Percentage = popupDiscountInfo.Percentage, TotalMoney = popupDiscountInfo.TotalMoney };
                 IsPercentageChecked = popupDiscountInfo.DiscountType == DiscountType.Percentage;
                 IsDiscountMoneyChecked = !IsPercentageChecked;
             }

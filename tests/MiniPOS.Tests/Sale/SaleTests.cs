@@ -199,12 +199,16 @@ namespace MiniPOS.Tests.Sale
 
             async Task<bool> Closes(DiscountType type, string typed)
             {
-                var page = await navigation.NavigateToPopupAsync<PopupDiscountViewModel>(new PopupDiscountInfo { DiscountType = type, TotalMoney = 200 });
+                var bill = new PopupDiscountInfo { DiscountType = type, TotalMoney = 200 };
+                var page = await navigation.NavigateToPopupAsync<PopupDiscountViewModel>(bill);
                 page.FindByName<SfNumericTextBox>(type == DiscountType.Percentage ? "numPercentage" : "numMoney").Text = typed;
                 Assert.Null(Raised(() => ok.Invoke(page, new object[] { null, EventArgs.Empty })));
                 var open = PopupNavigation.Instance.PopupStack.Contains(page);
                 if (open)
+                {
                     await PopupNavigation.Instance.RemovePageAsync(page);
+                    Assert.Equal((0f, 0f), (bill.Percentage, bill.DiscountAmount));
+                }
                 return !open;
             }
 
