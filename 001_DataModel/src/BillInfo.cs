@@ -84,8 +84,8 @@ namespace DataModel.DTO
 namespace DataModel
 {
     /// <summary>
-    /// What a printed daily, weekly or yearly report shows; its tax lines are the report's
-    /// DTO.TaxReport rows.
+    /// What a printed daily, weekly or yearly report shows; its tax and payment lines are the
+    /// report's DTO.TaxReport and DTO.PaymentReport rows.
     /// </summary>
     public class ZReport
     {
@@ -115,14 +115,6 @@ namespace DataModel
         public decimal? OffLineTax { get; set; }
         public int Closure { get; set; }
         public List<DTO.TaxReport> TaxReport { get; set; } = new List<DTO.TaxReport>();
-        public List<PaymentReport> Payments { get; set; } = new List<PaymentReport>();
-    }
-
-    public class PaymentReport
-    {
-        public string Payment { get; set; }
-        public int? PaymentInt { get; set; }
-        public decimal Amount { get; set; }
-        public bool Cash { get; set; }
+        public List<DTO.PaymentReport> Payments { get; set; } = new List<DTO.PaymentReport>();
     }
 }

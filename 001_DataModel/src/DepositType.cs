@@ -6,8 +6,6 @@ namespace DataModel
         /// Starts at 1, so default(DepositType) is 0, which matches neither member.
         /// </summary>
         Plus = 1,
-        Minus = 2,
-        CashIn = Plus,
-        CashOut = Minus
+        Minus = 2
     }
 }

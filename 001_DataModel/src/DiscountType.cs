@@ -6,7 +6,6 @@ namespace DataModel
     public enum DiscountType
     {
         Cash = 1,
-        Percentage = 2,
-        DiscountAmount = Cash
+        Percentage = 2
     }
 }

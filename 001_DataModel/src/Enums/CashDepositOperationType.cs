@@ -6,8 +6,6 @@ namespace DataModel.Enums
         /// Zero is INITIAL, so an unset value reads as INITIAL.
         /// </summary>
         INITIAL=0,
-        WITHDRAW=1,
-        CashIn = INITIAL, Deposit = INITIAL,
-        CashOut = WITHDRAW, Withdraw = WITHDRAW
+        WITHDRAW=1
     }
 }

@@ -1,14 +1,13 @@
 namespace DataModel.Enums
 {
     /// <summary>
-    /// How the receipt printer is reached; the screens name the network and the serial kinds
-    /// in more than one way.
+    /// How the receipt printer is reached.
     /// </summary>
     public enum ConnectionType
     {
         Bluetooth = 0,
-        Network = 1, Lan = Network, Ethernet = Network,
-        SerialPort = 2, Usb = SerialPort, UsbPort = SerialPort
+        Network = 1,
+        SerialPort = 2
     }
 
     public enum TaxReportEnum

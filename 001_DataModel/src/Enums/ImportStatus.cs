@@ -8,9 +8,6 @@ namespace DataModel.Enums
         FileError = 0,
         InValidFile = 1,
         ValidationFail = 2,
-        Success = 3,
-        ExcelError = FileError,
-        InvalitExcel = InValidFile,
-        InvalitExcelData = ValidationFail
+        Success = 3
     }
 }

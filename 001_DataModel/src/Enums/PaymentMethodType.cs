@@ -19,10 +19,7 @@ namespace DataModel.Enums
         /// <summary>
         /// The only member with no comment; the numbers are used as int, so do not renumber.
         /// </summary>
-        OTHER_CASH = 10,
-
-        // nazivi na ekranima
-        Cash = BANKNOTE, MobilePay = CARD, Gift = SVOUCHER, Order = ORDER, WireTransfer = ACCOUNT, Other = OTHER_CASH
+        OTHER_CASH = 10
 
     }
 }

@@ -10,11 +10,6 @@ namespace DataModel.Enums
         PrinterSetting = 2,
         CertificateSetting = 3,
         FiscalizationSetting = 4,
-        ServerSetting = 5,
-
-        Store = StoreSetting, StoreData = StoreSetting, StoreSettings = StoreSetting,
-        Application = ApplicationSetting, ApplicationConfig = ApplicationSetting,
-        Printer = PrinterSetting, PrinterSettings = PrinterSetting,
-        Certificate = CertificateSetting, FiscalSettings = FiscalizationSetting, Server = ServerSetting
+        ServerSetting = 5
     }
 }

@@ -6,7 +6,6 @@ namespace DataModel.Enums
     public enum UpdateType
     {
         Increase = 0,
-        Descrease = 1,
-        Add = Increase
+        Descrease = 1
     }
 }

@@ -37,7 +37,7 @@ namespace MiniPOS.ViewModels
         /// </summary>
         private PopupDepositInfo _popupDepositInfo = new PopupDepositInfo()
         {
-            DepositType = DepositType.CashIn,
+            DepositType = DepositType.Plus,
             Amount = 0.0f
         };
 
@@ -94,19 +94,19 @@ namespace MiniPOS.ViewModels
         /// </summary>
         private async Task LoadApplicationSettings()
         {
-            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == (long)DataModel.Enums.SettingType.Application);
+            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == (long)DataModel.Enums.SettingType.ApplicationSetting);
             if (setting != null)
             {
                 ApplicationSettings = JsonConvert.DeserializeObject<ApplicationSettings>(setting.Data);
             }
 
-            setting = await _settingsService.GetSettingAsync(x => x.SettingType == (long)DataModel.Enums.SettingType.Store);
+            setting = await _settingsService.GetSettingAsync(x => x.SettingType == (long)DataModel.Enums.SettingType.StoreSetting);
             if (setting != null)
             {
                 StoreSettings = JsonConvert.DeserializeObject<StoreSettings>(setting.Data);
             }
 
-            var settingPrinter = await _settingsService.GetSettingAsync(x => x.SettingType == (long)DataModel.Enums.SettingType.Printer);
+            var settingPrinter = await _settingsService.GetSettingAsync(x => x.SettingType == (long)DataModel.Enums.SettingType.PrinterSetting);
             if (settingPrinter != null)
             {
                 PrinterSettings = JsonConvert.DeserializeObject<PrinterSettings>(settingPrinter.Data);
@@ -120,7 +120,7 @@ namespace MiniPOS.ViewModels
             // The amount field is pre-filled with the store's default deposit. Cash-in is the
             // preselected operation.
             PopupDepositInfo.Amount = (float)StoreSettings.DepositDefault;
-            PopupDepositInfo.DepositType = DepositType.CashIn;
+            PopupDepositInfo.DepositType = DepositType.Plus;
             IsPlusChecked = true;
             // Raised explicitly because changing Amount and DepositType on the existing object
             // does not raise PopupDepositInfo's own notification.
@@ -141,7 +141,7 @@ namespace MiniPOS.ViewModels
             // a cash-out, whatever the minus toggle says.
             var popupInfo = new PopupDepositInfo
             {
-                DepositType = IsPlusChecked ? DepositType.CashIn : DepositType.CashOut
+                DepositType = IsPlusChecked ? DepositType.Plus : DepositType.Minus
             };
 
             popupInfo.Amount = PopupDepositInfo.Amount;
@@ -197,7 +197,7 @@ namespace MiniPOS.ViewModels
                 CashAmt = (decimal)popup.Amount,
                 Pib = StoreSettings.TaxNumber,
                 TCRCode = StoreSettings.TcrCode,
-                Operation = popup.DepositType == DepositType.CashIn ? DataModel.Enums.CashDepositOperationType.CashIn : DataModel.Enums.CashDepositOperationType.CashOut,
+                Operation = popup.DepositType == DepositType.Plus ? DataModel.Enums.CashDepositOperationType.INITIAL : DataModel.Enums.CashDepositOperationType.WITHDRAW,
                 ChangeDateTime = DateTime.UtcNow.ToLocalTime()
             };
 

@@ -58,7 +58,7 @@ namespace MiniPOS.ViewModels
 
         public override async Task InitializeAsync(object navigationData)
         {
-            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Application);
+            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.ApplicationSetting);
             if (setting != null)
             {
                 _applicationSettings = JsonConvert.DeserializeObject<ApplicationSettings>(setting.Data);
@@ -69,7 +69,7 @@ namespace MiniPOS.ViewModels
         private async Task SaveAsync()
         {
             IsBusy = true;
-            await _settingsService.SaveSettingAsync(SettingType.Application, _applicationSettings);
+            await _settingsService.SaveSettingAsync(SettingType.ApplicationSetting, _applicationSettings);
             IsBusy = false;
             await DialogService.ShowAlertAsync("Podešavanja aplikacije su sačuvana", "Aplikacija", "OK");
         }

@@ -211,7 +211,7 @@ namespace MiniPOS.ViewModels
         public async Task LoadSetting()
         {
             IsBusy = true;
-            var settings = await _settingsService.GetSettingAsync(x => x.SettingType == (int)DataModel.Enums.SettingType.StoreSettings);
+            var settings = await _settingsService.GetSettingAsync(x => x.SettingType == (int)DataModel.Enums.SettingType.StoreSetting);
             if (settings != null)
             {
                 var preferences = JsonConvert.DeserializeObject<StoreSettings>(settings.Data);

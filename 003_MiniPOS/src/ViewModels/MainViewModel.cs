@@ -223,7 +223,7 @@ namespace MiniPOS.ViewModels
         private async Task LoadApplicationSettings()
         {
             var mySettings =
-                          await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Application);
+                          await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.ApplicationSetting);
 
             // A missing settings row keeps the previous object, which starts as a default
             // instance. The fields below are therefore never null.
@@ -239,7 +239,7 @@ namespace MiniPOS.ViewModels
             }
 
             var mySettings2 =
-                await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Store);
+                await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSetting);
 
             if (mySettings2 != null)
             {
@@ -247,7 +247,7 @@ namespace MiniPOS.ViewModels
             }
             
             var mySettings3 =
-                await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Printer);
+                await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.PrinterSetting);
 
             if (mySettings3 != null)
             {

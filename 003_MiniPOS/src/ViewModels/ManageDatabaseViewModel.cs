@@ -81,7 +81,7 @@ namespace MiniPOS.ViewModels
         {
             var path = Path.Combine(DbContext.LocalFilePath, ExportDataPopupViewModel.EXCEL_FILE_NAME);
             if (!File.Exists(path))
-                return ImportStatus.ExcelError;
+                return ImportStatus.FileError;
             XLWorkbook workbook;
             try
             {
@@ -89,7 +89,7 @@ namespace MiniPOS.ViewModels
             }
             catch (Exception)
             {
-                return ImportStatus.InvalitExcel;
+                return ImportStatus.InValidFile;
             }
             using (workbook)
             {
@@ -109,7 +109,7 @@ namespace MiniPOS.ViewModels
                     }).ToList();
                     var products = ReadSheet<ProductImportDto>(workbook, "Products");
                     if (products.Any(x => string.IsNullOrWhiteSpace(x.ProductCode) || string.IsNullOrWhiteSpace(x.ProductName)))
-                        return ImportStatus.InvalitExcelData;
+                        return ImportStatus.ValidationFail;
 
                     await _categoryService.ImportCategoryAsync(categories);
                     await _unitService.ImportUnitAsync(units);
@@ -130,7 +130,7 @@ namespace MiniPOS.ViewModels
                 }
                 catch (FormatException)
                 {
-                    return ImportStatus.InvalitExcelData;
+                    return ImportStatus.ValidationFail;
                 }
             }
             return ImportStatus.Success;

@@ -30,7 +30,7 @@ namespace MiniPOS.ViewModels
 
         public async Task LoadSetting()
         {
-            var settings = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Store);
+            var settings = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSetting);
             if (settings != null)
             {
                 StoreSettings = JsonConvert.DeserializeObject<StoreSettings>(settings.Data);

@@ -13,7 +13,7 @@ namespace MiniPOS.ViewModels
     /// </summary>
     public class PopupDiscountViewModel : ViewModelBase
     {
-        PopupDiscountInfo _popupDiscountInfo = new PopupDiscountInfo { DiscountType = DiscountType.DiscountAmount };
+        PopupDiscountInfo _popupDiscountInfo = new PopupDiscountInfo { DiscountType = DiscountType.Cash };
         bool _isPercentageChecked;
         bool _isDiscountMoneyChecked;
 
@@ -63,7 +63,7 @@ namespace MiniPOS.ViewModels
         {
             MessagingCenter.Send(new PopupDiscountInfo()
             {
-                DiscountType = IsPercentageChecked ? DiscountType.Percentage : DiscountType.DiscountAmount,
+                DiscountType = IsPercentageChecked ? DiscountType.Percentage : DiscountType.Cash,
                 DiscountAmount = PopupDiscountInfo.DiscountAmount,
                 Percentage = PopupDiscountInfo.Percentage,
                 TotalMoney = PopupDiscountInfo.TotalMoney

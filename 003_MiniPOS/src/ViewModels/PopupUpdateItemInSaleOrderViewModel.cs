@@ -42,7 +42,7 @@ namespace MiniPOS.ViewModels
         {
             // Only the application-config setting is used. When none exists, the default instance
             // stays.
-            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.ApplicationConfig);
+            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.ApplicationSetting);
             if(setting  != null)
             {
                 ApplicationSettings = JsonConvert.DeserializeObject<ApplicationSettings>(setting.Data);

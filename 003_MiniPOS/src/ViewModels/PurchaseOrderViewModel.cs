@@ -49,7 +49,7 @@ namespace MiniPOS.ViewModels
         
         PopupDiscountInfo _popupDiscountInfo = new PopupDiscountInfo()
         {
-            DiscountType = DiscountType.DiscountAmount
+            DiscountType = DiscountType.Cash
         };
         private float _finalPrice;
         private string _taxAmountStr;
@@ -460,8 +460,8 @@ namespace MiniPOS.ViewModels
             {
                 // The first stored record of each setting type wins, and its Data is JSON. If a
                 // record is missing, the default instance stays in place.
-                var settings = dbSettings.FirstOrDefault(x => x.SettingType == (int)SettingType.StoreSettings);
-                var fiscalSettings = dbSettings.FirstOrDefault(x => x.SettingType == (int)SettingType.PrinterSettings);
+                var settings = dbSettings.FirstOrDefault(x => x.SettingType == (int)SettingType.StoreSetting);
+                var fiscalSettings = dbSettings.FirstOrDefault(x => x.SettingType == (int)SettingType.PrinterSetting);
 
                 if (settings != null)
                 {
@@ -573,7 +573,7 @@ namespace MiniPOS.ViewModels
                 ProductId = x.Id,
                 UnitId = x.UnitId,
                 Quantity = x.PurchaseQuantity,
-                UpdateType = UpdateType.Add
+                UpdateType = UpdateType.Increase
             }).ToList();
             // Stock rises by each line's purchase quantity in that line's unit. A product listed
             // twice produces two additions.
@@ -752,7 +752,7 @@ namespace MiniPOS.ViewModels
 
             // LAN and USB each return after one attempt. Any other connection type falls through
             // to Bluetooth.
-            if (PrinterSettings.ConnectionType == ConnectionType.Lan)
+            if (PrinterSettings.ConnectionType == ConnectionType.Network)
             {
                 var printer = DependencyService.Get<IPrinterNetwork>();
                 var success = await printer.Print(PrinterSettings.IpAddress, PrinterSettings.Port, sampleBillInfo);
@@ -762,7 +762,7 @@ namespace MiniPOS.ViewModels
                 }
                 return;
             }
-            else if (PrinterSettings.ConnectionType == ConnectionType.Usb)
+            else if (PrinterSettings.ConnectionType == ConnectionType.SerialPort)
             {
                 var printer = DependencyService.Get<IPrinterSerialPort>();
                 var success = await printer.Print(PrinterSettings.DefaultDevice, sampleBillInfo);

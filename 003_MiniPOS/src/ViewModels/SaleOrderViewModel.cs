@@ -56,7 +56,7 @@ namespace MiniPOS.ViewModels
 
         PopupDiscountInfo _popupDiscountInfo = new PopupDiscountInfo()
         {
-            DiscountType = DiscountType.DiscountAmount
+            DiscountType = DiscountType.Cash
         };
 
         public SaleOrderViewModel(IOrderService orderService,
@@ -250,12 +250,12 @@ namespace MiniPOS.ViewModels
 
         async Task LoadSettings()
         {
-            var store = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Store);
+            var store = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSetting);
             if (store != null)
             {
                 StoreSettings = JsonConvert.DeserializeObject<StoreSettings>(store.Data);
             }
-            var printer = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Printer);
+            var printer = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.PrinterSetting);
             if (printer != null)
             {
                 PrinterSettings = JsonConvert.DeserializeObject<PrinterSettings>(printer.Data);

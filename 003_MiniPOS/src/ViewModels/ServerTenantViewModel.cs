@@ -195,7 +195,7 @@ namespace MiniPOS.ViewModels
             // When no server row exists, nothing is persisted and only the in-memory state is
             // reset.
             var novi = false;
-            var postojeci = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Server);
+            var postojeci = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.ServerSetting);
 
             if (postojeci != null)
             {
@@ -209,7 +209,7 @@ namespace MiniPOS.ViewModels
                 var setting = new Setting()
                 {
                     Id = novi ? Generator.GenerateKey() : postojeci.Id,
-                    SettingType = (int)SettingType.Server,
+                    SettingType = (int)SettingType.ServerSetting,
                     Data = JsonSerializer.Serialize(serverSetting)
                 };
 
@@ -297,7 +297,7 @@ namespace MiniPOS.ViewModels
         private async Task SaveServerSetting(ServerTenantSetting serverSetting)
         {
             var novi = false;
-            var postojeci = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Server);
+            var postojeci = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.ServerSetting);
             if (postojeci == null)
             {
                 novi = true;
@@ -310,7 +310,7 @@ namespace MiniPOS.ViewModels
             var setting = new Setting()
             {
                 Id = novi ? Generator.GenerateKey() : postojeci.Id,
-                SettingType = (int)SettingType.Server,
+                SettingType = (int)SettingType.ServerSetting,
                 Data = JsonSerializer.Serialize(serverSetting)
             };
             if (novi)

@@ -33,7 +33,7 @@ namespace MiniPOS.ViewModels
         public override async Task InitializeAsync(object navigationData)
         {
             IsBusy = true;
-            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Store);
+            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSetting);
             if (setting != null)
             {
                 StoreSettings = JsonConvert.DeserializeObject<StoreSettings>(setting.Data);
@@ -50,7 +50,7 @@ namespace MiniPOS.ViewModels
         private async Task SaveAsync()
         {
             IsBusy = true;
-            await _settingsService.SaveSettingAsync(SettingType.Store, StoreSettings);
+            await _settingsService.SaveSettingAsync(SettingType.StoreSetting, StoreSettings);
             MessagingCenter.Send<string>("", Settings.StoreSettingView);
             MessagingCenter.Send<string>("", "StoreLogoChanged");
             IsBusy = false;

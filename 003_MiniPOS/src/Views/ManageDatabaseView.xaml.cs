@@ -40,13 +40,13 @@ namespace MiniPOS.Views
 			string message = string.Empty;
 			switch (status)
 			{
-				case ImportStatus.ExcelError:
+				case ImportStatus.FileError:
 					message = AppResources.ExcelError;
 					break;
-				case ImportStatus.InvalitExcel:
+				case ImportStatus.InValidFile:
 					message = AppResources.InvalidExcelFile;
 					break;
-				case ImportStatus.InvalitExcelData:
+				case ImportStatus.ValidationFail:
 					message = AppResources.ExcelValidationFail;
 					break;
 				// Any status not listed above is reported as success, under the info title.

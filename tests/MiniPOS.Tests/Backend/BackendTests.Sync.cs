@@ -35,7 +35,7 @@ namespace MiniPOS.Tests.Backend
             DbContext.LocalFilePath = Directory.CreateTempSubdirectory("device").FullName;
             var db = new DbContext();
             var settings = new SettingsService(new SettingRepository(db));
-            await settings.InsertSettingAsync(new Setting { Id = Generator.GenerateKey(), SettingType = (int)SettingType.Store, Data = JsonConvert.SerializeObject(store) });
+            await settings.InsertSettingAsync(new Setting { Id = Generator.GenerateKey(), SettingType = (int)SettingType.StoreSetting, Data = JsonConvert.SerializeObject(store) });
             Preferences.Set(SystemConstant.LastedSyncKey, DateTime.Now.AddYears(-10));
             var mapper = new MapperConfiguration(cfg => cfg.AddProfile(new Automap.AutomapperProfilePos())).CreateMapper();
             return (db, new SyncDataManager(miniPos, db, settings, auth, mapper));
@@ -87,7 +87,7 @@ namespace MiniPOS.Tests.Backend
             register.Pib = Servers.SeedPib;
             await Finished.Run(register.GetTcrSettingCommand);
             await Finished.Run(register.GetTcrSettingCommand);
-            var row = await ViewModelLocator.Resolve<ISettingsService>().GetSettingAsync(x => x.SettingType == (int)SettingType.Store);
+            var row = await ViewModelLocator.Resolve<ISettingsService>().GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSetting);
             var store = JsonConvert.DeserializeObject<StoreSettings>(row.Data);
             Assert.Equal((Servers.SeedPib, Servers.SeedBusinessUnit, "K01", register.TcrCode), (store.TaxNumber, store.BusinessUnitCode, store.InternalCode, store.TcrCode));
             Assert.NotNull(await ViewModelLocator.Resolve<IFiscalSettingsRepository>().GetByTcr(Servers.SeedPib, store.TcrCode));
@@ -104,7 +104,7 @@ namespace MiniPOS.Tests.Backend
 
             (register.Demo, register.InternalCode) = (true, "K02"); // a demo register, for which the subscription has no operator
             await Finished.Run(register.RegisterTcrCommand);
-            row = await ViewModelLocator.Resolve<ISettingsService>().GetSettingAsync(x => x.SettingType == (int)SettingType.Store);
+            row = await ViewModelLocator.Resolve<ISettingsService>().GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSetting);
             store = JsonConvert.DeserializeObject<StoreSettings>(row.Data);
             Assert.Equal((register.TcrCode, true, null), (store.TcrCode, store.Demo, store.OperaterCode));
         }

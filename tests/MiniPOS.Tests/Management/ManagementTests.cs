@@ -262,7 +262,7 @@ namespace MiniPOS.Tests.Management
             DbContext.LocalFilePath = Directory.CreateTempSubdirectory("dldpos").FullName;
             TestPlatform.Start();
             var settings = new SettingsService(new SettingRepository(new DbContext()));
-            await settings.InsertSettingAsync(new Setting { Id = "s0", SettingType = (int)SettingType.Store, Data = JsonConvert.SerializeObject(new StoreSettings { TaxNumber = "12345678" }) });
+            await settings.InsertSettingAsync(new Setting { Id = "s0", SettingType = (int)SettingType.StoreSetting, Data = JsonConvert.SerializeObject(new StoreSettings { TaxNumber = "12345678" }) });
 
             var store = new StoreSettingViewModel(settings);
             await store.InitializeAsync(null);

@@ -53,7 +53,7 @@ namespace MiniPOS.Tests.Sale
             var printer = new TcpListener(IPAddress.Loopback, 0);
             printer.Start();
             var setting = new PrinterSettings { ConnectionType = ConnectionType.Network, IpAddress = "127.0.0.1", Port = ((IPEndPoint)printer.LocalEndpoint).Port.ToString() };
-            await settings.InsertSettingAsync(new Setting { Id = "s2", SettingType = (int)SettingType.Printer, Data = JsonConvert.SerializeObject(setting) });
+            await settings.InsertSettingAsync(new Setting { Id = "s2", SettingType = (int)SettingType.PrinterSetting, Data = JsonConvert.SerializeObject(setting) });
             return printer;
         }
 

@@ -99,7 +99,7 @@ namespace MiniPOS.Tests.Sale
             Assert.Equal(441, vm.FinalPrice, 2);
             Assert.Equal(59, vm.ReturnMoney, 2);
 
-            vm.PopupDiscountInfo = new PopupDiscountInfo { DiscountType = DiscountType.DiscountAmount, DiscountAmount = 40 };
+            vm.PopupDiscountInfo = new PopupDiscountInfo { DiscountType = DiscountType.Cash, DiscountAmount = 40 };
             vm.RecalculateReturnMoney();
             Assert.Equal(450, vm.FinalPrice);
             Assert.Equal(50, vm.ReturnMoney);
@@ -138,7 +138,7 @@ namespace MiniPOS.Tests.Sale
 
             var settings = new SettingsService(new SettingRepository(db));
             var store = new StoreSettings { TaxNumber = Pib, TcrCode = "cc123cc123", BusinessUnitCode = "bb123bb123", InternalCode = "AB", CompanyName = "Test d.o.o." };
-            await settings.InsertSettingAsync(new Setting { Id = "s0", SettingType = (int)SettingType.Store, Data = JsonConvert.SerializeObject(store) });
+            await settings.InsertSettingAsync(new Setting { Id = "s0", SettingType = (int)SettingType.StoreSetting, Data = JsonConvert.SerializeObject(store) });
             var fiscalSettings = new FiscalSettingsRepository(settings);
             await fiscalSettings.Add(new FiscalSettings("bb123bb123", "oo123oo123", "cc123cc123", Pib) { SoftwareCode = "ss123ss123" });
             for (int i = 0; i < 100 && (await fiscalSettings.GetSettings()).Count == 0; i++)
@@ -214,9 +214,9 @@ namespace MiniPOS.Tests.Sale
 
             Assert.False(await Closes(DiscountType.Percentage, "101"));
             Assert.True(await Closes(DiscountType.Percentage, "100"));
-            Assert.False(await Closes(DiscountType.DiscountAmount, "201"));
-            Assert.True(await Closes(DiscountType.DiscountAmount, "200"));
-            Assert.False(await Closes(DiscountType.DiscountAmount, "3000000000"));
+            Assert.False(await Closes(DiscountType.Cash, "201"));
+            Assert.True(await Closes(DiscountType.Cash, "200"));
+            Assert.False(await Closes(DiscountType.Cash, "3000000000"));
         }
 
         [Fact]
@@ -342,7 +342,7 @@ namespace MiniPOS.Tests.Sale
         {
             var (db, settings, manager) = await Fiscalizing();
             var deposits = new DepositRepository(db);
-            await deposits.AddAsync(new Deposit { Id = "d0", TCRCode = "aa111aa111", CashAmt = 100, Operation = CashDepositOperationType.CashIn, ChangeDateTime = DateTime.Today.AddSeconds(1) }); // another register's
+            await deposits.AddAsync(new Deposit { Id = "d0", TCRCode = "aa111aa111", CashAmt = 100, Operation = CashDepositOperationType.INITIAL, ChangeDateTime = DateTime.Today.AddSeconds(1) }); // another register's
             var vm = new AddDepositViewModel(manager, settings);
             await vm.InitializeAsync(null);
             vm.PopupDepositInfo.Amount = 250;
@@ -350,7 +350,7 @@ namespace MiniPOS.Tests.Sale
 
             var deposit = (await deposits.GetAsync(x => x.TCRCode == "cc123cc123")).Single();
             Assert.Equal(250, deposit.CashAmt);
-            Assert.Equal(CashDepositOperationType.CashIn, deposit.Operation);
+            Assert.Equal(CashDepositOperationType.INITIAL, deposit.Operation);
             Assert.False(string.IsNullOrEmpty(deposit.Description));
             Assert.Equal(100, (await deposits.GetAsync(x => x.TCRCode == "aa111aa111")).Single().CashAmt);
         }
@@ -363,7 +363,7 @@ namespace MiniPOS.Tests.Sale
             var rows = new SettingRepository(db);
             async Task Saved(Func<Setting, bool> row)
             {
-                for (int i = 0; i < 100 && !(await rows.GetAsync(x => x.SettingType == (int)SettingType.FiscalSettings)).Any(row); i++)
+                for (int i = 0; i < 100 && !(await rows.GetAsync(x => x.SettingType == (int)SettingType.FiscalizationSetting)).Any(row); i++)
                     await Task.Delay(20); // the repository saves in the background
             }
 
@@ -371,7 +371,7 @@ namespace MiniPOS.Tests.Sale
             await Saved(x => x.Data == "null");
             await fiscal.Add(new FiscalSettings("bb123bb123", "oo123oo123", "dd456dd456", Pib));
             await Saved(x => x.Data.Contains("dd456dd456"));
-            Assert.Single(await rows.GetAsync(x => x.SettingType == (int)SettingType.FiscalSettings));
+            Assert.Single(await rows.GetAsync(x => x.SettingType == (int)SettingType.FiscalizationSetting));
         }
 
         [Fact]

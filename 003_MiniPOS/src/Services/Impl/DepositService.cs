@@ -35,7 +35,7 @@ namespace MiniPOS.Services.Impl
 
             // Only the most recent deposit of the day is used, so a later entry replaces earlier
             // ones; no match gives zero.
-            var entitet = (await _depositRepository.GetAsync(x => x.ChangeDateTime >= danas && x.ChangeDateTime < sutra)).Where(x => x.TCRCode == tcrCode).OrderByDescending(x=> x.ChangeDateTime).Where(x => x.Operation== CashDepositOperationType.Deposit).FirstOrDefault();
+            var entitet = (await _depositRepository.GetAsync(x => x.ChangeDateTime >= danas && x.ChangeDateTime < sutra)).Where(x => x.TCRCode == tcrCode).OrderByDescending(x=> x.ChangeDateTime).Where(x => x.Operation== CashDepositOperationType.INITIAL).FirstOrDefault();
             return entitet != null ? entitet.CashAmt : decimal.Zero;
         }
         public async Task<decimal> GetWithdrawForDay(string tcrCode, DateTime? datum)
@@ -45,7 +45,7 @@ namespace MiniPOS.Services.Impl
             var sutra = danas.AddHours(24).AddSeconds(-1);
 
             // All withdrawals of the day for this register are added up; none gives zero.
-            var entitet = (await _depositRepository.GetAsync(x => x.ChangeDateTime >= danas && x.ChangeDateTime < sutra)).Where(x => x.TCRCode == tcrCode).Where(x => x.Operation == CashDepositOperationType.Withdraw).Sum(x => x.CashAmt);
+            var entitet = (await _depositRepository.GetAsync(x => x.ChangeDateTime >= danas && x.ChangeDateTime < sutra)).Where(x => x.TCRCode == tcrCode).Where(x => x.Operation == CashDepositOperationType.WITHDRAW).Sum(x => x.CashAmt);
             return entitet;
         }
 

@@ -46,7 +46,7 @@ namespace MiniPOS.Services.Impl
 
         private async Task LoadSettings()
         {
-            var settings = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.StoreData);
+            var settings = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSetting);
             // This throws if no StoreData setting exists, because settings would be null.
             StoreSettings = JsonConvert.DeserializeObject<DataModel.StoreSettings>(settings.Data);
         }
@@ -212,18 +212,18 @@ namespace MiniPOS.Services.Impl
             foreach (var item in bill.BillPayments)
             {
                 var tipPlacanja = (PaymentMethodType)item.PaymentType;
-                if (tipPlacanja == PaymentMethodType.Cash || tipPlacanja == PaymentMethodType.Other || tipPlacanja == PaymentMethodType.Gift || tipPlacanja == PaymentMethodType.MobilePay)
+                if (tipPlacanja == PaymentMethodType.BANKNOTE || tipPlacanja == PaymentMethodType.OTHER_CASH || tipPlacanja == PaymentMethodType.SVOUCHER || tipPlacanja == PaymentMethodType.CARD)
                 {
                     cashInvoice = true;
                 }
                 else
                 {
                     cashInvoice = false;
-                    if (tipPlacanja == PaymentMethodType.WireTransfer)
+                    if (tipPlacanja == PaymentMethodType.ACCOUNT)
                     {
                         isFaktura = true;
                     }
-                    if (tipPlacanja == PaymentMethodType.Order)
+                    if (tipPlacanja == PaymentMethodType.ORDER)
                     {
                         isOrder = true;
                     }
@@ -309,14 +309,14 @@ namespace MiniPOS.Services.Impl
             foreach (var item in racun.OrderPayments)
             {
                 var tipPlacanja = (PaymentMethodType)item.PaymentType;
-                if (tipPlacanja == PaymentMethodType.Cash || tipPlacanja == PaymentMethodType.Other || tipPlacanja == PaymentMethodType.Gift || tipPlacanja == PaymentMethodType.MobilePay)
+                if (tipPlacanja == PaymentMethodType.BANKNOTE || tipPlacanja == PaymentMethodType.OTHER_CASH || tipPlacanja == PaymentMethodType.SVOUCHER || tipPlacanja == PaymentMethodType.CARD)
                 {
                     cashInvoice = true;
                 }
                 else
                 {
                     cashInvoice = false;
-                    if (tipPlacanja == PaymentMethodType.WireTransfer)
+                    if (tipPlacanja == PaymentMethodType.ACCOUNT)
                     {
                         isFaktura = true;
                     }

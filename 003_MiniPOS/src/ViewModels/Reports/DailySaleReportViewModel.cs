@@ -106,14 +106,14 @@ namespace MiniPOS.ViewModels.Reports
 
         private async Task LoadSettings()
         {
-            var storeSetting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSettings);
+            var storeSetting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSetting);
 
             if (storeSetting != null)
             {
                 StoreSettings = JsonConvert.DeserializeObject<StoreSettings>(storeSetting.Data);
             }
 
-            var printerSetting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.PrinterSettings);
+            var printerSetting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.PrinterSetting);
 
             if (printerSetting != null)
             {
@@ -281,7 +281,7 @@ namespace MiniPOS.ViewModels.Reports
                     Total = x.Total
                 })
                     .ToList(),
-                Payments = zreport.Payments.Select(x => new DataModel.PaymentReport()
+                Payments = zreport.Payments.Select(x => new DataModel.DTO.PaymentReport()
                 {
                     Amount = x.Amount,
                     Payment = x.Payment,
@@ -445,7 +445,7 @@ namespace MiniPOS.ViewModels.Reports
             IsBusy = true;
 
 
-            if (PrinterSettings.ConnectionType == ConnectionType.Ethernet)
+            if (PrinterSettings.ConnectionType == ConnectionType.Network)
             {
                 var printer = DependencyService.Get<IPrinterNetwork>();
 
@@ -463,7 +463,7 @@ namespace MiniPOS.ViewModels.Reports
                 IsBusy = false;
                 return;
             }
-            if (PrinterSettings.ConnectionType == ConnectionType.UsbPort)
+            if (PrinterSettings.ConnectionType == ConnectionType.SerialPort)
             {
                 var printer = DependencyService.Get<IPrinterSerialPort>();
 
@@ -626,13 +626,13 @@ namespace MiniPOS.ViewModels.Reports
                     }).ToList();
 
 
-            var paymentList = new System.Collections.Generic.List<DataModel.PaymentReport>();
+            var paymentList = new System.Collections.Generic.List<DataModel.DTO.PaymentReport>();
             // Builds one entry for each payment method value 0 to 10, each with the total of its
             // grouped payments, then keeps only those with an amount above zero.
             for (int i = 0; i < 11; i++)
             {
                 var type = (PaymentFiskMethodType)i;
-                var paymentItem = new DataModel.PaymentReport
+                var paymentItem = new DataModel.DTO.PaymentReport
                 {
                     Amount = payments.FirstOrDefault(x => x.PaymentInt == i)?.Amount ?? decimal.Zero,
                     Payment = type.ToString(),

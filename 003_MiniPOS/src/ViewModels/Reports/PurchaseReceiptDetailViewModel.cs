@@ -48,8 +48,8 @@ namespace MiniPOS.ViewModels.Reports
                 PurchaseOrder = purchaseOrder;
 
             var dbSettings = await _settingsService.GetAllSettingsAsync();
-            var settings = dbSettings?.FirstOrDefault(x => x.SettingType == (int)SettingType.StoreSettings);
-            var printerSettings = dbSettings?.FirstOrDefault(x => x.SettingType == (int)SettingType.PrinterSettings);
+            var settings = dbSettings?.FirstOrDefault(x => x.SettingType == (int)SettingType.StoreSetting);
+            var printerSettings = dbSettings?.FirstOrDefault(x => x.SettingType == (int)SettingType.PrinterSetting);
             if (settings != null)
                 StoreSettings = JsonConvert.DeserializeObject<StoreSettings>(settings.Data);
             if (printerSettings != null)
@@ -88,14 +88,14 @@ namespace MiniPOS.ViewModels.Reports
                 PrinterSettings = PrinterSettings
             };
 
-            if (PrinterSettings.ConnectionType == ConnectionType.Lan)
+            if (PrinterSettings.ConnectionType == ConnectionType.Network)
             {
                 var printer = DependencyService.Get<IPrinterNetwork>();
                 if (!await printer.Print(PrinterSettings.IpAddress, PrinterSettings.Port, sampleBillInfo))
                     await DialogService.ShowAlertAsync($"Nije moguće štampati, greška {printer.Greska}", "Greška kod štampe", "Ok");
                 return;
             }
-            if (PrinterSettings.ConnectionType == ConnectionType.Usb)
+            if (PrinterSettings.ConnectionType == ConnectionType.SerialPort)
             {
                 var printer = DependencyService.Get<IPrinterSerialPort>();
                 if (!await printer.Print(PrinterSettings.DefaultDevice, sampleBillInfo))

@@ -126,8 +126,8 @@ namespace MiniPOS.ViewModels.Reports
             var settings = await _settingsService.GetAllSettingsAsync();
             if (settings != null)
             {
-                var storeSettings = settings.FirstOrDefault(x => x.SettingType == (int)SettingType.StoreSettings);
-                var printerSettings = settings.FirstOrDefault(x => x.SettingType == (int)SettingType.PrinterSettings);
+                var storeSettings = settings.FirstOrDefault(x => x.SettingType == (int)SettingType.StoreSetting);
+                var printerSettings = settings.FirstOrDefault(x => x.SettingType == (int)SettingType.PrinterSetting);
 
                 if (storeSettings != null)
                 {

@@ -42,7 +42,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
         /// </summary>
         private async Task<Sertifikat> LoadSettings()
         {
-            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Certificate);
+            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.CertificateSetting);
             if (exists != null)
             {
                 _isSettingExists = true;
@@ -106,7 +106,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
 
             // Checks the store again before writing, so this works even if LoadSettings has not
             // run on this instance.
-            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.Certificate);
+            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.CertificateSetting);
             if (exists != null)
             {
                 _settingId = exists.Id;
@@ -116,7 +116,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
             var setting = new Setting
             {
                 Id = Generator.GenerateKey(),
-                SettingType = (int)SettingType.Certificate,
+                SettingType = (int)SettingType.CertificateSetting,
                 Data = JsonSerializer.Serialize<Sertifikat>(sertifikat)
             };
 

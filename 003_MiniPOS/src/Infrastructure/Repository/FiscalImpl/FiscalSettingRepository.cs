@@ -46,7 +46,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
 
         private async Task<FiscalSettings> LoadSettings()
         {
-            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.FiscalSettings);
+            var exists = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.FiscalizationSetting);
             if (exists != null)
             {
                 _isSettingExists = true;
@@ -90,7 +90,7 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
             var setting = new Setting
             {
                 Id = Generator.GenerateKey(),
-                SettingType = (int)SettingType.FiscalSettings,
+                SettingType = (int)SettingType.FiscalizationSetting,
                 Data = JsonSerializer.Serialize<FiscalSettings>(fiscalSettings)
             };
 
