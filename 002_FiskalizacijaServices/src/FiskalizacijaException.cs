@@ -20,8 +20,3 @@ namespace Fiskalizacija
         public FiskalizacijaValidtionException(string message) : base(message) { }
     }
 }
-
-namespace Fiskalizacija.Accessors { internal static class Prostor { } }
-namespace Fiskalizacija.Extensions { internal static class Prostor { } }
-namespace Fiskalizacija.Helpers { internal static class Prostor { } }
-namespace Fiskalizacija.AppSettings { public static class Settings { } }

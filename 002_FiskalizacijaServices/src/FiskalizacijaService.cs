@@ -63,7 +63,7 @@ namespace Fiskalizacija.Services
             string URL_EFI = Fiscalization.SERVICE_URL_PRODUCTION;
             if (demo)
             {
-                URL_EFI = "https://efitest.tax.gov.me/fs-v1";
+                URL_EFI = Fiscalization.SERVICE_URL_TEST;
             }
 
             fs.Endpoint.Address = new System.ServiceModel.EndpointAddress(URL_EFI);
@@ -112,8 +112,7 @@ namespace Fiskalizacija.Services
             SubseqDelivTypeSType? delivType = null;
 
             var now = DateTime.Now;
-            var razlikaVremena = 0.0;
-            razlikaVremena = (double)(deposit.ChangeDateTime - now).TotalDays;
+            var razlikaVremena = (deposit.ChangeDateTime - now).TotalDays;
 
             if (Math.Abs(razlikaVremena) > 1)
             {
@@ -135,15 +134,15 @@ namespace Fiskalizacija.Services
                 depos = DepositMinus(deposit.Amount, deposit.ChangeDateTime, deposit.Pib, deposit.TCRCode);
             }
 
-            var resp1 = await Fiscalization.RegisterCasheDepositAsync(depos, _certificate, Setup, delivType, Settings.Demo ?? false);
+            var efiResponse = await Fiscalization.RegisterCasheDepositAsync(depos, _certificate, Setup, delivType, Settings.Demo ?? false);
 
-            deposit.Fcdc = resp1.FCDC;
+            deposit.Fcdc = efiResponse.FCDC;
             deposit.ChangeDateTime = depos.ChangeDateTime;
 
             var resp = new FiscalDepositOutput
             {
                 ChangeDateTime = depos.ChangeDateTime,
-                FCDC = resp1.FCDC,
+                FCDC = efiResponse.FCDC,
                 Fiscalized = true,
             };
 
@@ -167,14 +166,14 @@ namespace Fiskalizacija.Services
             if (deposit.Amount > 0) deposit.Amount = -deposit.Amount;
 
             var depos = DepositMinus(deposit.Amount, deposit.ChangeDateTime, deposit.Pib, deposit.TCRCode);
-            var resp1 = await Fiscalization.RegisterCasheDepositAsync(depos, _certificate, Setup, delivType, Settings.Demo ?? false);
+            var efiResponse = await Fiscalization.RegisterCasheDepositAsync(depos, _certificate, Setup, delivType, Settings.Demo ?? false);
 
-            deposit.Fcdc = resp1.FCDC;
+            deposit.Fcdc = efiResponse.FCDC;
             deposit.ChangeDateTime = depos.ChangeDateTime;
             var resp = new FiscalDepositOutput
             {
                 ChangeDateTime = depos.ChangeDateTime,
-                FCDC = resp1.FCDC,
+                FCDC = efiResponse.FCDC,
                 Fiscalized = true,
             };
 
@@ -234,14 +233,12 @@ namespace Fiskalizacija.Services
             if (bill.TotalPrice < 0)
                 throw new FiskalizacijaException("Ovaj račun je već stornoran");
 
-            var croriginal = new CorrectiveInvoiceDto
+            bill.CorrectiveInvoice = new CorrectiveInvoiceDto
             {
                 IkofRef = ikof,
                 IssueDateTime = bill.OrderDate,
                 Type = CorrectiveInvoiceType.CORRECTIVE,
             };
-
-            bill.CorrectiveInvoice = croriginal;
             bill.OrderStatusId = 99;
 
             bill.OrderDate = DateTime.Now.FixDate();
@@ -280,24 +277,24 @@ namespace Fiskalizacija.Services
                 }
             }
 
-            var resposne = await FiskalizujRacun(bill);
+            var response = await FiskalizujRacun(bill);
 
-            bill.Ikof = resposne.Ikof;
-            if (resposne.Fiskalized)
-                bill.Jikr = resposne.Jikr;
-            bill.InvNum = resposne.InvNum;
-            bill.InvOrdNum = resposne.InvOrdNum;
-            bill.OrderDate = resposne.Date;
+            bill.Ikof = response.Ikof;
+            if (response.Fiskalized)
+                bill.Jikr = response.Jikr;
+            bill.InvNum = response.InvNum;
+            bill.InvOrdNum = response.InvOrdNum;
+            bill.OrderDate = response.Date;
 
             return new CancelBillOutput
             {
                 Bill = bill,
-                Fiskalized = resposne.Fiskalized,
-                Date = resposne.Date,
-                Ikof = resposne.Ikof,
-                Jikr = resposne.Jikr,
-                ErrorCode = resposne.ErrorCode,
-                ErrorMessage = resposne.ErrorMessage,
+                Fiskalized = response.Fiskalized,
+                Date = response.Date,
+                Ikof = response.Ikof,
+                Jikr = response.Jikr,
+                ErrorCode = response.ErrorCode,
+                ErrorMessage = response.ErrorMessage,
             };
         }
 
@@ -441,8 +438,7 @@ namespace Fiskalizacija.Services
 
             if (order.InvOrdNum == 0)
             {
-                var nextId = await _billRepostitory.GetNextInvNo(order.CashInvoice, order.TcrCode, order.BusinessUnitCode, order.OrderDate.Year);
-                order.InvOrdNum = nextId;
+                order.InvOrdNum = await _billRepostitory.GetNextInvNo(order.CashInvoice, order.TcrCode, order.BusinessUnitCode, order.OrderDate.Year);
             }
 
             // A bill that arrives with an IIC already stored and confirmed with a JIKR is not sent
@@ -452,8 +448,8 @@ namespace Fiskalizacija.Services
                 var postojeciRacun = await _billRepostitory.GetBillAsync(order.Ikof);
                 if (postojeciRacun != null)
                 {
-                    if (Settings.Demo == true) postojeciRacun?.SetDemo(true);
-                    if (!String.IsNullOrWhiteSpace(postojeciRacun?.Jikr))
+                    if (Settings.Demo == true) postojeciRacun.SetDemo(true);
+                    if (!String.IsNullOrWhiteSpace(postojeciRacun.Jikr))
                         return new FiscalBillOutput
                         {
                             Fiskalized = true,
@@ -595,14 +591,13 @@ namespace Fiskalizacija.Services
                     var existing = await _billRepostitory.GetBillAsync(order.Ikof);
                     if (!String.IsNullOrEmpty(existing.Jikr))
                     {
-                        var resp10 = resp;
-                        resp10.InvNum = invoice.InvNum;
-                        resp10.InvOrdNum = invoice.InvOrdNum;
-                        resp10.QrCode = order.QrCode;
-                        resp10.Jikr = existing.Jikr;
-                        resp10.Fiskalized = true;
+                        resp.InvNum = invoice.InvNum;
+                        resp.InvOrdNum = invoice.InvOrdNum;
+                        resp.QrCode = order.QrCode;
+                        resp.Jikr = existing.Jikr;
+                        resp.Fiskalized = true;
                         _logger.LogInformation($"Račun već ima IKOF i Jikr prethodno fiskalizovan postoji u evidenciji računa {order.Ikof}");
-                        return resp10;
+                        return resp;
                     }
                 }
             }
@@ -631,9 +626,9 @@ namespace Fiskalizacija.Services
                 if (invoice.TotPrice == 0)
                 {
                     _logger.LogInformation($"Iznos računa je 0 {invoice.IIC}");
-                    var resp10 = await GetOfflineResponse(invoice, order, delivType: SubseqDelivTypeSType.NOINTERNET);
-                    resp10.OffLine = false;
-                    return resp10;
+                    var offlineResp = await GetOfflineResponse(invoice, order, delivType: SubseqDelivTypeSType.NOINTERNET);
+                    offlineResp.OffLine = false;
+                    return offlineResp;
                 }
 
                 if (string.IsNullOrWhiteSpace(invoice.IIC))
@@ -652,17 +647,16 @@ namespace Fiskalizacija.Services
                         if (!String.IsNullOrEmpty(prethodno.Jikr))
                         {
 
-                            var resp10 = resp;
-                            resp10.InvNum = invoice.InvNum;
-                            resp10.InvOrdNum = invoice.InvOrdNum;
-                            resp10.QrCode = order.QrCode;
-                            resp10.Jikr = prethodno.Jikr;
-                            resp10.ErrorMessage = "The invoice was previously fiscalized";
-                            resp10.ErrorCode = 0;
-                            resp10.Fiskalized = true;
+                            resp.InvNum = invoice.InvNum;
+                            resp.InvOrdNum = invoice.InvOrdNum;
+                            resp.QrCode = order.QrCode;
+                            resp.Jikr = prethodno.Jikr;
+                            resp.ErrorMessage = "The invoice was previously fiscalized";
+                            resp.ErrorCode = 0;
+                            resp.Fiskalized = true;
 
                             _logger.LogInformation($"Račun prethodno fiskalizovan postoji u evidenciji računa {order.Ikof}");
-                            return resp10;
+                            return resp;
                         }
 
                         // An earlier offline copy of the same IIC is cleared here and then updated
@@ -678,27 +672,27 @@ namespace Fiskalizacija.Services
                 var site = Settings.Demo ?? false ? "demo" : "prod";
                 _logger.LogInformation($"Početak slanja računa na fiskalizaciju {invoice.IIC} sajt {site}");
 
-                var resp1 = await Fiscalization.SendInvoiceAsync(invoice, _certificate, Setup, delivType, Settings.Demo ?? false);
+                var efiResponse = await Fiscalization.SendInvoiceAsync(invoice, _certificate, Setup, delivType, Settings.Demo ?? false);
 
-                _logger.LogInformation($"Završeno slanja računa na fiskalizaciju {invoice.IIC} jikr: {resp1.FIC}");
+                _logger.LogInformation($"Završeno slanja računa na fiskalizaciju {invoice.IIC} jikr: {efiResponse.FIC}");
 
                 order.Ikof = invoice.IIC;
-                order.Jikr = resp1.FIC;
+                order.Jikr = efiResponse.FIC;
                 order.InvNum = invoice.InvNum;
                 order.InvOrdNum = invoice.InvOrdNum;
                 // DelivType stays null for a normal send and holds the subsequent-delivery reason
                 // otherwise.
-                order.DelivType = delivType == null ? (int?)null : (int?)delivType;
-                order.DatumFiskal = resp1.Header.SendDateTime;
+                order.DelivType = (int?)delivType;
+                order.DatumFiskal = efiResponse.Header.SendDateTime;
                 order.IsOffLine = false;
 
                 resp = new FiscalBillOutput
                 {
-                    Jikr = resp1.FIC,
+                    Jikr = efiResponse.FIC,
                     Fiskalized = true,
                     InvNum = invoice.InvNum,
                     InvOrdNum = invoice.InvOrdNum,
-                    Date = resp1.Header.SendDateTime,
+                    Date = efiResponse.Header.SendDateTime,
                     OrderDate = invoice.IssueDateTime,
                     Ikof = invoice.IIC,
                     TotalPrice = invoice.TotPrice,
@@ -797,12 +791,10 @@ namespace Fiskalizacija.Services
             }
             catch (Exception ex)
             {
-                var code = -15;
-
                 _logger.LogError(ex, $"Greška kod fiskalizacije");
                 resp.Fiskalized = false;
                 resp.Ikof = null;
-                resp.ErrorCode = code;
+                resp.ErrorCode = -15;
                 resp.ErrorMessage = ex.Message;
 
                 resp.TotalPrice = invoice.TotPrice;
@@ -860,8 +852,7 @@ namespace Fiskalizacija.Services
             bool pingable = false;
             using (System.Net.NetworkInformation.Ping pinger = new System.Net.NetworkInformation.Ping())
             {
-                string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
-                byte[] buffer = System.Text.Encoding.ASCII.GetBytes(data);
+                byte[] buffer = System.Text.Encoding.ASCII.GetBytes("aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa");
 
                 try
                 {
@@ -956,11 +947,11 @@ namespace Fiskalizacija.Services
 
             try
             {
-                var respInt = await Fiscalization.RegisterEnuAsync(tcr, Certificate, Setup, input.Demo ?? false);
+                var efiResponse = await Fiscalization.RegisterEnuAsync(tcr, Certificate, Setup, input.Demo ?? false);
 
-                if (respInt != null)
+                if (efiResponse != null)
                 {
-                    Settings.TcrCode = respInt.TCRCode;
+                    Settings.TcrCode = efiResponse.TCRCode;
 
                     var sett = new FiscalSettings
                     {
@@ -977,7 +968,7 @@ namespace Fiskalizacija.Services
                         SoftwarePrCode = Settings.SoftwarePrCode,
                         Demo = input.Demo,
                         IsNotVatPayer = input.IsNotVatPayer,
-                        ValidFrom = respInt.Header.SendDateTime,
+                        ValidFrom = efiResponse.Header.SendDateTime,
                     };
                     return await _fiscalSettingsRepository.Add(sett);
                 }
@@ -1030,11 +1021,11 @@ namespace Fiskalizacija.Services
             tcr.ValidFromSpecified = false;
             try
             {
-                var respInt = await Fiscalization.RegisterEnuAsync(tcr, Certificate, Setup, input.Demo ?? false);
+                var efiResponse = await Fiscalization.RegisterEnuAsync(tcr, Certificate, Setup, input.Demo ?? false);
 
-                if (respInt != null)
+                if (efiResponse != null)
                 {
-                    Settings.TcrCode = respInt.TCRCode;
+                    Settings.TcrCode = efiResponse.TCRCode;
                     var sett = new FiscalSettings
                     {
                         TcrCode = Settings.TcrCode,
@@ -1099,13 +1090,11 @@ namespace Fiskalizacija.Services
             }
             else if (!String.IsNullOrWhiteSpace(_sertifikat.Base64))
             {
-                byte[] Bytes = Convert.FromBase64String(_sertifikat.Base64);
-                _certificate = new X509Certificate2(Bytes, _sertifikat.Password, X509KeyStorageFlags.Exportable);
+                _certificate = new X509Certificate2(Convert.FromBase64String(_sertifikat.Base64), _sertifikat.Password, X509KeyStorageFlags.Exportable);
             }
             else if (!string.IsNullOrWhiteSpace(_sertifikat.Thumbprint))
             {
-                var serfifikat = FindCert(_sertifikat.Thumbprint);
-                _certificate = serfifikat;
+                _certificate = FindCert(_sertifikat.Thumbprint);
             }
 
             if (_certificate == null)
@@ -1114,16 +1103,15 @@ namespace Fiskalizacija.Services
             }
         }
 
-        private X509Certificate2 FindCert(string certificateBase64)
+        private X509Certificate2 FindCert(string thumbprint)
         {
-            string thumbPrint = certificateBase64;
             X509Store certStore = new X509Store(StoreName.My, StoreLocation.CurrentUser);
 
             certStore.Open(OpenFlags.ReadOnly);
             X509Certificate2Collection certCollection = certStore.Certificates.Find(
                                        X509FindType.FindByThumbprint,
 
-                                       thumbPrint,
+                                       thumbprint,
 
                                        false);
             certStore.Close();
@@ -1156,8 +1144,6 @@ namespace Fiskalizacija.Services
 
                     var istr = poruka.Split(';');
                     var kodGreske = istr[0];
-                    string request = istr.Length > 1 ? istr[1] : "";
-                    string response = istr.Length > 2 ? istr[2] : "";
 
                     if (int.TryParse(kodGreske, out int kod)) return kod;
                     return -2;
@@ -1191,7 +1177,7 @@ namespace Fiskalizacija.Services
             // Adding 0.00m forces at least two decimal places in the serialized amount. The same
             // idiom appears throughout.
             amount += 0.00m;
-            CashDepositType invoice = new CashDepositType()
+            return new CashDepositType()
             {
                 CashAmt = amount,
                 ChangeDateTime = changeDateTime.FixDate(),
@@ -1199,14 +1185,12 @@ namespace Fiskalizacija.Services
                 TCRCode = tcrCode,
                 Operation = CashDepositOperationSType.INITIAL,
             };
-
-            return invoice;
         }
 
         public CashDepositType DepositMinus(decimal amount, DateTime changeDateTime, string pib, string tcrCode)
         {
             amount += 0.00m;
-            CashDepositType invoice = new CashDepositType()
+            return new CashDepositType()
             {
                 CashAmt = amount > 0 ? amount : -amount,
                 ChangeDateTime = changeDateTime.FixDate(),
@@ -1214,8 +1198,6 @@ namespace Fiskalizacija.Services
                 TCRCode = tcrCode,
                 Operation = CashDepositOperationSType.WITHDRAW,
             };
-
-            return invoice;
         }
 
         /// <summary>
@@ -1233,7 +1215,7 @@ namespace Fiskalizacija.Services
             var danas = new DateTime(sada.Year, sada.Month, sada.Day);
             _logger.LogInformation($"Lokalno vreme: {sada} danas: {danas} now: {DateTime.Now}");
 
-            var enu = new TCRType()
+            return new TCRType()
             {
                 BusinUnitCode = businessUnitCode,
                 IssuerTIN = pib,
@@ -1248,8 +1230,6 @@ namespace Fiskalizacija.Services
                 ValidFromSpecified = true,
                 Value = "",
             };
-
-            return enu;
         }
 
         /// <summary>
@@ -1319,12 +1299,12 @@ namespace Fiskalizacija.Services
 
             List<SameTaxType> osnoviZaPdv;
             decimal osnoviPdv;
-            decimal iznosbezPdv;
+            decimal ukupanPdv;
             decimal ukupno;
             // Three exclusive sources of items: summary references (each referenced IIC becomes
             // one item at rate 0), approvals (credit-note rows, no items), or ordinary bill lines.
             // Only the first non-empty source is used.
-            if (blok.SumInvoiceRefs != null && blok.SumInvoiceRefs.Any() == true)
+            if (blok.SumInvoiceRefs != null && blok.SumInvoiceRefs.Any())
             {
                 refOnly = true;
                 artikli.Clear();
@@ -1357,15 +1337,13 @@ namespace Fiskalizacija.Services
             {
                 foreach (var approval in blok.BillApprovals)
                 {
-                    var vat = (approval.VATRate + 0.00m);
-
                     var odobrenje = new ApprovalType
                     {
                         DiscountAmt = approval.DiscountAmt + 0.00m,
                         DiscountAmtSpecified = true,
                         TotalAmt = approval.TotalAmt + 0.00m,
                         VATAmt = approval.VATAmt + 0.00m,
-                        VATRate = vat,
+                        VATRate = approval.VATRate + 0.00m,
                         VATAmtSpecified = true,
                         VATRateSpecified = true,
                     };
@@ -1610,7 +1588,7 @@ namespace Fiskalizacija.Services
             osnoviZaPdv = new List<SameTaxType>();
             foreach (var porez in poreziRek)
             {
-                SameTaxType firstTax = new SameTaxType()
+                SameTaxType sameTax = new SameTaxType()
                 {
                     VATRate = porez.VR,
                     NumOfItems = porez.BrojStavki,
@@ -1621,21 +1599,19 @@ namespace Fiskalizacija.Services
                 };
                 if (porez.EX != null)
                 {
-                    firstTax.ExemptFromVAT = porez.EX.Value;
-                    firstTax.ExemptFromVATSpecified = true;
-                    firstTax.VATRateSpecified = false;
-                    firstTax.VATAmtSpecified = false;
+                    sameTax.ExemptFromVAT = porez.EX.Value;
+                    sameTax.ExemptFromVATSpecified = true;
+                    sameTax.VATRateSpecified = false;
+                    sameTax.VATAmtSpecified = false;
                 }
-                osnoviZaPdv.Add(firstTax);
+                osnoviZaPdv.Add(sameTax);
             }
 
-            // The variable names are swapped: osnoviPdv holds the summed tax base, and iznosbezPdv
-            // holds the summed VAT amount.
             osnoviPdv = osnoviZaPdv.Sum(s => s.PriceBefVAT);
-            iznosbezPdv = osnoviZaPdv.Sum(s => s.VATAmt);
+            ukupanPdv = osnoviZaPdv.Sum(s => s.VATAmt);
             osnoviPdv = System.Math.Round(osnoviPdv + 0.00m, 2, MidpointRounding.AwayFromZero);
-            iznosbezPdv = System.Math.Round((iznosbezPdv) + 0.00m, 2, MidpointRounding.AwayFromZero);
-            ukupno = osnoviPdv + iznosbezPdv;
+            ukupanPdv = System.Math.Round((ukupanPdv) + 0.00m, 2, MidpointRounding.AwayFromZero);
+            ukupno = osnoviPdv + ukupanPdv;
             // For gross prices, the total is taken from the item totals, and the base is the total
             // minus VAT. This keeps base + VAT exactly equal to the invoice total after rounding.
             if (blok.PriceWithVAT)
@@ -1644,13 +1620,13 @@ namespace Fiskalizacija.Services
                 {
                     ukupno = artikli.Sum(s => s.PA);
                     ukupno = System.Math.Round(ukupno, 2);
-                    osnoviPdv = ukupno - iznosbezPdv;
+                    osnoviPdv = ukupno - ukupanPdv;
                 }
                 else
                 {
                     ukupno = poniStavke.Sum(s => s.TotalAmt);
                     ukupno = System.Math.Round(ukupno, 2);
-                    osnoviPdv = ukupno - iznosbezPdv;
+                    osnoviPdv = ukupno - ukupanPdv;
                 }
             }
 
@@ -1663,21 +1639,21 @@ namespace Fiskalizacija.Services
                 if (blok.PriceWithVAT && System.Math.Abs(ukupno - blok.TotalPrice) <= 0.02m)
                 {
                     ukupno = blok.TotalPrice;
-                    osnoviPdv = ukupno - iznosbezPdv;
+                    osnoviPdv = ukupno - ukupanPdv;
                 }
                 _logger.LogInformation($"Greška u iznosu racun: {blok.TotalPrice} stavke: {ukupno}");
             }
 
             // The invariant "total = base + VAT" is enforced last, so TotPrice always equals
             // TotPriceWoVAT + TotVATAmt on the sent invoice.
-            if (osnoviPdv + iznosbezPdv != ukupno)
+            if (osnoviPdv + ukupanPdv != ukupno)
             {
-                ukupno = osnoviPdv + iznosbezPdv;
+                ukupno = osnoviPdv + ukupanPdv;
             }
 
-            if (blok.TaxAmount != iznosbezPdv)
+            if (blok.TaxAmount != ukupanPdv)
             {
-                blok.TaxAmount = iznosbezPdv;
+                blok.TaxAmount = ukupanPdv;
             }
 
             // The bill's TotalPrice is replaced only when it differs from the computed total by
@@ -1712,7 +1688,7 @@ namespace Fiskalizacija.Services
                 IsReverseCharge = false,
                 SoftCode = blok.SoftwareCode,
                 TotPriceWoVAT = osnoviPdv,
-                TotVATAmt = iznosbezPdv,
+                TotVATAmt = ukupanPdv,
                 TotVATAmtSpecified = true,
             };
 
@@ -1838,7 +1814,7 @@ namespace Fiskalizacija.Services
             }
             // Summary references override the invoice type set above with SUMMARY. A corrective
             // bill overrides it again below with CORRECTIVE.
-            if (blok.SumInvoiceRefs != null && blok.SumInvoiceRefs.Any() == true)
+            if (blok.SumInvoiceRefs != null && blok.SumInvoiceRefs.Any())
             {
                 invoice.InvType = InvoiceTSType.SUMMARY;
                 invoice.IICRefs = blok.SumInvoiceRefs.Select(x => new IICRefType
@@ -1879,19 +1855,19 @@ namespace Fiskalizacija.Services
             }
             if (blok.Buyer != null)
             {
-                var endorsType = IDTypeSType.TIN;
+                var idType = IDTypeSType.TIN;
                 if (blok.Buyer.Country != CountryCodeSType.MNE)
-                    endorsType = IDTypeSType.TAX;
+                    idType = IDTypeSType.TAX;
                 // A buyer without an ID is sent with a placeholder ID, and a "PAS" prefix marks a
                 // passport ID. The country is sent only when it is not MNE.
                 if (string.IsNullOrWhiteSpace(blok.Buyer.Pib))
                     blok.Buyer.Pib = "00000000";
                 if (blok.Buyer.Pib.StartsWith("PAS"))
-                    endorsType = IDTypeSType.PASS;
+                    idType = IDTypeSType.PASS;
 
                 invoice.Buyer = new BuyerType
                 {
-                    IDType = endorsType,
+                    IDType = idType,
                     IDNum = blok.Buyer.Pib,
                     Address = blok.Buyer.Address,
                     Name = blok.Buyer.Name,
@@ -1946,8 +1922,6 @@ namespace Fiskalizacija.Services
         /// </summary>
         public static decimal CenaBezPDV(decimal cena, decimal stopa)
         {
-            decimal result;
-
             if (cena == 0)
             {
                 return 0;
@@ -1955,12 +1929,10 @@ namespace Fiskalizacija.Services
 
             double iznos = (double)cena * 10000;
             double z = (double)stopa / 100;
-            double osnovica = (double)System.Math.Round(iznos / (1 + z), 0);
+            double osnovica = System.Math.Round(iznos / (1 + z), 0);
             double iznosOstatak = (iznos - osnovica) / 10000;
 
-            result = System.Math.Round(cena - (decimal)iznosOstatak + 0.0000m, 4);
-
-            return result;
+            return System.Math.Round(cena - (decimal)iznosOstatak + 0.0000m, 4);
         }
 
         /// <summary>
@@ -1968,20 +1940,15 @@ namespace Fiskalizacija.Services
         /// </summary>
         public static decimal IznosPdv(decimal cena, decimal stopa)
         {
-            decimal result;
-            double osnovica = 0;
-            double z = 0;
             if (cena == 0)
             {
                 return 0;
             }
 
             double iznos = (double)cena * 10000;
-            z = (double)stopa / 100;
-            osnovica = (double)System.Math.Round(iznos / (1 + z), 0);
-            result = ((decimal)((iznos - osnovica) / 10000)) + 0.0000m;
-
-            return result;
+            double z = (double)stopa / 100;
+            double osnovica = System.Math.Round(iznos / (1 + z), 0);
+            return ((decimal)((iznos - osnovica) / 10000)) + 0.0000m;
         }
 
         public async Task<BillDto> GetBill(string ikof)
@@ -2056,14 +2023,12 @@ namespace Fiskalizacija.Services
 
             bill.CashInvoice = isCashInvoice;
 
-            var croriginal = new CorrectiveInvoiceDto
+            bill.CorrectiveInvoice = new CorrectiveInvoiceDto
             {
                 IkofRef = ikof,
                 IssueDateTime = bill.OrderDate,
                 Type = CorrectiveInvoiceType.CORRECTIVE,
             };
-
-            bill.CorrectiveInvoice = croriginal;
             bill.OrderStatusId = 99;
 
             bill.OrderDate = DateTime.Now.FixDate();
@@ -2071,8 +2036,7 @@ namespace Fiskalizacija.Services
             var invOrdNumNext = 0;
             if (bill.InvOrdNum == 0 || bill.InvOrdNum == invOrdNum)
             {
-                var nextId = await _billRepostitory.GetNextInvNo(bill.CashInvoice, bill.TcrCode, bill.BusinessUnitCode, bill.OrderDate.Year);
-                invOrdNumNext = nextId;
+                invOrdNumNext = await _billRepostitory.GetNextInvNo(bill.CashInvoice, bill.TcrCode, bill.BusinessUnitCode, bill.OrderDate.Year);
                 bill.InvOrdNum = invOrdNumNext;
                 bill.Broj = invOrdNumNext;
             }
@@ -2115,30 +2079,29 @@ namespace Fiskalizacija.Services
             bill.Ikof = null;
             bill.Jikr = null;
 
-            var resposne = await FiskalizujRacun(bill);
+            var response = await FiskalizujRacun(bill);
             
-            bill.Ikof = resposne.Ikof;
-            bill.Jikr = resposne.Jikr;
-            bill.InvNum = resposne.InvNum;
-            bill.InvOrdNum = resposne.InvOrdNum;
-            bill.OrderDate = resposne.Date;
+            bill.Ikof = response.Ikof;
+            bill.Jikr = response.Jikr;
+            bill.InvNum = response.InvNum;
+            bill.InvOrdNum = response.InvOrdNum;
+            bill.OrderDate = response.Date;
 
             // Account-paid bills get a document label. For example, unit X and number 7 in year
             // 2024 give "X-R0007/24".
             if (bill.BillPayments.Any(y => y.PaymentType == PaymentFiskMethodType.ACCOUNT))
             {
-                var dokument = $"{bill.Objekat}-R{resposne.InvOrdNum:0000}/{bill.OrderDate:yy}";
-                bill.Dokument = dokument;
+                bill.Dokument = $"{bill.Objekat}-R{response.InvOrdNum:0000}/{bill.OrderDate:yy}";
             }
             return new CancelBillOutput
             {
                 Bill = bill,
-                Fiskalized = resposne.Fiskalized,
-                Date = resposne.Date,
-                Ikof = resposne.Ikof,
-                Jikr = resposne.Jikr,
-                ErrorCode = resposne.ErrorCode,
-                ErrorMessage = resposne.ErrorMessage,
+                Fiskalized = response.Fiskalized,
+                Date = response.Date,
+                Ikof = response.Ikof,
+                Jikr = response.Jikr,
+                ErrorCode = response.ErrorCode,
+                ErrorMessage = response.ErrorMessage,
             };
         }
 
@@ -2167,22 +2130,17 @@ namespace Fiskalizacija.Services
 
             bill.CashInvoice = isCashInvoice;
 
-            var croriginal = new CorrectiveInvoiceDto
+            bill.CorrectiveInvoice = new CorrectiveInvoiceDto
             {
                 IkofRef = ikof,
                 IssueDateTime = bill.OrderDate,
                 Type = CorrectiveInvoiceType.CORRECTIVE,
             };
-
-            bill.CorrectiveInvoice = croriginal;
             bill.OrderStatusId = 99;
 
             bill.OrderDate = DateTime.Now.FixDate();
 
-            var invOrdNumNext = 0;
-            
-                var nextId = await _billRepostitory.GetNextInvNo(bill.CashInvoice, bill.TcrCode, bill.BusinessUnitCode, bill.OrderDate.Year);
-                invOrdNumNext = nextId;
+            var invOrdNumNext = await _billRepostitory.GetNextInvNo(bill.CashInvoice, bill.TcrCode, bill.BusinessUnitCode, bill.OrderDate.Year);
                 bill.InvOrdNum = invOrdNumNext;
                 bill.Broj = invOrdNumNext;
             

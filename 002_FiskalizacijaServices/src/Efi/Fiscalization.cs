@@ -112,7 +112,7 @@ namespace Fiskalizacija.Efi
             A(i, "InvNum", invoice.InvNum);
             A(i, "InvOrdNum", invoice.InvOrdNum.ToString(CultureInfo.InvariantCulture));
             A(i, "TCRCode", invoice.TCRCode);
-            A(i, "IsIssuerInVAT", Da(invoice.IsIssuerInVAT));
+            A(i, "IsIssuerInVAT", XmlBool(invoice.IsIssuerInVAT));
             if (invoice.TaxFreeAmtSpecified) A(i, "TaxFreeAmt", Iznos(invoice.TaxFreeAmt));
             A(i, "TotPriceWoVAT", Iznos(invoice.TotPriceWoVAT));
             if (invoice.TotVATAmtSpecified) A(i, "TotVATAmt", Iznos(invoice.TotVATAmt));
@@ -122,7 +122,7 @@ namespace Fiskalizacija.Efi
             A(i, "SoftCode", invoice.SoftCode);
             A(i, "IIC", invoice.IIC);
             A(i, "IICSignature", invoice.IICSignature);
-            A(i, "IsReverseCharge", Da(invoice.IsReverseCharge));
+            A(i, "IsReverseCharge", XmlBool(invoice.IsReverseCharge));
             if (invoice.PayDeadlineSpecified) A(i, "PayDeadline", invoice.PayDeadline.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
             A(i, "TaxPeriod", invoice.TaxPeriod);
             A(i, "Note", invoice.Note);
@@ -173,11 +173,11 @@ namespace Fiskalizacija.Efi
                     A(e, "UPB", Iznos4(s.UPB));
                     A(e, "UPA", Iznos4(s.UPA));
                     if (s.RSpecified) A(e, "R", Iznos4(s.R));
-                    if (s.RRSpecified) A(e, "RR", Da(s.RR));
+                    if (s.RRSpecified) A(e, "RR", XmlBool(s.RR));
                     A(e, "PB", Iznos4(s.PB));
                     if (s.VRSpecified) A(e, "VR", Iznos4(s.VR));
                     if (s.VASpecified) A(e, "VA", Iznos4(s.VA));
-                    if (s.INSpecified) A(e, "IN", Da(s.IN));
+                    if (s.INSpecified) A(e, "IN", XmlBool(s.IN));
                     A(e, "PA", Iznos4(s.PA));
                     if (s.EXSpecified) A(e, "EX", s.EX.ToString());
                 }
@@ -285,7 +285,7 @@ namespace Fiskalizacija.Efi
             if (vrednost != null) e.SetAttribute(naziv, vrednost);
         }
 
-        private static string Da(bool b) => b ? "true" : "false";
+        private static string XmlBool(bool b) => b ? "true" : "false";
 
         /// <summary>
         /// Posts the message to the address the setup gives the client, with its send timeout.

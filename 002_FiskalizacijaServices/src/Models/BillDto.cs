@@ -156,12 +156,10 @@ namespace Fiskalizacija.Models
     public enum CorrectiveInvoiceType { CORRECTIVE = 0, ERROR_CORRECTIVE = 1 }
 
     /// <summary>
-    /// Same numbers as DataModel.Enums.PaymentMethodType; the other names are the ones the
-    /// screens use for the same kinds.
+    /// Same numbers as DataModel.Enums.PaymentMethodType.
     /// </summary>
     public enum PaymentFiskMethodType
     {
-        BANKNOTE = 0, CARD = 1, BUSINESSCARD = 2, SVOUCHER = 3, COMPANY = 4, ORDER = 5, ADVANCE = 6, ACCOUNT = 7, FACTORING = 8, OTHER = 9, OTHERCASH = 10,
-        CASH = BANKNOTE, OTHERCARD = BUSINESSCARD, VOUCHER = SVOUCHER, BONTON = COMPANY, CREDIT = ORDER, CHECK = ACCOUNT, Bezgotovinski = ACCOUNT,
+        BANKNOTE = 0, CARD = 1, BUSINESSCARD = 2, SVOUCHER = 3, COMPANY = 4, ORDER = 5, ADVANCE = 6, ACCOUNT = 7, FACTORING = 8, OTHER = 9, OTHERCASH = 10
     }
 }

@@ -2,8 +2,6 @@ using DataModel;
 using DataModel.DTO.Apis;
 using Fiskalizacija;
 using Fiskalizacija.Data;
-using Fiskalizacija.Extensions;
-using Fiskalizacija.Helpers;
 using Fiskalizacija.Models;
 
 

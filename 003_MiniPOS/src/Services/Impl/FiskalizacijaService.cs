@@ -16,7 +16,6 @@ using Fiskalizacija.Models;
 using Fiskalizacija.Services;
 using DataModel.DTO.Apis;
 using System.Collections.Generic;
-using Settings = Fiskalizacija.AppSettings.Settings;
 
 namespace MiniPOS.Services.Impl
 {
@@ -184,9 +183,9 @@ namespace MiniPOS.Services.Impl
         private async Task<FiscalBillOutput> FiskalizujLokalno(BillDto bill)
         {
             bool bezgotovinski = false;
-            // A bill counts as non-cash if any of its payments is of type Bezgotovinski. The
+            // A bill counts as non-cash if any of its payments is of type ACCOUNT. The
             // settings are then looked up with cashInvoice set to false.
-            if (bill.BillPayments.Any(x => x.PaymentType == PaymentFiskMethodType.Bezgotovinski))
+            if (bill.BillPayments.Any(x => x.PaymentType == PaymentFiskMethodType.ACCOUNT))
             {
                 bezgotovinski = true;
             }

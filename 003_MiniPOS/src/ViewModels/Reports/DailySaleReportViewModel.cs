@@ -639,10 +639,10 @@ namespace MiniPOS.ViewModels.Reports
                     PaymentInt = i
                 };
 
-                if (type == PaymentFiskMethodType.CASH)
+                if (type == PaymentFiskMethodType.BANKNOTE)
                 {
                     paymentItem.Payment = "Gotovina";
-                    var item = payments.FirstOrDefault(x => x.PaymentInt == (int)PaymentFiskMethodType.CASH);
+                    var item = payments.FirstOrDefault(x => x.PaymentInt == (int)PaymentFiskMethodType.BANKNOTE);
                     paymentItem.Cash = true;
                     if (item != null)
                         paymentItem.Amount = item.Amount;
@@ -662,16 +662,16 @@ namespace MiniPOS.ViewModels.Reports
                     paymentItem.Payment = "Ostala gotovina";
                 }
 
-                if (type == PaymentFiskMethodType.OTHERCARD)
+                if (type == PaymentFiskMethodType.BUSINESSCARD)
                 {
                     paymentItem.Cash = false;
                     paymentItem.Payment = "Biznis kartica";
                 }
 
-                if (type == PaymentFiskMethodType.CHECK)
+                if (type == PaymentFiskMethodType.ACCOUNT)
                 {
                     paymentItem.Payment = "Faktura";
-                    var item = payments.FirstOrDefault(x => x.PaymentInt == (int)PaymentFiskMethodType.CHECK);
+                    var item = payments.FirstOrDefault(x => x.PaymentInt == (int)PaymentFiskMethodType.ACCOUNT);
                     if (item != null)
                         paymentItem.Amount = item.Amount;
                 }
@@ -684,11 +684,11 @@ namespace MiniPOS.ViewModels.Reports
                         paymentItem.Amount = item.Amount;
                 }
 
-                if (type == PaymentFiskMethodType.CREDIT)
+                if (type == PaymentFiskMethodType.ORDER)
                 {
                     paymentItem.Payment = "Kredit";
 
-                    var item = payments.FirstOrDefault(x => x.PaymentInt == (int)PaymentFiskMethodType.CREDIT);
+                    var item = payments.FirstOrDefault(x => x.PaymentInt == (int)PaymentFiskMethodType.ORDER);
                     if (item != null)
                         paymentItem.Amount = item.Amount;
                 }
@@ -699,7 +699,7 @@ namespace MiniPOS.ViewModels.Reports
                     paymentItem.Payment = "Avans";
                 }
 
-                if (type == PaymentFiskMethodType.VOUCHER)
+                if (type == PaymentFiskMethodType.SVOUCHER)
                 {
                     paymentItem.Cash = false;
                     paymentItem.Payment = "Vaucer";
@@ -711,7 +711,7 @@ namespace MiniPOS.ViewModels.Reports
                     paymentItem.Payment = "Faktoring";
                 }
 
-                if (type == PaymentFiskMethodType.BONTON)
+                if (type == PaymentFiskMethodType.COMPANY)
                 {
                     paymentItem.Cash = false;
                     paymentItem.Payment = "Ostalo";

@@ -1,5 +1,4 @@
 using Fiskalizacija;
-using Fiskalizacija.Accessors;
 using Fiskalizacija.Data;
 using Fiskalizacija.Models;
 using System;
