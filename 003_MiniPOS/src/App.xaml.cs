@@ -22,7 +22,7 @@ namespace MiniPOS
 {
     public partial class App : Application
     {
-        public static IMPosBluetooth BluetoothAdaper;
+        public static IMPosBluetooth BluetoothAdapter;
         public static bool IsOrderCompleted = false;
 
         public static bool IsInBackgrounded { get; private set; }
@@ -127,9 +127,9 @@ namespace MiniPOS
             }
         }
 
-        public static void SetBluetoothAdapter(IMPosBluetooth bluetoothAdaper)
+        public static void SetBluetoothAdapter(IMPosBluetooth bluetoothAdapter)
         {
-            BluetoothAdaper = bluetoothAdaper;
+            BluetoothAdapter = bluetoothAdapter;
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using ZXing.Mobile;
 
 namespace MiniPOS
 {
-    public class BarcodeSettngs
+    public class BarcodeSettings
     {
         /// <summary>
         /// Only these six formats are decoded, so a code in any other format is not recognized.

@@ -37,7 +37,7 @@ namespace MiniPOS
         /// <summary>
         /// A negative value becomes 120 seconds. Zero is stored as given.
         /// </summary>
-        public static void SetTimeForSinc(int seconds)
+        public static void SetTimeForSync(int seconds)
         {
             if (seconds < 0)
             {

@@ -12,7 +12,7 @@ namespace MiniPOS.AppSettings
     public static partial class Settings
     {
         public const string FiscalSettingRegistrationView = "FiscalSettingRegistrationView";
-        public const string ImageDonwloadCompleted = "ImageDonwloadCompleted";
+        public const string ImageDownloadCompleted = "ImageDonwloadCompleted";
         public const string LoginView = "LoginView";
         public const string PurchaseOrderItemsChanged = "PurchaseOrderItemsChanged";
         public const string SaleOrderItemsChanged = "SaleOrderItemsChanged";

@@ -281,7 +281,7 @@ namespace MiniPOS.ViewModels
             }
             else
             {
-                var adapter = App.BluetoothAdaper;
+                var adapter = App.BluetoothAdapter;
                 // The adapter is asked to turn on Bluetooth. If it is still off afterwards,
                 // printing is skipped with no message.
                 if (!adapter.IsBluetoothTurnOn)

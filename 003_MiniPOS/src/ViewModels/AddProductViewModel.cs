@@ -172,7 +172,7 @@ namespace MiniPOS.ViewModels
         public override async Task InitializeAsync(object navigationData)
         {
             IsBusy = true;
-            Taxes = await _taxService.GetAllTaxAsync(x => x.Deleted == 0);
+            Taxes = await _taxService.GetAllTaxAsync(x => x.Deleted == (int)Deleted.No);
             if (navigationData is ProductItemViewModel item)
             {
                 _product = (await _productService.GetProductWithChildrenAsync(x => x.Id == item.Id)).FirstOrDefault();

@@ -60,11 +60,6 @@ namespace MiniPOS.ViewModels
 
         public override async Task InitializeAsync(object navigationData)
         {
-            await LoadData();
-        }
-
-        public async Task LoadData()
-        {
             await SearchStockBalance();
         }
 

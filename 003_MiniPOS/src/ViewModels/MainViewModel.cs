@@ -196,8 +196,8 @@ namespace MiniPOS.ViewModels
                 _timer.Start();
             });
 
-            MessagingCenter.Unsubscribe<DownloadItem>(this, Settings.ImageDonwloadCompleted);
-            MessagingCenter.Subscribe<DownloadItem>(this, Settings.ImageDonwloadCompleted, async (args) =>
+            MessagingCenter.Unsubscribe<DownloadItem>(this, Settings.ImageDownloadCompleted);
+            MessagingCenter.Subscribe<DownloadItem>(this, Settings.ImageDownloadCompleted, async (args) =>
             {
                 if (args != null)
                 {
@@ -479,7 +479,7 @@ namespace MiniPOS.ViewModels
             // customers at all, the customer from Settings.DefaultCustomer is used.
             if (SelectedCustomer == null)
             {
-                var defaultCustomer = await _customerService.GetAllCustomerAsync(x => x.Deleted == 0);
+                var defaultCustomer = await _customerService.GetAllCustomerAsync(x => x.Deleted == (int)Deleted.No);
                 if (defaultCustomer != null && defaultCustomer.Any())
                 {
                     var customerp = defaultCustomer.FirstOrDefault(x => x.IsDefault == (int)CustomerIsDefaultType.DefaultValue);
@@ -537,7 +537,7 @@ namespace MiniPOS.ViewModels
             // this pick.
             if (_selectedOperater == null)
             {
-                var operaters = await _operaterService.GetAllOperaterAsync(x => x.Deleted == 0);
+                var operaters = await _operaterService.GetAllOperaterAsync(x => x.Deleted == (int)Deleted.No);
                 var firstOperater = operaters.FirstOrDefault();
                 if (firstOperater != null)
                 {
@@ -784,7 +784,7 @@ namespace MiniPOS.ViewModels
             // Unlike the search, this loads every non-deleted product and ignores the search text,
             // category and unit.
             Expression<Func<Product, bool>> filter = null;
-            filter = x => x.Deleted == 0;
+            filter = x => x.Deleted == (int)Deleted.No;
             Products = await _productService.GetAllProductAsync(filter);
         }
 

@@ -1,6 +1,7 @@
 using DataModel;
 using MiniPOS.Entity;
 using MiniPOS.Extensions;
+using MiniPOS.Helpers;
 using MiniPOS.Services;
 using MiniPOS.ViewModels.Base;
 using System;
@@ -89,7 +90,7 @@ namespace MiniPOS.ViewModels
         public async Task LoadData()
         {
             // Deleted operators are never offered for sign-in.
-            Expression<Func<Operater, bool>> operaterQueryExp = x => x.Deleted == 0;
+            Expression<Func<Operater, bool>> operaterQueryExp = x => x.Deleted == (int)Deleted.No;
             // A null result from the service is treated as an empty list.
             var operaters = await _operaterService.GetAllOperaterAsync(operaterQueryExp) ?? new ObservableCollection<Operater>();
 

@@ -773,7 +773,7 @@ namespace MiniPOS.ViewModels
                 return;
             }
 
-            var adapter = App.BluetoothAdaper;
+            var adapter = App.BluetoothAdapter;
 
             if (!adapter.IsBluetoothTurnOn)
                 adapter.Enable();

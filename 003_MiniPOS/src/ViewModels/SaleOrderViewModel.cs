@@ -103,8 +103,6 @@ namespace MiniPOS.ViewModels
             });
         }
 
-        public SfListView ListView { get; set; }
-
         public SfListView ProductInSaleOrderListView { get; set; }
 
         public Operater SelectedOperater { get; set; }
@@ -616,7 +614,7 @@ namespace MiniPOS.ViewModels
             }
             else
             {
-                IMPosBluetooth printer = App.BluetoothAdaper;
+                IMPosBluetooth printer = App.BluetoothAdapter;
                 if (!printer.IsBluetoothTurnOn)
                     printer.Enable();
                 if (printer.IsBluetoothTurnOn)

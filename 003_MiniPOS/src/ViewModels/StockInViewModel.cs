@@ -239,7 +239,7 @@ namespace MiniPOS.ViewModels
 			}
 			if (SelectedSupplier == null)
 			{
-				var suppliers = await _supplierService.GetAllSupplierAsync(x => x.Deleted == 0);
+				var suppliers = await _supplierService.GetAllSupplierAsync(x => x.Deleted == (int)Deleted.No);
 				if (suppliers != null && suppliers.Any())
 				{
 					var defaultSupplier = suppliers.FirstOrDefault(x => x.IsDefault == 1);

@@ -29,9 +29,9 @@ namespace MiniPOS.Views
         /// </summary>
         void Plus_StateChanged(object sender, StateChangedEventArgs e)
         {
-            if (plusChech.IsChecked.HasValue)
+            if (plusCheck.IsChecked.HasValue)
             {
-                if (plusChech.IsChecked.Value)
+                if (plusCheck.IsChecked.Value)
                 {
                     Context.IsMinusChecked = false;
                     numAmount.Focus();
@@ -73,7 +73,7 @@ namespace MiniPOS.Views
             numAmount.Unfocus();
             // Plus allows up to 1000. Any other state, Minus or nothing checked, allows up to
             // 10000.
-            if (plusChech.IsChecked.HasValue && plusChech.IsChecked.Value)
+            if (plusCheck.IsChecked.HasValue && plusCheck.IsChecked.Value)
             {
                 // Convert.ToInt32 rounds to nearest, ties to even, so 1000.4 becomes 1000 and
                 // passes while 1000.6 becomes 1001 and is rejected.

@@ -37,7 +37,7 @@ namespace MiniPOS.Views
         private async void Handle_Refreshing(object sender, System.EventArgs e)
         {
             Context.IsRefreshing = true;
-            await Context.LoadData();
+            await Context.SearchStockBalance();
             Context.IsRefreshing = false;
         }
 
@@ -91,7 +91,7 @@ namespace MiniPOS.Views
             var customOverlay = new ZXingDefaultOverlay
             {
                 ShowFlashButton = true,
-                BottomText = AppResources.BarcoreScannerMessage,
+                BottomText = AppResources.BarcodeScannerMessage,
                 TopText = AppResources.OnOffFlash,
             };
 
@@ -99,7 +99,7 @@ namespace MiniPOS.Views
             // properties set above.
             customOverlay.BindingContext = customOverlay;
 
-            scanPage = new ZXingScannerPage(BarcodeSettngs.GetOptions(), customOverlay)
+            scanPage = new ZXingScannerPage(BarcodeSettings.GetOptions(), customOverlay)
             {
                 Title = AppResources.BarcodeScannerTitle
             };

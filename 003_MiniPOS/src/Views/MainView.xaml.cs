@@ -141,14 +141,14 @@ namespace MiniPOS.Views
             var overlay = new ZXingDefaultOverlay
             {
                 ShowFlashButton = true,
-                BottomText = MiniPOS.Resources.Texts.AppResources.BarcoreScannerMessage,
+                BottomText = MiniPOS.Resources.Texts.AppResources.BarcodeScannerMessage,
                 TopText = MiniPOS.Resources.Texts.AppResources.OnOffFlash
             };
 
             // The default overlay binds its texts and flash button to its own properties.
             overlay.BindingContext = overlay;
 
-            var scanPage = new ZXingScannerPage(options: BarcodeSettngs.GetOptions(), customOverlay: overlay)
+            var scanPage = new ZXingScannerPage(options: BarcodeSettings.GetOptions(), customOverlay: overlay)
             {
                 Title = MiniPOS.Resources.Texts.AppResources.ScannerTitle
             };

@@ -30,9 +30,9 @@ namespace MiniPOS.Views
 
         private void Plus_StateChanged(object sender, Syncfusion.XForms.Buttons.StateChangedEventArgs e)
         {
-            if (plusChech.IsChecked.HasValue)
+            if (plusCheck.IsChecked.HasValue)
             {
-                if (plusChech.IsChecked.Value)
+                if (plusCheck.IsChecked.Value)
                 {
                     // Clears the other option in the view model so exactly one of plus or minus
                     // stays checked.
@@ -74,7 +74,7 @@ namespace MiniPOS.Views
             numAmount.Unfocus();
             // An unset radio (null) falls to the withdrawal branch, so with neither option chosen
             // the 10,000 limit applies.
-            if(plusChech.IsChecked.HasValue && plusChech.IsChecked.Value)
+            if(plusCheck.IsChecked.HasValue && plusCheck.IsChecked.Value)
             {
                 // Convert.ToInt32 rounds to the nearest even integer, so 1000.5 becomes 1000 and
                 // passes while 1000.51 becomes 1001 and is refused.

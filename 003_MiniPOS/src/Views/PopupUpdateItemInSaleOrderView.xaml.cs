@@ -94,7 +94,7 @@ namespace MiniPOS.Views
         }
 
         private SfNumericUpDown QuantityNumericUpDown;
-        private CustomSfNumericTextBox NumericTextBoxPrice, NumericTextBoxDisount;
+        private CustomSfNumericTextBox NumericTextBoxPrice, NumericTextBoxDiscount;
         private Frame FrameContainer;
 
         #region Methods
@@ -333,7 +333,7 @@ namespace MiniPOS.Views
             Grid.SetRow(discountLabel, 3);
             Grid.SetColumn(discountLabel, 0);
 
-            NumericTextBoxDisount = new CustomSfNumericTextBox
+            NumericTextBoxDiscount = new CustomSfNumericTextBox
             {
                 BorderColor = Color.Transparent,
                 FontFamily = FindStaticResource<string>("PoppinsSemiBold"),
@@ -343,12 +343,12 @@ namespace MiniPOS.Views
                 TextAlignment = TextAlignment.Center,
                 VerticalOptions = LayoutOptions.Center
             };
-            NumericTextBoxDisount.SetValue(SfNumericTextBox.MinimumProperty, "0");
-            NumericTextBoxDisount.SetValue(SfNumericTextBox.MaximumProperty, "99");
-            NumericTextBoxDisount.SetDynamicResource(SfNumericTextBox.TextColorProperty, "Orange");
-            NumericTextBoxDisount.SetBinding(SfNumericTextBox.ValueProperty, "ProductInSaleOrder.Discount", BindingMode.TwoWay);
-            Grid.SetRow(NumericTextBoxDisount, 3);
-            Grid.SetColumn(NumericTextBoxDisount, 1);
+            NumericTextBoxDiscount.SetValue(SfNumericTextBox.MinimumProperty, "0");
+            NumericTextBoxDiscount.SetValue(SfNumericTextBox.MaximumProperty, "99");
+            NumericTextBoxDiscount.SetDynamicResource(SfNumericTextBox.TextColorProperty, "Orange");
+            NumericTextBoxDiscount.SetBinding(SfNumericTextBox.ValueProperty, "ProductInSaleOrder.Discount", BindingMode.TwoWay);
+            Grid.SetRow(NumericTextBoxDiscount, 3);
+            Grid.SetColumn(NumericTextBoxDiscount, 1);
 
             var okTap = new TapGestureRecognizer();
             okTap.Tapped += Ok_Clicked;
@@ -423,7 +423,7 @@ namespace MiniPOS.Views
             bodyGrid.Children.Add(itemPriceLabel);
             bodyGrid.Children.Add(NumericTextBoxPrice);
             bodyGrid.Children.Add(discountLabel);
-            bodyGrid.Children.Add(NumericTextBoxDisount);
+            bodyGrid.Children.Add(NumericTextBoxDiscount);
             bodyGrid.Children.Add(okButton);
             bodyGrid.Children.Add(cancelButton);
 

@@ -30,7 +30,6 @@ namespace MiniPOS.Views
 
             // Set on every appearance, because the list control is created by InitializeComponent
             // and the view model is not.
-            Context.ListView = listView;
             Context.ProductInSaleOrderListView = listView;
         }
 

@@ -120,11 +120,11 @@ namespace MiniPOS.Views
 
         public async void ScanContinuouslyAsync()
         {
-            ZXingDefaultOverlay overlay = new ZXingDefaultOverlay { ShowFlashButton = true, BottomText = AppResources.BarcoreScannerMessage, TopText = AppResources.OnOffFlash };
+            ZXingDefaultOverlay overlay = new ZXingDefaultOverlay { ShowFlashButton = true, BottomText = AppResources.BarcodeScannerMessage, TopText = AppResources.OnOffFlash };
             // The overlay binds to itself so its own bindings resolve to its own properties.
             overlay.BindingContext = overlay;
 
-            ZXingScannerPage scanPage = new ZXingScannerPage(BarcodeSettngs.GetOptions(), overlay)
+            ZXingScannerPage scanPage = new ZXingScannerPage(BarcodeSettings.GetOptions(), overlay)
             {
                 Title = AppResources.ScannerTitle
             };

@@ -126,9 +126,9 @@ namespace MiniPOS.Tests.Backend
                 }
             });
             DownloadItem downloaded = null;
-            MessagingCenter.Subscribe<DownloadItem>(this, MiniPOS.AppSettings.Settings.ImageDonwloadCompleted, x => downloaded = x);
+            MessagingCenter.Subscribe<DownloadItem>(this, MiniPOS.AppSettings.Settings.ImageDownloadCompleted, x => downloaded = x);
             try { await DependencyService.Get<IDownloadImageService>().DownloadImage(url + "p1.png", "p1"); }
-            finally { MessagingCenter.Unsubscribe<DownloadItem>(this, MiniPOS.AppSettings.Settings.ImageDonwloadCompleted); server.Stop(); }
+            finally { MessagingCenter.Unsubscribe<DownloadItem>(this, MiniPOS.AppSettings.Settings.ImageDownloadCompleted); server.Stop(); }
 
             Assert.Equal("p1", downloaded?.Id);
             Assert.Equal(image, downloaded.Data);

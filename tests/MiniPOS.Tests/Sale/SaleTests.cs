@@ -277,7 +277,7 @@ namespace MiniPOS.Tests.Sale
             Xamarin.Forms.Xaml.Extensions.LoadFromXaml(Application.Current, typeof(App));
             var line = Line("a", 10, 1);
             var page = await ViewModelLocator.Resolve<INavigationService>().NavigateToPopupAsync<PopupUpdateItemInSaleOrderViewModel>(line);
-            var discount = (SfNumericTextBox)typeof(PopupUpdateItemInSaleOrderView).GetField("NumericTextBoxDisount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+            var discount = (SfNumericTextBox)typeof(PopupUpdateItemInSaleOrderView).GetField("NumericTextBoxDiscount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
 
             discount.Text = "150";
             await PopupNavigation.Instance.RemovePageAsync(page);

@@ -38,6 +38,6 @@ namespace MiniPOS.Entity.Base
         public DateTime UpdatedDateValue => UpdatedDate == null ? new DateTime() : new DateTime(1970, 1, 1).AddMilliseconds(UpdatedDate.Value);
 
         [SQLite.Ignore]
-        public bool IsDeleted => Deleted == 1;
+        public bool IsDeleted => Deleted == (int)Helpers.Deleted.Yes;
     }
 }

@@ -60,7 +60,7 @@ namespace MiniPOS.Services.Impl {
 				return false;				
 			} catch (Exception) {
 				// Exception
-				await _dialogService.ShowAlertAsync(AppResources.HttpRequestExcepExceptionMessagetionMessage, AppResources.ExceptionTitle, AppResources.DialogOk);
+				await _dialogService.ShowAlertAsync(AppResources.HttpRequestErrorMessage, AppResources.ExceptionTitle, AppResources.DialogOk);
 				return false;
 			}
 			return false;
@@ -96,7 +96,7 @@ namespace MiniPOS.Services.Impl {
 				return false;
 			} catch (Exception) {
 				// Exception
-				await _dialogService.ShowAlertAsync(AppResources.HttpRequestExcepExceptionMessagetionMessage, AppResources.ExceptionTitle, AppResources.DialogOk);
+				await _dialogService.ShowAlertAsync(AppResources.HttpRequestErrorMessage, AppResources.ExceptionTitle, AppResources.DialogOk);
 				return false;
 			}
 			return false;
@@ -130,7 +130,7 @@ namespace MiniPOS.Services.Impl {
 				return null;
 			} catch (Exception) {
 				// Exception
-				await _dialogService.ShowAlertAsync(AppResources.HttpRequestExcepExceptionMessagetionMessage, AppResources.ExceptionTitle, AppResources.DialogOk);
+				await _dialogService.ShowAlertAsync(AppResources.HttpRequestErrorMessage, AppResources.ExceptionTitle, AppResources.DialogOk);
 				return null;
 			}
 			return null;

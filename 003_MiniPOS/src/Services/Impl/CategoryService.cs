@@ -39,7 +39,7 @@ namespace MiniPOS.Services.Impl {
     /// filter on Deleted to hide it.
     /// </summary>
     public async Task DeleteCategoryAsync(Category category) {
-      category.Deleted = 1;
+      category.Deleted = (int)Deleted.Yes;
       category.UpdatedDate = DateTimeHelpers.GetDate(DateTime.UtcNow.ToLocalTime());
       await _categoryRepository.UpdateAsync(category);
     }

@@ -43,7 +43,7 @@ namespace MiniPOS.Services.Impl {
     /// counts toward the next code, since no other customer may take it.
     /// </summary>
     public async Task DeleteCustomerAsync(Customer customer) {
-      customer.Deleted = 1;
+      customer.Deleted = (int)Deleted.Yes;
       customer.UpdatedDate = DateTimeHelpers.GetDate(DateTime.UtcNow.ToLocalTime());
       await _customerRepository.UpdateAsync(customer);
     }

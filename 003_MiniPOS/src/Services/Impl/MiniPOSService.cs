@@ -142,7 +142,7 @@ namespace MiniPOS.Services.Impl
             {
                 _ = ex;
 
-                await _dialogService.ShowAlertAsync(AppResources.HttpRequestExcepExceptionMessagetionMessage, 
+                await _dialogService.ShowAlertAsync(AppResources.HttpRequestErrorMessage, 
                     AppResources.ExceptionTitle, 
                     AppResources.DialogOk);
                 return null;
@@ -175,7 +175,7 @@ namespace MiniPOS.Services.Impl
             catch (Exception ex)
             {
                 _ = ex;
-                await _dialogService.ShowAlertAsync(AppResources.HttpRequestExcepExceptionMessagetionMessage,
+                await _dialogService.ShowAlertAsync(AppResources.HttpRequestErrorMessage,
                     AppResources.ExceptionTitle,
                     AppResources.DialogOk);
                 return null;
@@ -207,7 +207,7 @@ namespace MiniPOS.Services.Impl
             catch (Exception ex)
             {
                 _ = ex;
-                await _dialogService.ShowAlertAsync(AppResources.HttpRequestExcepExceptionMessagetionMessage,
+                await _dialogService.ShowAlertAsync(AppResources.HttpRequestErrorMessage,
                     AppResources.ExceptionTitle,
                     AppResources.DialogOk);
                 return null;
@@ -249,7 +249,7 @@ namespace MiniPOS.Services.Impl
             catch (Exception ex)
             {
                 _ = ex;
-                await _dialogService.ShowAlertAsync(AppResources.HttpRequestExcepExceptionMessagetionMessage,
+                await _dialogService.ShowAlertAsync(AppResources.HttpRequestErrorMessage,
                     AppResources.ExceptionTitle,
                     AppResources.DialogOk);
                 return null;
@@ -288,7 +288,7 @@ namespace MiniPOS.Services.Impl
             catch (Exception ex)
             {
                 _ = ex;
-                await _dialogService.ShowAlertAsync(AppResources.HttpRequestExcepExceptionMessagetionMessage,
+                await _dialogService.ShowAlertAsync(AppResources.HttpRequestErrorMessage,
                     AppResources.ExceptionTitle,
                     AppResources.DialogOk);
                 return null;
@@ -328,7 +328,7 @@ namespace MiniPOS.Services.Impl
             catch (Exception ex)
             {
                 _ = ex;
-                await _dialogService.ShowAlertAsync(AppResources.HttpRequestExcepExceptionMessagetionMessage,
+                await _dialogService.ShowAlertAsync(AppResources.HttpRequestErrorMessage,
                     AppResources.ExceptionTitle,
                     AppResources.DialogOk);
                 return null;

@@ -42,7 +42,7 @@ namespace MiniPOS.Services.Impl
 
         public async Task DeleteOperaterAsync(Operater operater)
         {
-            operater.Deleted = 1;
+            operater.Deleted = (int)Deleted.Yes;
             operater.UpdatedDate = DateTimeHelpers.GetDate(DateTime.UtcNow.ToLocalTime());
             await _operaterRepository.UpdateAsync(operater);
         }

@@ -49,7 +49,7 @@ namespace MiniPOS.Services.Impl
 
         public async Task DeleteSupplierAsync(Supplier supplier)
         {
-            supplier.Deleted = 1;
+            supplier.Deleted = (int)Deleted.Yes;
             supplier.UpdatedDate = DateTimeHelpers.GetDate(DateTime.UtcNow.ToLocalTime());
             await _supplierRepository.UpdateAsync(supplier);
         }

@@ -239,9 +239,9 @@ namespace MiniPOS.Services.Impl
             {
                 var deposits =
                     await _dbContext.Database.GetAllWithChildrenAsync<Deposit>(
-                        x => x.UpdatedDate > ticks && x.Deleted == 0, recursive: true);
+                        x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.No, recursive: true);
                 var removedIds = await _dbContext.Set<Deposit>()
-                    .Where(x => x.UpdatedDate > ticks && x.Deleted == 1).ToListAsync();
+                    .Where(x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.Yes).ToListAsync();
 
                 return new SynchronizeDeposit()
                 {
@@ -380,8 +380,8 @@ namespace MiniPOS.Services.Impl
         {
             try
             {
-                var categories = await _dbContext.Set<Category>().Where(x => x.UpdatedDate > ticks && x.Deleted == 0).ToListAsync();
-                var removedIds = await _dbContext.Set<Category>().Where(x => x.UpdatedDate > ticks && x.Deleted == 1).ToListAsync();
+                var categories = await _dbContext.Set<Category>().Where(x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.No).ToListAsync();
+                var removedIds = await _dbContext.Set<Category>().Where(x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.Yes).ToListAsync();
                 return new SynchronizeCategory()
                 {
                     ObjectsToBeUpdated = Mapper.Map<List<DataModel.DTO.Apis.CategoryDto>>(categories),
@@ -398,8 +398,8 @@ namespace MiniPOS.Services.Impl
         {
             try
             {
-                var units = await _dbContext.Set<Unit>().Where(x => x.UpdatedDate > ticks && x.Deleted == 0).ToListAsync();
-                var removedIds = await _dbContext.Set<Unit>().Where(x => x.UpdatedDate > ticks && x.Deleted == 1).ToListAsync();
+                var units = await _dbContext.Set<Unit>().Where(x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.No).ToListAsync();
+                var removedIds = await _dbContext.Set<Unit>().Where(x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.Yes).ToListAsync();
                 return new SynchronizeUnit()
                 {
                     ObjectsToBeUpdated = Mapper.Map<List<DataModel.DTO.Apis.UnitDto>>(units),
@@ -416,9 +416,9 @@ namespace MiniPOS.Services.Impl
         {
             try
             {
-                var suppliers = await _dbContext.Set<Supplier>().Where(x => x.UpdatedDate > ticks && x.Deleted == 0)
+                var suppliers = await _dbContext.Set<Supplier>().Where(x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.No)
                     .ToListAsync();
-                var removedIds = await _dbContext.Set<Supplier>().Where(x => x.UpdatedDate > ticks && x.Deleted == 1)
+                var removedIds = await _dbContext.Set<Supplier>().Where(x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.Yes)
                     .ToListAsync();
                 return new SynchronizeSupplier()
                 {
@@ -436,9 +436,9 @@ namespace MiniPOS.Services.Impl
         {
             try
             {
-                var customers = await _dbContext.Set<Customer>().Where(x => x.UpdatedDate > ticks && x.Deleted == 0)
+                var customers = await _dbContext.Set<Customer>().Where(x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.No)
                     .ToListAsync();
-                var removedIds = await _dbContext.Set<Customer>().Where(x => x.UpdatedDate > ticks && x.Deleted == 1)
+                var removedIds = await _dbContext.Set<Customer>().Where(x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.Yes)
                     .ToListAsync();
                 return new SynchronizeCustomer()
                 {
@@ -456,9 +456,9 @@ namespace MiniPOS.Services.Impl
         {
             try
             {
-                var operaters = await _dbContext.Set<Operater>().Where(x => x.UpdatedDate > ticks && x.Deleted == 0)
+                var operaters = await _dbContext.Set<Operater>().Where(x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.No)
                     .ToListAsync();
-                var removedIds = await _dbContext.Set<Operater>().Where(x => x.UpdatedDate > ticks && x.Deleted == 1)
+                var removedIds = await _dbContext.Set<Operater>().Where(x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.Yes)
                     .ToListAsync();
                 return new SynchronizeOperater()
                 {
@@ -478,9 +478,9 @@ namespace MiniPOS.Services.Impl
             {
                 var products =
                     await _dbContext.Database.GetAllWithChildrenAsync<Product>(
-                        x => x.UpdatedDate > ticks && x.Deleted == 0, recursive: true);
+                        x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.No, recursive: true);
                 var removedIds = await _dbContext.Set<Product>()
-                    .Where(x => x.UpdatedDate > ticks && x.Deleted == 1).ToListAsync();
+                    .Where(x => x.UpdatedDate > ticks && x.Deleted == (int)Deleted.Yes).ToListAsync();
 
                 return new SynchronizeProduct()
                 {

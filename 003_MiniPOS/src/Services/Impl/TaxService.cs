@@ -48,7 +48,7 @@ namespace MiniPOS.Services.Impl
         {
             // Soft delete: the row is flagged and written back through UpdateAsync, never removed
             // from the store.
-            tax.Deleted = 1;
+            tax.Deleted = (int)Deleted.Yes;
             // Stamps the delete time in local time, so it sits alongside other local timestamps.
             tax.UpdatedDate = DateTimeHelpers.GetDate(DateTime.UtcNow.ToLocalTime());
             await _taxRepository.UpdateAsync(tax);

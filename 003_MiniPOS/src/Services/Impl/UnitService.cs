@@ -46,7 +46,7 @@ namespace MiniPOS.Services.Impl
         public async Task DeleteUnitAsync(Unit unit)
         {
             // Soft delete: setting the flag and saving via UpdateAsync keeps the row in the store.
-            unit.Deleted = 1;
+            unit.Deleted = (int)Deleted.Yes;
             // The deletion timestamp is converted to local time before being stored.
             unit.UpdatedDate = DateTimeHelpers.GetDate(DateTime.UtcNow.ToLocalTime());
             await _unitRepository.UpdateAsync(unit);

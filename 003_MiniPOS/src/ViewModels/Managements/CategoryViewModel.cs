@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using MiniPOS.Entity;
+using MiniPOS.Helpers;
 using MiniPOS.Services;
 using MiniPOS.Views.Managements;
 
@@ -47,7 +48,7 @@ namespace MiniPOS.ViewModels.Managements
 
         protected override Task<ObservableCollection<Category>> GetItemsAsync()
         {
-            return _categoryService.GetAllCategoryAsync(x => x.Deleted == 0);
+            return _categoryService.GetAllCategoryAsync(x => x.Deleted == (int)Deleted.No);
         }
 
         protected override Task DeleteAsync(Category category)

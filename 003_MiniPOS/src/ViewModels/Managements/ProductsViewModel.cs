@@ -43,11 +43,6 @@ namespace MiniPOS.ViewModels.Managements
             return SearchProduct();
         }
 
-        public Task LoadProducts()
-        {
-            return SearchProduct();
-        }
-
         public async Task SearchProduct()
         {
             IsBusy = true;

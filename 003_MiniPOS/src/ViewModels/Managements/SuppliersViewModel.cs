@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using MiniPOS.Entity;
+using MiniPOS.Helpers;
 using MiniPOS.Services;
 
 namespace MiniPOS.ViewModels.Managements
@@ -50,7 +51,7 @@ namespace MiniPOS.ViewModels.Managements
 
         protected override Task<ObservableCollection<Supplier>> GetItemsAsync()
         {
-            return _supplierService.GetAllSupplierAsync(x => x.Deleted == 0);
+            return _supplierService.GetAllSupplierAsync(x => x.Deleted == (int)Deleted.No);
         }
 
         protected override Task DeleteAsync(Supplier supplier)

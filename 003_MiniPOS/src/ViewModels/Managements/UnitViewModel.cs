@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using MiniPOS.Entity;
+using MiniPOS.Helpers;
 using MiniPOS.Services;
 using MiniPOS.Views.Managements;
 
@@ -51,7 +52,7 @@ namespace MiniPOS.ViewModels.Managements
 
         protected override Task<ObservableCollection<Unit>> GetItemsAsync()
         {
-            return _unitService.GetAllUnitAsync(x => x.Deleted == 0);
+            return _unitService.GetAllUnitAsync(x => x.Deleted == (int)Deleted.No);
         }
 
         protected override Task DeleteAsync(Unit unit)

@@ -486,7 +486,7 @@ namespace MiniPOS.ViewModels.Reports
 
             // Tries to switch Bluetooth on if it is off, then checks again; if it is still off,
             // nothing prints and no message is shown.
-            var bluetooth = App.BluetoothAdaper;
+            var bluetooth = App.BluetoothAdapter;
 
             if (!bluetooth.IsBluetoothTurnOn)
             {

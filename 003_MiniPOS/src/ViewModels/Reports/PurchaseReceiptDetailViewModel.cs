@@ -103,7 +103,7 @@ namespace MiniPOS.ViewModels.Reports
                 return;
             }
 
-            var adapter = App.BluetoothAdaper;
+            var adapter = App.BluetoothAdapter;
             if (!adapter.IsBluetoothTurnOn)
                 adapter.Enable();
             if (adapter.IsBluetoothTurnOn)

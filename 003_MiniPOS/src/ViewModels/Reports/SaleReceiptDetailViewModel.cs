@@ -529,7 +529,7 @@ namespace MiniPOS.ViewModels.Reports
                     return;
                 }
 
-                IMPosBluetooth printer = App.BluetoothAdaper;
+                IMPosBluetooth printer = App.BluetoothAdapter;
 
                 if (!printer.IsBluetoothTurnOn)
                 {

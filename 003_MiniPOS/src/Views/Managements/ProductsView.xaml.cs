@@ -21,9 +21,9 @@ namespace MiniPOS.Views.Managements
 
             pullToRefresh.Refreshing += async (sender, e) =>
             {
-                // Keeps the spinner visible until LoadProducts finishes, then hides it.
+                // Keeps the spinner visible until SearchProduct finishes, then hides it.
                 pullToRefresh.IsRefreshing = true;
-                await Context.LoadProducts();
+                await Context.SearchProduct();
                 pullToRefresh.IsRefreshing = false;
             };
 
@@ -91,14 +91,14 @@ namespace MiniPOS.Views.Managements
             var toggleButton = new ZXingDefaultOverlay
             {
                 ShowFlashButton = true,
-                BottomText = AppResources.BarcoreScannerMessage,
+                BottomText = AppResources.BarcodeScannerMessage,
                 TopText = AppResources.OnOffFlash
             };
 
             // The overlay binds to its own properties, such as the flash button and the texts.
             toggleButton.BindingContext = toggleButton;
 
-            var scanPage = new ZXingScannerPage(BarcodeSettngs.GetOptions(), toggleButton)
+            var scanPage = new ZXingScannerPage(BarcodeSettings.GetOptions(), toggleButton)
             {
                 Title = AppResources.ScannerTitle
             };

@@ -27,7 +27,7 @@ namespace MiniPOS.Droid
 
             if (bytes != null)
             {
-                MessagingCenter.Send(new DownloadItem(id, bytes), AppSettings.Settings.ImageDonwloadCompleted);
+                MessagingCenter.Send(new DownloadItem(id, bytes), AppSettings.Settings.ImageDownloadCompleted);
             }
 
             await Task.FromResult<bool>(true);
