@@ -9,9 +9,9 @@ namespace MiniPOS.Helpers
         /// <summary>
         /// Turns a period choice into a localized heading; only Option uses the dates.
         /// </summary>
-        public static string GetReportHeader(PeriodType PeriodType, DateTime? fromDate, DateTime? toDate)
+        public static string GetReportHeader(PeriodType periodType, DateTime? fromDate, DateTime? toDate)
         {
-            switch (PeriodType)
+            switch (periodType)
             {
                 case PeriodType.Today:
                     return AppResources.Today;

@@ -18,7 +18,7 @@ namespace MiniPOS.Models
             {
                 _total = value;
                 // Any total above zero, such as 0.75, gives true; zero and negatives give false.
-                HasDiscount = value > 0 ? true : false;
+                HasDiscount = value > 0;
                 RaisePropertyChanged(() => Total);
                 RaisePropertyChanged(() => TotalStr);
             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using MiniPOS.AppSettings;
 
 namespace MiniPOS.Models
 {
@@ -31,7 +32,7 @@ namespace MiniPOS.Models
         /// </summary>
         public static NorvovikSesija DemoSesija()
         {
-            return new NorvovikSesija("sr-Latn-ME", Tenant.DemoTenant(), true);
+            return new NorvovikSesija(Settings.DefaultLanguage, Tenant.DemoTenant(), true);
         }
 
         /// <summary>

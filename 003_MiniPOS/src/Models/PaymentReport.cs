@@ -5,7 +5,7 @@ using MiniPOS.ViewModels.Base;
 namespace MiniPOS.Models
 {
     /// <summary>
-    /// Payment line; HasPayment follows Amount and is stored in the field named _hasDiscount.
+    /// Payment line; HasPayment follows Amount.
     /// </summary>
     public class PaymentReport : ViewModelBase
     {
@@ -19,7 +19,7 @@ namespace MiniPOS.Models
                 _amount = value;
                 // Any amount above zero, such as 0.50, makes HasPayment true.
                 // It is set before Amount's notifications fire.
-                HasPayment = value > 0 ? true : false;
+                HasPayment = value > 0;
                 RaisePropertyChanged(() => Amount);
                 RaisePropertyChanged(() => AmountStr);
             }
@@ -51,13 +51,13 @@ namespace MiniPOS.Models
         /// </summary>
         public string AmountStr => CurrencyHelpers.FormatPrice((float)Amount);
 
-        private bool _hasDiscount;
+        private bool _hasPayment;
         public bool HasPayment
         {
-            get => _hasDiscount;
+            get => _hasPayment;
             set
             {
-                _hasDiscount = value;
+                _hasPayment = value;
                 RaisePropertyChanged(() => HasPayment);
             }
         }

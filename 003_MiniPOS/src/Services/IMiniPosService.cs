@@ -34,6 +34,6 @@ namespace MiniPOS.Services
         /// These match the signatures of IFiskalizacijaService.Fiskalizuj and FiskalizujDepozit.
         /// </summary>
         Task<FiscalBillOutput> Fiskalizuj(BillDto order);
-        Task<DataModel.DTO.Apis.FiskalizacijaDepozitResponse> FiskalizujDepozit(DataModel.DTO.Apis.DepositDto order);
+        Task<DataModel.DTO.Apis.FiskalizacijaDepozitResponse> FiskalizujDepozit(DataModel.DTO.Apis.DepositDto deposit);
     }
 }

@@ -10,12 +10,9 @@ namespace MiniPOS.Services
     public interface ITaxService
     {
         Task<ObservableCollection<Tax>> GetAllTaxAsync(Expression<Func<Tax, bool>> expression);
-        /// <summary>
-        /// The parameters are named unit, but they hold Tax values.
-        /// </summary>
-        Task<string> InsertTaxAsync(Tax unit);
-        Task UpdateTaxAsync(Tax unit);
-        Task DeleteTaxAsync(Tax unit);
-        Task<int> ImportTaxAsync(IEnumerable<Tax> units);
+        Task<string> InsertTaxAsync(Tax tax);
+        Task UpdateTaxAsync(Tax tax);
+        Task DeleteTaxAsync(Tax tax);
+        Task<int> ImportTaxAsync(IEnumerable<Tax> taxes);
     }
 }

@@ -428,25 +428,20 @@ namespace MiniPOS.ViewModels
             {
                 if (navigationData is Customer customer)
                 {
-                    if (customer != null)
-                    {
-                        // Edit mode keeps the passed Customer so that Validate can exclude its Id
-                        // and the save can update it in place. AllowEdit is turned off in this
-                        // mode.
-                        _isEditMode = true;
-                        AllowEdit = false;
-                        _customer = customer;
-                        BindExistingData(customer);
-                        PageTitle = AppResources.EditCustomerTitle;
-                    }
+                    // Edit mode keeps the passed Customer so that Validate can exclude its Id
+                    // and the save can update it in place. AllowEdit is turned off in this
+                    // mode.
+                    _isEditMode = true;
+                    AllowEdit = false;
+                    _customer = customer;
+                    BindExistingData(customer);
+                    PageTitle = AppResources.EditCustomerTitle;
                 }
                 else
                 {
                     // Add mode proposes the next code from the service and preselects the first
                     // customer type and organization unit. The discount rate is left empty.
-                    var nextCode = await _customerService.GetNextCustomerCodeAsync();
-
-                    CustomerCode = nextCode;
+                    CustomerCode = await _customerService.GetNextCustomerCodeAsync();
                     CustomerName = "Kupac";
 
                     SelectedCustomerType = CustomerTypes.FirstOrDefault();
@@ -470,7 +465,7 @@ namespace MiniPOS.ViewModels
             CustomerTown = customer.Town;
             // IsDefault is stored as an integer flag: 1 means true and any other value means
             // false. The save paths write it back as 1 or 0.
-            IsDefault = customer.IsDefault == 1 ? true : false;
+            IsDefault = customer.IsDefault == (int)CustomerIsDefaultType.DefaultValue;
             CustomerDescriptions = customer.Descriptions;
             SelectedCustomerType = customer.CustomerTypeId != null ? CustomerTypes.FirstOrDefault(x => x.Id == customer.CustomerTypeId) : null;
             // Rates are matched by value. If the stored rate is not in DiscountRates, the

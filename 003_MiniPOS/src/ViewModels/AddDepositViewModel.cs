@@ -209,7 +209,7 @@ namespace MiniPOS.ViewModels
                 Operation = deposit.Operation,
                 ChangeDateTime = deposit.ChangeDateTime
             };
-            ((AuditableEntity)depositApi).Id = deposit.Id;
+            depositApi.Id = deposit.Id;
 
             try
             {

@@ -166,8 +166,7 @@ namespace MiniPOS.ViewModels
 
             if (Validate())
             {
-                var user = await _authenticationService.LoginAsync(UserName.Value, Password.Value);
-                if (user)
+                if (await _authenticationService.LoginAsync(UserName.Value, Password.Value))
                 {
 
                     GlobalSettings.LastUser = new LastUser() { Name = UserName.Value, Pass = Password.Value };
@@ -214,10 +213,10 @@ namespace MiniPOS.ViewModels
             var settings = await _settingsService.GetSettingAsync(x => x.SettingType == (int)DataModel.Enums.SettingType.StoreSetting);
             if (settings != null)
             {
-                var preferences = JsonConvert.DeserializeObject<StoreSettings>(settings.Data);
-                if (preferences != null)
+                var storeSettings = JsonConvert.DeserializeObject<StoreSettings>(settings.Data);
+                if (storeSettings != null)
                 {
-                    StoreSettings = preferences;
+                    StoreSettings = storeSettings;
                 }
             }
             IsBusy = false;

@@ -14,7 +14,6 @@ using MiniPOS.Views;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using MiniPOS.Helpers;
@@ -222,14 +221,14 @@ namespace MiniPOS.ViewModels
 
         private async Task LoadApplicationSettings()
         {
-            var mySettings =
+            var applicationSetting =
                           await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.ApplicationSetting);
 
             // A missing settings row keeps the previous object, which starts as a default
             // instance. The fields below are therefore never null.
-            if (mySettings != null)
+            if (applicationSetting != null)
             {
-                ApplicationSettings = JsonConvert.DeserializeObject<ApplicationSettings>(mySettings.Data);
+                ApplicationSettings = JsonConvert.DeserializeObject<ApplicationSettings>(applicationSetting.Data);
                 // The production fiscal URL is replaced only outside demo mode and only by a value
                 // longer than 10 characters. Otherwise the existing URL stays.
                 if (!Fiskalizacija.Efi.Fiscalization.Demo && !string.IsNullOrEmpty(ApplicationSettings.EfiTaxProductionServer) && ApplicationSettings.EfiTaxProductionServer.Length > 10)
@@ -238,20 +237,20 @@ namespace MiniPOS.ViewModels
                 }
             }
 
-            var mySettings2 =
+            var storeSetting =
                 await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSetting);
 
-            if (mySettings2 != null)
+            if (storeSetting != null)
             {
-                StoreSettings = JsonConvert.DeserializeObject<StoreSettings>(mySettings2.Data);
+                StoreSettings = JsonConvert.DeserializeObject<StoreSettings>(storeSetting.Data);
             }
             
-            var mySettings3 =
+            var printerSetting =
                 await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.PrinterSetting);
 
-            if (mySettings3 != null)
+            if (printerSetting != null)
             {
-                PrinterSettings = JsonConvert.DeserializeObject<PrinterSettings>(mySettings3.Data);
+                PrinterSettings = JsonConvert.DeserializeObject<PrinterSettings>(printerSetting.Data);
             }
 
             // This is built after the store settings load, so the default seller reflects the
@@ -479,13 +478,13 @@ namespace MiniPOS.ViewModels
             // customers at all, the customer from Settings.DefaultCustomer is used.
             if (SelectedCustomer == null)
             {
-                var defaultCustomer = await _customerService.GetAllCustomerAsync(x => x.Deleted == (int)Deleted.No);
-                if (defaultCustomer != null && defaultCustomer.Any())
+                var customers = await _customerService.GetAllCustomerAsync(x => x.Deleted == (int)Deleted.No);
+                if (customers != null && customers.Any())
                 {
-                    var customerp = defaultCustomer.FirstOrDefault(x => x.IsDefault == (int)CustomerIsDefaultType.DefaultValue);
-                    if (customerp != null)
+                    var defaultCustomer = customers.FirstOrDefault(x => x.IsDefault == (int)CustomerIsDefaultType.DefaultValue);
+                    if (defaultCustomer != null)
                     {
-                        SelectedCustomer = customerp;
+                        SelectedCustomer = defaultCustomer;
                     }
                     else
                     {
@@ -520,8 +519,7 @@ namespace MiniPOS.ViewModels
                 return;
             }
 
-            var checkDeposite = await _depositService.CheckDepositForDay();
-            NoDepositeForDay = !checkDeposite;
+            NoDepositeForDay = !await _depositService.CheckDepositForDay();
 
             if (App.IsOrderCompleted)
                 ProductInSaleOrders = new ObservableCollection<ProductInSaleOrder>();
@@ -573,13 +571,13 @@ namespace MiniPOS.ViewModels
         /// </summary>
         private Task ShowOperater()
         {
-            var selectedOper = new Operater
+            var placeholderOperater = new Operater
             {
                 InternalCode = _operaterInternalCode,
                 Password = _operaterPassword,
                 Demo = StoreSettings.Demo
             };
-            return NavigationService.NavigateToAsync<OperaterViewModel>(SelectedOperater ?? selectedOper);
+            return NavigationService.NavigateToAsync<OperaterViewModel>(SelectedOperater ?? placeholderOperater);
         }
 
         /// <summary>
@@ -683,7 +681,7 @@ namespace MiniPOS.ViewModels
         {
             // The adjust popup starts with quantity 1 and no discount. Its result is added as a
             // separate line and is not merged with an existing line of the same Code.
-            var product2 = new ProductInSaleOrder
+            var saleItem = new ProductInSaleOrder
             {
                 Id = product.Id,
                 Code = product.Code,
@@ -697,16 +695,16 @@ namespace MiniPOS.ViewModels
                 TaxId = product.TaxId
             };
             var popupPage =
-                await NavigationService.NavigateToPopupAsync<PopupAddSaleItemViewModel>(product2) as PopupAddSaleItemView;
+                await NavigationService.NavigateToPopupAsync<PopupAddSaleItemViewModel>(saleItem) as PopupAddSaleItemView;
             if (popupPage != null)
                 popupPage.CloseButtonEventHandler += async (sender, obj) =>
                 {
                     if (!popupPage.IsCancel)
                     {
-                        var product3 = popupPage.PopupResult;
-                        if (product3 != null)
+                        var addedItem = popupPage.PopupResult;
+                        if (addedItem != null)
                         {
-                            ProductInSaleOrders.Add(product3);
+                            ProductInSaleOrders.Add(addedItem);
                             HasProductInSaleOrders = ProductInSaleOrders.Any();
                             NoProductInSaleOrders = !HasProductInSaleOrders;
                             FormatSummary();
@@ -783,9 +781,7 @@ namespace MiniPOS.ViewModels
         {
             // Unlike the search, this loads every non-deleted product and ignores the search text,
             // category and unit.
-            Expression<Func<Product, bool>> filter = null;
-            filter = x => x.Deleted == (int)Deleted.No;
-            Products = await _productService.GetAllProductAsync(filter);
+            Products = await _productService.GetAllProductAsync(x => x.Deleted == (int)Deleted.No);
         }
 
         public ICommand SearchCommand => new Command(async () => { await SearchProductWhenScan(); });

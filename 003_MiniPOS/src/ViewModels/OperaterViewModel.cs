@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -90,9 +89,8 @@ namespace MiniPOS.ViewModels
         public async Task LoadData()
         {
             // Deleted operators are never offered for sign-in.
-            Expression<Func<Operater, bool>> operaterQueryExp = x => x.Deleted == (int)Deleted.No;
             // A null result from the service is treated as an empty list.
-            var operaters = await _operaterService.GetAllOperaterAsync(operaterQueryExp) ?? new ObservableCollection<Operater>();
+            var operaters = await _operaterService.GetAllOperaterAsync(x => x.Deleted == (int)Deleted.No) ?? new ObservableCollection<Operater>();
 
             // In demo mode only operators whose Demo flag is true are listed; otherwise every
             // non-deleted operator is.
@@ -115,45 +113,42 @@ namespace MiniPOS.ViewModels
         {
             IsBusy = true;
 
-            if (navigationData != null)
+            if (navigationData is Operater operater)
             {
-                if (navigationData is Operater operater)
+                // A null Demo flag counts as not demo, so the full list is loaded.
+                _demo = operater.Demo.GetValueOrDefault(false);
+
+                // The list is loaded only once; later navigations reuse it, so a change of
+                // demo mode after the first load does not refilter.
+                if (Operaters != null && !Operaters.Any())
                 {
-                    // A null Demo flag counts as not demo, so the full list is loaded.
-                    _demo = operater.Demo.GetValueOrDefault(false);
+                    await LoadData();
+                }
 
-                    // The list is loaded only once; later navigations reuse it, so a change of
-                    // demo mode after the first load does not refilter.
-                    if (Operaters != null && !Operaters.Any())
+                // When the passed operator has a code, that operator is preselected if listed,
+                // or typed into the fields if not.
+                if (!string.IsNullOrWhiteSpace(operater.InternalCode)) // ako je postavljen korisnik da otkljuca
+                {
+                    var listedOperater = _operaters.FirstOrDefault(x => x.InternalCode == operater.InternalCode); // da li je korisnik u comboboxu
+                    if (listedOperater != null) // ako je u combobox-u postalji se na spremne za login
                     {
-                        await LoadData();
+                        SelectedOperater = listedOperater;
+                        Password = operater.Password;
                     }
-
-                    // When the passed operator has a code, that operator is preselected if listed,
-                    // or typed into the fields if not.
-                    if (!string.IsNullOrWhiteSpace(operater.InternalCode)) // ako je postavljen korisnik da otkljuca
+                    else // ako nije u combobox-u upisu se korisnik u polja za login
                     {
-                        var hasInCombo = _operaters.FirstOrDefault(x => x.InternalCode == operater.InternalCode); // da li je korisnik u comboboxu
-                        if (hasInCombo != null) // ako je u combobox-u postalji se na spremne za login
-                        {
-                            SelectedOperater = hasInCombo;
-                            Password = operater.Password;
-                        }
-                        else // ako nije u combobox-u upisu se korisnik u polja za login
-                        {
-                            Code = operater.InternalCode;
-                            Password = operater.Password;
-                        }
+                        Code = operater.InternalCode;
+                        Password = operater.Password;
                     }
-                    else // v:0.40 novi zahtev ako je olean da se otravi lista operatera a da nije upisan operater...na prvi se setuje lista....zato je ubacen i else if via Any
+                }
+                else // v:0.40 novi zahtev ako je olean da se otravi lista operatera a da nije upisan operater...na prvi se setuje lista....zato je ubacen i else if via Any
+                {
+                    // With no code passed, the first listed operator is preselected; an empty
+                    // list leaves the fields untouched.
+                    if (Operaters.Any()) // ako lista nije prazna
                     {
-                        // With no code passed, the first listed operator is preselected; an empty
-                        // list leaves the fields untouched.
-                        if (Operaters.Any()) // ako lista nije prazna
-                        {
-                            SelectedOperater = Operaters.FirstOrDefault();
-                            Password = operater.Password;
-                        }
+                        SelectedOperater = Operaters.FirstOrDefault();
+                        Password = operater.Password;
                     }
                 }
             }

@@ -1,4 +1,5 @@
 using DataModel;
+using DataModel.Enums;
 using MiniPOS.Entity;
 using MiniPOS.Models;
 using MiniPOS.Services;
@@ -69,9 +70,9 @@ namespace MiniPOS.ViewModels
 
         private async Task LoadApplicationSettings()
         {
-            // Setting type 1 holds the application settings as JSON; when it is absent the
+            // The application setting row holds the settings as JSON; when it is absent the
             // defaults stay.
-            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == 1);
+            var setting = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.ApplicationSetting);
 
             if (setting != null)
             {
@@ -116,17 +117,14 @@ namespace MiniPOS.ViewModels
 
             if (navigationData is ProductInSaleOrder productInSaleOrder)
             {
-                if (productInSaleOrder != null)
+                // The stock figure is fetched and shown only when the display setting is on.
+                if (ApplicationSettings.IsDisplayStockBalanceQty)
                 {
-                    // The stock figure is fetched and shown only when the display setting is on.
-                    if (ApplicationSettings.IsDisplayStockBalanceQty)
-                    {
-                        StockBalanceQty = await GetStockBalanceByProduct(productInSaleOrder.Id, productInSaleOrder.UnitId);
-                        ShowStockBalance = true;
-                    }
-
-                    ProductInSaleOrder = productInSaleOrder;
+                    StockBalanceQty = await GetStockBalanceByProduct(productInSaleOrder.Id, productInSaleOrder.UnitId);
+                    ShowStockBalance = true;
                 }
+
+                ProductInSaleOrder = productInSaleOrder;
             }
 
             IsBusy = false;

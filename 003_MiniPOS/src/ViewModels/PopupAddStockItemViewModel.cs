@@ -50,13 +50,10 @@ namespace MiniPOS.ViewModels
 
             if (navigationData is ProductInPurchaseOrder productInPurchaseOrder)
             {
-                if (productInPurchaseOrder != null)
-                {
-                    // Stock is read before the product is set, so bindings on the product see the
-                    // stock figure already in place.
-                    StockBalanceQty = await GetStockBalanceByProduct(productInPurchaseOrder.Id, productInPurchaseOrder.UnitId);
-                    ProductInPurchaseOrder = productInPurchaseOrder;
-                }
+                // Stock is read before the product is set, so bindings on the product see the
+                // stock figure already in place.
+                StockBalanceQty = await GetStockBalanceByProduct(productInPurchaseOrder.Id, productInPurchaseOrder.UnitId);
+                ProductInPurchaseOrder = productInPurchaseOrder;
             }
 
             IsBusy = false;

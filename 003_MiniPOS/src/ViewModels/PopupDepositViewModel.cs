@@ -57,14 +57,11 @@ namespace MiniPOS.ViewModels
         {
             if (navigationData is PopupDepositInfo popupDepositInfo)
             {
-                if (popupDepositInfo != null)
-                {
-                    PopupDepositInfo = popupDepositInfo;
-                    // The two choices are set from the passed type; a type that is neither leaves
-                    // both unchecked.
-                    IsPlusChecked = popupDepositInfo.DepositType == DepositType.Plus;
-                    IsMinusChecked = popupDepositInfo.DepositType == DepositType.Minus;
-                }
+                PopupDepositInfo = popupDepositInfo;
+                // The two choices are set from the passed type; a type that is neither leaves
+                // both unchecked.
+                IsPlusChecked = popupDepositInfo.DepositType == DepositType.Plus;
+                IsMinusChecked = popupDepositInfo.DepositType == DepositType.Minus;
             }
             await Task.FromResult(true);
         }

@@ -95,13 +95,10 @@ namespace MiniPOS.ViewModels
             var productInPurchaseOrder = navigationData as ProductInPurchaseOrder;
             if (productInPurchaseOrder != null)
             {
-                if (productInPurchaseOrder != null)
-                {
-                    // The stock balance is fetched before the line is assigned, so bindings on
-                    // ProductInPurchaseOrder already see the balance when it changes.
-                    StockBalanceQty = await GetStockBalanceByProduct(productInPurchaseOrder.Id, productInPurchaseOrder.UnitId);
-                    ProductInPurchaseOrder = productInPurchaseOrder;
-                }
+                // The stock balance is fetched before the line is assigned, so bindings on
+                // ProductInPurchaseOrder already see the balance when it changes.
+                StockBalanceQty = await GetStockBalanceByProduct(productInPurchaseOrder.Id, productInPurchaseOrder.UnitId);
+                ProductInPurchaseOrder = productInPurchaseOrder;
             }
             IsBusy = false;
         }

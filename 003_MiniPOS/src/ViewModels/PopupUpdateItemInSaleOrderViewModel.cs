@@ -133,18 +133,15 @@ namespace MiniPOS.ViewModels
             var productInSaleOrder = navigationData as ProductInSaleOrder;
             if (productInSaleOrder != null)
             {
-                if (productInSaleOrder != null)
+                // The balance is fetched only when display is enabled. Otherwise
+                // StockBalanceQty stays 0 and ShowStockBalance stays false.
+                if(ApplicationSettings.IsDisplayStockBalanceQty)
                 {
-                    // The balance is fetched only when display is enabled. Otherwise
-                    // StockBalanceQty stays 0 and ShowStockBalance stays false.
-                    if(ApplicationSettings.IsDisplayStockBalanceQty)
-                    {
-                        StockBalanceQty = await GetStockBalanceByProduct(productInSaleOrder.Id, productInSaleOrder.UnitId);
-                        ShowStockBalance = true;
-                    }
-
-                    ProductInSaleOrder = productInSaleOrder;
+                    StockBalanceQty = await GetStockBalanceByProduct(productInSaleOrder.Id, productInSaleOrder.UnitId);
+                    ShowStockBalance = true;
                 }
+
+                ProductInSaleOrder = productInSaleOrder;
             }
             IsBusy = false;
         }

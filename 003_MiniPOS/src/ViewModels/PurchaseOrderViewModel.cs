@@ -361,14 +361,12 @@ namespace MiniPOS.ViewModels
 
         public void RecalculateReturnMoney()
         {
-            float dicountMoney = 0;
             // Percentage discounts are taken from the gross total. Example: 10 percent of 500
             // deducts 50 and leaves a final price of 450. An amount discount is deducted as
             // entered.
             if (PopupDiscountInfo.DiscountType == DiscountType.Percentage)
             {
-                dicountMoney = PurchaseTotalPrice * PopupDiscountInfo.Percentage / 100;
-                DeductMoney = dicountMoney;
+                DeductMoney = PurchaseTotalPrice * PopupDiscountInfo.Percentage / 100;
             }
             else
             {
@@ -461,15 +459,15 @@ namespace MiniPOS.ViewModels
                 // The first stored record of each setting type wins, and its Data is JSON. If a
                 // record is missing, the default instance stays in place.
                 var settings = dbSettings.FirstOrDefault(x => x.SettingType == (int)SettingType.StoreSetting);
-                var fiscalSettings = dbSettings.FirstOrDefault(x => x.SettingType == (int)SettingType.PrinterSetting);
+                var printerSetting = dbSettings.FirstOrDefault(x => x.SettingType == (int)SettingType.PrinterSetting);
 
                 if (settings != null)
                 {
                     StoreSettings = JsonConvert.DeserializeObject<StoreSettings>(settings.Data);
                 }
-                if (fiscalSettings != null)
+                if (printerSetting != null)
                 {
-                    PrinterSettings = JsonConvert.DeserializeObject<PrinterSettings>(fiscalSettings.Data);
+                    PrinterSettings = JsonConvert.DeserializeObject<PrinterSettings>(printerSetting.Data);
                 }
             }
         }
@@ -645,11 +643,10 @@ namespace MiniPOS.ViewModels
                         ProductInPurchaseOrder updatedItem = ((PopupUpdateItemInPurchaseOrderView)sender).PopupResult;
                         // The swiped line receives the edit, also when another line has the same
                         // product.
-                        var existItem = selectedItem;
-                        if (existItem != null)
+                        if (selectedItem != null)
                         {
-                            existItem.PurchaseQuantity = updatedItem.PurchaseQuantity;
-                            existItem.PurchasePrice = updatedItem.PurchasePrice;
+                            selectedItem.PurchaseQuantity = updatedItem.PurchaseQuantity;
+                            selectedItem.PurchasePrice = updatedItem.PurchasePrice;
                             CalculateTotalMoney();
                             RecalculateReturnMoney();
                         }
@@ -729,7 +726,7 @@ namespace MiniPOS.ViewModels
                 Price = x.PurchasePrice
             }).ToList());
 
-            var sampleBillInfo = new BillInfo
+            var billInfo = new BillInfo
             {
                 Products = saleOrderDto,
                 DeductMoney = DeductMoney,
@@ -755,7 +752,7 @@ namespace MiniPOS.ViewModels
             if (PrinterSettings.ConnectionType == ConnectionType.Network)
             {
                 var printer = DependencyService.Get<IPrinterNetwork>();
-                var success = await printer.Print(PrinterSettings.IpAddress, PrinterSettings.Port, sampleBillInfo);
+                var success = await printer.Print(PrinterSettings.IpAddress, PrinterSettings.Port, billInfo);
                 if (!success)
                 {
                     await DialogService.ShowAlertAsync($"Nije moguće štampati, greška {printer.Greska}", "Greška kod štampe", "Ok");
@@ -765,7 +762,7 @@ namespace MiniPOS.ViewModels
             else if (PrinterSettings.ConnectionType == ConnectionType.SerialPort)
             {
                 var printer = DependencyService.Get<IPrinterSerialPort>();
-                var success = await printer.Print(PrinterSettings.DefaultDevice, sampleBillInfo);
+                var success = await printer.Print(PrinterSettings.DefaultDevice, billInfo);
                 if (!success)
                 {
                     await DialogService.ShowAlertAsync($"Nije moguće štampati, greška {printer.Greska}", "Greška kod štampe", "Ok");
@@ -785,7 +782,7 @@ namespace MiniPOS.ViewModels
                 // Only the Bluetooth path catches exceptions and shows their message.
                 try
                 {
-                    var success = await adapter.Print(PrinterSettings?.DefaultDevice, sampleBillInfo);
+                    var success = await adapter.Print(PrinterSettings?.DefaultDevice, billInfo);
 
                     if (!success)
                     {

@@ -1,5 +1,6 @@
 using DataModel;
 using DataModel.DTO.Apis;
+using DataModel.Enums;
 using Fiskalizacija;
 using Fiskalizacija.Data;
 using Fiskalizacija.Models;
@@ -404,10 +405,10 @@ namespace MiniPOS.ViewModels
                             SelectedTcr = first;
                         }
                         //Poredimo u odnosu na predodredjenu internu sifru koja mora da bi mogli uspjesno da zavrsimo registraciju
-                        var second = TLista.FirstOrDefault(x => x.InternalCode == _internalCode);
-                        if (second != null)
+                        var tcrWithInternalCode = TLista.FirstOrDefault(x => x.InternalCode == _internalCode);
+                        if (tcrWithInternalCode != null)
                         {
-                            SelectedTcr = second;
+                            SelectedTcr = tcrWithInternalCode;
                         }
                         else
                         {
@@ -561,7 +562,7 @@ namespace MiniPOS.ViewModels
                             Settings.FiscalSettingRegistrationView);
 
                     // The fiscal settings are also saved again by SaveSettings during the
-                    // GetTcrSettingAsync call below, under SettingType 4.
+                    // GetTcrSettingAsync call below, under SettingType.FiscalizationSetting.
                     await _fiscalSettingsRepository.Add(settings);
 
 
@@ -648,19 +649,19 @@ namespace MiniPOS.ViewModels
 
             };
 
-            // SettingType 3 holds the single certificate record; the generated Id is used only
-            // when no record of that type exists yet.
+            // SettingType.CertificateSetting holds the single certificate record; the generated Id
+            // is used only when no record of that type exists yet.
             Setting settingCert = new Setting
             {
                 Id = Generator.GenerateKey(),
-                SettingType = 3,
+                SettingType = (int)SettingType.CertificateSetting,
                 Data = JsonConvert.SerializeObject(cert)
             };
 
 
             // At most one certificate record is kept: an existing type 3 record is overwritten
             // under its own Id.
-            var certSettings = await _settingsService.GetSettingAsync(x => x.SettingType == 3);
+            var certSettings = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.CertificateSetting);
 
             if (certSettings != null)
             {
@@ -679,8 +680,9 @@ namespace MiniPOS.ViewModels
 
 
         /// <summary>
-        /// Stores the shop settings as SettingType 0 and the fiscal settings as SettingType 4, one
-        /// record each, updating in place when a record already exists.
+        /// Stores the shop settings as SettingType.StoreSetting and the fiscal settings as
+        /// SettingType.FiscalizationSetting, one record each, updating in place when a record
+        /// already exists.
         /// </summary>
         private async Task SaveSettings(StoreSettings storeSettings)
         {
@@ -688,14 +690,14 @@ namespace MiniPOS.ViewModels
             Setting setting = new Setting
             {
                 Id = Generator.GenerateKey(),
-                SettingType = 0,
+                SettingType = (int)SettingType.StoreSetting,
                 Data = JsonConvert.SerializeObject(storeSettings)
             };
 
             bool isSettingExists = false;
             string storeSettingId = null;
 
-            var settings = await _settingsService.GetSettingAsync(x => x.SettingType == 0);
+            var settings = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSetting);
             if (settings != null)
             {
                 isSettingExists = true;
@@ -740,12 +742,12 @@ namespace MiniPOS.ViewModels
             fiscalSetting.DepositDefault = storeSettings.DepositDefault;
             fiscalSetting.IsNotVatPayer = storeSettings.IsNotVatPayer;
 
-            var existingFiscalSettings = await _settingsService.GetSettingAsync(x => x.SettingType == 4);
+            var existingFiscalSettings = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.FiscalizationSetting);
 
             Setting settingFiskal = new Setting
             {
                 Id = Generator.GenerateKey(),
-                SettingType = 4,
+                SettingType = (int)SettingType.FiscalizationSetting,
                 Data = JsonConvert.SerializeObject(fiscalSetting)
             };
             if (existingFiscalSettings != null)

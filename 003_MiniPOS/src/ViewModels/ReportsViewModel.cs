@@ -211,8 +211,7 @@ namespace MiniPOS.ViewModels
 
         public async Task LoadTop10ProductByQuantityAsync()
         {
-            Expression<Func<OrderDetail, bool>> expr = x => true;
-            List<OrderDetail> orderDetails = await _orderDetailService.GetTop10ProductAsync(expr);
+            List<OrderDetail> orderDetails = await _orderDetailService.GetTop10ProductAsync(x => true);
             if (orderDetails == null) return;
             List<(string ProductId, float TotalQuantity)> top10Products = orderDetails.GroupBy(x => x.ProductId)
                                                                .Select(x => (ProductId: x.Key, TotalQuantity: x.Sum(y => y.Quantity)))
@@ -220,8 +219,7 @@ namespace MiniPOS.ViewModels
                                                                .Take(20)
                                                                .ToList();
             List<string> productIds = top10Products.Select(y => y.ProductId).ToList();
-            Expression<Func<Product, bool>> predicate = x => productIds.Contains(x.Id);
-            _products = await _productService.GetProductWithChildrenAsync(predicate);
+            _products = await _productService.GetProductWithChildrenAsync(x => productIds.Contains(x.Id));
             if (_products == null)
             {
                 _isLoading = false;
@@ -247,8 +245,7 @@ namespace MiniPOS.ViewModels
             // clear the flag, or later loads stay blocked.
             if (_isLoading) return;
             _isLoading = true;
-            Expression<Func<OrderDetail, bool>> expr = x => true;
-            List<OrderDetail> orderDetails = await _orderDetailService.GetTop10ProductAsync(expr);
+            List<OrderDetail> orderDetails = await _orderDetailService.GetTop10ProductAsync(x => true);
             if (orderDetails == null)
             {
                 _isLoading = false;
@@ -263,8 +260,7 @@ namespace MiniPOS.ViewModels
                                                                .Take(20)
                                                                .ToList();
             List<string> productIds = top10Products.Select(y => y.ProductId).ToList();
-            Expression<Func<Product, bool>> predicate = x => productIds.Contains(x.Id);
-            _products = await _productService.GetProductWithChildrenAsync(predicate);
+            _products = await _productService.GetProductWithChildrenAsync(x => productIds.Contains(x.Id));
             if (_products == null)
             {
                 _isLoading = false;
@@ -283,10 +279,8 @@ namespace MiniPOS.ViewModels
         #region StockBalance
         private async Task CalculateStockBalance()
         {
-            Expression<Func<StockBalance, bool>> stbExpression = x => true;
-            List<StockBalance> stockBalances = await _productService.GetAllStockBalanceAsync(stbExpression);
-            Expression<Func<Product, bool>> predicate = x => true;
-            List<Product> products = await _productService.GetProductWithChildrenAsync(predicate);
+            List<StockBalance> stockBalances = await _productService.GetAllStockBalanceAsync(x => true);
+            List<Product> products = await _productService.GetProductWithChildrenAsync(x => true);
             // If either load returns null, the previous stock totals stay.
             if (stockBalances!=null && products !=null)
             {

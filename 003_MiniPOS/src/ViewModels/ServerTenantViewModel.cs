@@ -173,15 +173,13 @@ namespace MiniPOS.ViewModels
         
         private async Task ClearTenantAsync()
         {
-            var msg = await DialogService.ShowConfirmedAsync("Da li ste sigurni da želite deaktiviranje ovog uređaja", "Upozorenje", AppResources.DialogOk, AppResources.No);
-            if (!msg)
+            if (!await DialogService.ShowConfirmedAsync("Da li ste sigurni da želite deaktiviranje ovog uređaja", "Upozorenje", AppResources.DialogOk, AppResources.No))
             {
                 return;
             }
             // A second confirmation is required before deactivation. Declining either dialog
             // leaves every setting untouched.
-            var msg1 = await DialogService.ShowConfirmedAsync("Jeste li 100% sigurni", "Upozorenje", AppResources.DialogOk, AppResources.No);
-            if (!msg1)
+            if (!await DialogService.ShowConfirmedAsync("Jeste li 100% sigurni", "Upozorenje", AppResources.DialogOk, AppResources.No))
             {
                 return;
             }

@@ -383,8 +383,7 @@ namespace MiniPOS.ViewModels
 		}
 		public async Task LoadProducts()
 		{
-			Expression<Func<Product, bool>> condition = x => true;
-			Products = await _productService.GetAllProductAsync(condition);
+			Products = await _productService.GetAllProductAsync(x => true);
 		}
 		/// <summary>
 		/// Each read returns a new Command instance.
@@ -502,8 +501,7 @@ namespace MiniPOS.ViewModels
 		}
 		private async Task CancelPurchaseOrderAsync()
 		{
-			var result = await DialogService.ShowConfirmedAsync(AppResources.ConfirmDiscardPurchase, AppResources.LegalInfo, "OK", "Cancel");
-			if (result)
+			if (await DialogService.ShowConfirmedAsync(AppResources.ConfirmDiscardPurchase, AppResources.LegalInfo, "OK", "Cancel"))
 			{
 				// This instance is subscribed to this message too, so its handler clears the
 				// pending order before the page leaves the back stack.

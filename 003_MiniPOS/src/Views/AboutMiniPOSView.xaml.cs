@@ -54,7 +54,7 @@ namespace MiniPOS.Views
                 case Device.iOS:
                     result = $"https://apps.apple.com/vn/app/perfect-real/id{SystemConstant.IOS_APP_ID}";
                     break;
-            };
+            }
 
             return result;
         }

@@ -42,10 +42,7 @@ namespace MiniPOS.Views
                 Context.SelectedOrganizationUnit = (OrganizationUnitViewModel)e.Value;
         }
 
-        /// <summary>
-        /// Despite the handler's name, this sets the customer type.
-        /// </summary>
-        private void OnGender_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
+        private void OnCustomerType_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
             if (e.Value == null || (e.Value is string && string.IsNullOrEmpty((string)e.Value)))
                 Context.SelectedCustomerType = null;

@@ -250,10 +250,10 @@ namespace MiniPOS.Views
         {
             if (e.ItemData != null)
             {
-                ProductInSaleOrder itemCategory = e.ItemData as ProductInSaleOrder;
-                if (itemCategory != null)
+                ProductInSaleOrder saleItem = e.ItemData as ProductInSaleOrder;
+                if (saleItem != null)
                 {
-                    await Context.UpdateItemAsync(itemCategory);
+                    await Context.UpdateItemAsync(saleItem);
                 }
             }
         }

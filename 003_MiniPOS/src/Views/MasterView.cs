@@ -98,22 +98,22 @@ namespace MiniPOS.Views
 				{
 					if (GlobalSettings.User != null)
 					{
-						bool? flag2 = GlobalSettings.User.Roles?.Contains("admin");
-						bool? flag4 = GlobalSettings.User.Roles?.Contains("menadzer");
-						if (flag2 == true || flag4 == true)
+						bool? isAdmin = GlobalSettings.User.Roles?.Contains("admin");
+						bool? isManager = GlobalSettings.User.Roles?.Contains("menadzer");
+						if (isAdmin == true || isManager == true)
 						{
-							MiniPOS.Views.MenuItems.MainMenuItem mainMenuItem = menuList.FirstOrDefault((MiniPOS.Views.MenuItems.MainMenuItem x) => x.Title == MiniPOS.Resources.Texts.AppResources.SettingsTitle);
-							if (mainMenuItem != null)
+							MiniPOS.Views.MenuItems.MainMenuItem settingsItem = menuList.FirstOrDefault(x => x.Title == MiniPOS.Resources.Texts.AppResources.SettingsTitle);
+							if (settingsItem != null)
 							{
-								mainMenuItem.Enabled = true;
+								settingsItem.Enabled = true;
 							}
 						}
 						else
 						{
-							MiniPOS.Views.MenuItems.MainMenuItem mainMenuItem2 = menuList.FirstOrDefault((MiniPOS.Views.MenuItems.MainMenuItem x) => x.Title == MiniPOS.Resources.Texts.AppResources.SettingsTitle);
-							if (mainMenuItem2 != null)
+							MiniPOS.Views.MenuItems.MainMenuItem settingsItem = menuList.FirstOrDefault(x => x.Title == MiniPOS.Resources.Texts.AppResources.SettingsTitle);
+							if (settingsItem != null)
 							{
-								mainMenuItem2.Enabled = false;
+								settingsItem.Enabled = false;
 							}
 						}
 					}
@@ -128,7 +128,7 @@ namespace MiniPOS.Views
 			});
 		}
 
-		public MiniPOS.ViewModels.MasterViewModel Context => (MiniPOS.ViewModels.MasterViewModel)(object)BindingContext;
+		public MiniPOS.ViewModels.MasterViewModel Context => (MiniPOS.ViewModels.MasterViewModel)BindingContext;
 
 		private async void Handle_SelectionChanged(object sender, Syncfusion.ListView.XForms.ItemSelectionChangedEventArgs e)
 		{
@@ -144,7 +144,7 @@ namespace MiniPOS.Views
 			}
 			NavigationPage navigationPage = new NavigationPage((Page)Activator.CreateInstance(mainMenuItem.TargetType));
 			(Xamarin.Forms.Application.Current.MainPage as NavigationView).Detail = navigationPage;
-			if (Device.RuntimePlatform == "Android" || Device.RuntimePlatform == "iOS")
+			if (Device.RuntimePlatform == Device.Android || Device.RuntimePlatform == Device.iOS)
 			{
 				(Xamarin.Forms.Application.Current.MainPage as NavigationView).IsPresented = false;
 			}
@@ -154,7 +154,7 @@ namespace MiniPOS.Views
 		{
 			NavigationPage navigationPage = new NavigationPage((Page)Activator.CreateInstance(typeof(StoreSettingView)));
 			(Xamarin.Forms.Application.Current.MainPage as NavigationView).Detail = navigationPage;
-			if (Device.RuntimePlatform == "Android" || Device.RuntimePlatform == "iOS")
+			if (Device.RuntimePlatform == Device.Android || Device.RuntimePlatform == Device.iOS)
 			{
 				(Xamarin.Forms.Application.Current.MainPage as NavigationView).IsPresented = false;
 			}

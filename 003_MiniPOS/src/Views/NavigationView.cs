@@ -13,12 +13,12 @@ namespace MiniPOS.Views
 
 		public List<MiniPOS.Views.MenuItems.MainMenuItem> menuList { get; set; }
 
-		private MiniPOS.ViewModels.NavigationViewModel _context => (MiniPOS.ViewModels.NavigationViewModel)(object)BindingContext;
+		private MiniPOS.ViewModels.NavigationViewModel _context => (MiniPOS.ViewModels.NavigationViewModel)BindingContext;
 
 		public NavigationView()
 		{
 			InitializeComponent();
-			base.Detail = new NavigationPage((Page)Activator.CreateInstance(typeof(MainView)));
+			Detail = new NavigationPage((Page)Activator.CreateInstance(typeof(MainView)));
 		}
 
 		protected override async void OnAppearing()

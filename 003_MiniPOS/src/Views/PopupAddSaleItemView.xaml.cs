@@ -73,8 +73,7 @@ namespace MiniPOS.Views
 		{
             // Convert.ToInt32 rounds a fractional value to the nearest even integer.
             int newValue = Convert.ToInt32(e.Value);
-			bool result = await Context.IsQuantityValid(newValue);
-			if (result == false)
+			if (!await Context.IsQuantityValid(newValue))
 			{
 				// An invalid quantity puts the previous value back and gives no vibration.
 				QuantityNumericUpDown.Value = e.OldValue;

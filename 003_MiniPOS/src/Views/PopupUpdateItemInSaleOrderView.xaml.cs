@@ -82,8 +82,7 @@ namespace MiniPOS.Views
             var selectedValue = Convert.ToInt32(e.Value);
             // The handler is async void, so checks for quick successive changes can overlap and
             // finish out of order.
-            var isValid = await Context.IsQuantityValid(selectedValue);
-            if (!isValid)
+            if (!await Context.IsQuantityValid(selectedValue))
             {
                 QuantityNumericUpDown.Value = e.OldValue;
             }

@@ -5,10 +5,7 @@ using System.Threading.Tasks;
 using MiniPOS.AppSettings;
 using Xamarin.Forms;
 using MiniPOS.Models;
-using ListView = Syncfusion.ListView.XForms.SfListView;
-using CellHolder = Xamarin.Forms.SwipeItem;
 using MiniPOS.ViewModels;
-using static MiniPOS.ViewModels.PurchaseOrderViewModel;
 
 using FFImageLoading.Forms;
 
@@ -29,7 +26,7 @@ namespace MiniPOS.Views
         {
             InitializeComponent();
             productInPurchaseOrderList.ItemTemplate = CreatePurchaseItemTemplate();
-            productInPurchaseOrderList.RightSwipeTemplate = new DataTemplate(new PurchaseOrderItemTemplate { root = this }.LoadDataTemplate);
+            productInPurchaseOrderList.RightSwipeTemplate = new DataTemplate(new ItemActionsTemplate { root = this }.LoadDataTemplate);
             PageClosedTaskCompletionSource = new TaskCompletionSource<ProductInPurchaseOrder>();
             MessagingCenter.Subscribe<string>(this, "PopupUpdateItemInPurchaseOrderViewModel", (args) =>
             {
@@ -195,18 +192,12 @@ namespace MiniPOS.Views
             return null;
         }
 
-        private sealed class PurchaseOrderItemTemplate
+        private sealed class ItemActionsTemplate
         {
             /// <summary>
             /// Reads root to locate the list; root must be set before LoadDataTemplate runs.
             /// </summary>
-            internal object[] parentValues;
-
             internal PurchaseOrderView root;
-
-            public PurchaseOrderItemTemplate()
-            {
-            }
 
             /// <summary>
             /// Builds a fresh row each call, two equal star columns giving the edit and delete
@@ -226,7 +217,7 @@ namespace MiniPOS.Views
 
                 Grid editArea = new Grid();
                 editArea.SetValue(Grid.ColumnProperty, 0);
-                editArea.BackgroundColor = Color.FromRgba(50, 205, 50, 255);
+                editArea.BackgroundColor = Color.LimeGreen;
                 editArea.HorizontalOptions = LayoutOptions.Fill;
                 editArea.VerticalOptions = LayoutOptions.Fill;
 

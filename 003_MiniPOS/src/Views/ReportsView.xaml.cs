@@ -27,13 +27,11 @@ namespace MiniPOS.Views
 
             }
 
-            var list = new List<string>()
+            this.segment.Children = new List<string>()
             {
                 AppResources.BySale,
                 AppResources.ByQuantity
             };
-
-            this.segment.Children = list;
             // Revenue ranking is the preselected option.
             this.segment.ItemSelected = AppResources.BySale;
             top10List.ItemTemplate = CreateProductItemTemplate();

@@ -95,9 +95,7 @@ namespace MiniPOS.Views
         {
             // The combo box can report an empty string instead of null when nothing is chosen;
             // both cases clear the payment, and any other value is cast to PaymentViewModel.
-            var isNull = e.Value is string text && string.IsNullOrEmpty(text);
-
-            if (e.Value == null || isNull)
+            if (e.Value == null || (e.Value is string text && string.IsNullOrEmpty(text)))
                 Context.SelectedPayment = null;
             else
                 Context.SelectedPayment = (PaymentViewModel)e.Value;

@@ -155,13 +155,11 @@ namespace MiniPOS.Views
 
         public async void GotoPurchaseOrder(object sender, System.EventArgs e)
         {
-            var pocInfo = new Models.PurchaseOrderInfo
+            await Context.GotoPurchaseOrderAsync(new Models.PurchaseOrderInfo
             {
                 ProductInPurchaseOrder = Context.ProductInPurchaseOrders,
                 SelectedSupplier = Context.SelectedSupplier
-            };
-
-            await Context.GotoPurchaseOrderAsync(pocInfo);
+            });
         }
 
         private void Handle_Refreshing(object sender, System.EventArgs e)

@@ -1,3 +1,4 @@
+using MiniPOS.AppSettings;
 using MiniPOS.Exceptions;
 using System;
 using System.Net.Http;
@@ -114,7 +115,7 @@ namespace MiniPOS.Services.Impl {
 					var tenant = new Tenant(tenantResponse.TenantId, tenantResponse.Name, true, pib);
 					// This replaces any previous session, so later sign-ins and refreshes send
 					// this tenant's id; the culture is always sr-Latn-ME.
-					GlobalSettings.Sesija = new NorvovikSesija("sr-Latn-ME", tenant, demo);
+					GlobalSettings.Sesija = new NorvovikSesija(Settings.DefaultLanguage, tenant, demo);
 					return tenant;
 				} else {
 					return null;

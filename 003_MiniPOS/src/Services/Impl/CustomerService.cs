@@ -58,9 +58,9 @@ namespace MiniPOS.Services.Impl {
     /// </summary>
     public async Task<string> GetNextCustomerCodeAsync() {
       var customers = await _customerRepository.GetAsync(x => true);
-      int count = customers.Select(x => int.TryParse(x.Code, out var code) ? code : 0).DefaultIfEmpty(0).Max();
-      count = count + 1;
-      return count.ToString("0000");
+      int highestCode = customers.Select(x => int.TryParse(x.Code, out var code) ? code : 0).DefaultIfEmpty(0).Max();
+      highestCode = highestCode + 1;
+      return highestCode.ToString("0000");
     }
   }
 }

@@ -45,8 +45,7 @@ namespace MiniPOS.Services.Impl
             var sutra = danas.AddHours(24).AddSeconds(-1);
 
             // All withdrawals of the day for this register are added up; none gives zero.
-            var entitet = (await _depositRepository.GetAsync(x => x.ChangeDateTime >= danas && x.ChangeDateTime < sutra)).Where(x => x.TCRCode == tcrCode).Where(x => x.Operation == CashDepositOperationType.WITHDRAW).Sum(x => x.CashAmt);
-            return entitet;
+            return (await _depositRepository.GetAsync(x => x.ChangeDateTime >= danas && x.ChangeDateTime < sutra)).Where(x => x.TCRCode == tcrCode).Where(x => x.Operation == CashDepositOperationType.WITHDRAW).Sum(x => x.CashAmt);
         }
 
         public async Task SaveDepositAsync(Deposit deposit)

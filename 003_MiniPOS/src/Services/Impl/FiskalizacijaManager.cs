@@ -47,7 +47,7 @@ namespace MiniPOS.Services.Impl
         private async Task LoadSettings()
         {
             var settings = await _settingsService.GetSettingAsync(x => x.SettingType == (int)SettingType.StoreSetting);
-            // This throws if no StoreData setting exists, because settings would be null.
+            // This throws if no StoreSetting row exists, because settings would be null.
             StoreSettings = JsonConvert.DeserializeObject<DataModel.StoreSettings>(settings.Data);
         }
 
@@ -81,8 +81,7 @@ namespace MiniPOS.Services.Impl
             }
             try
             {
-                var responce = await _fiskalizacijaService.Fiskalizuj(bill);
-                return responce;
+                return await _fiskalizacijaService.Fiskalizuj(bill);
             }
             catch (Exception)
             {
@@ -90,9 +89,9 @@ namespace MiniPOS.Services.Impl
             }
         }
 
-        public async Task<FiscalBillOutput> FiskalizujAsync(string broj)
+        public async Task<FiscalBillOutput> FiskalizujAsync(string id)
         {
-            var bill = await _orderService.GetAsync(broj);
+            var bill = await _orderService.GetAsync(id);
             return await FiskalizujAsync(bill);
         }
 
@@ -126,8 +125,7 @@ namespace MiniPOS.Services.Impl
                 await _orderService.UpdateOrderWithDetails(order);
                 // The returned bill describes the reversing sale; it is stored as a new order with
                 // its own Id, and the original order is not returned.
-                var storno = await CreateOrderFromBill(responce.Bill, responce.Date);
-                return storno;
+                return await CreateOrderFromBill(responce.Bill, responce.Date);
             }
             return order;
         }
@@ -250,8 +248,7 @@ namespace MiniPOS.Services.Impl
             await _orderDetailService.SaveOrderDetailAsync(order.OrderDetails);
             await _orderPaymentService.SaveOrderPaymentsAsync(order.OrderPayments);
             await _orderService.UpdateOrderWithDetails(order);
-            var storno = await _orderService.GetAsync(order.Id);
-            return storno;
+            return await _orderService.GetAsync(order.Id);
         }
 
         public async Task<BillDto> GetBill(string id)
@@ -415,15 +412,15 @@ namespace MiniPOS.Services.Impl
             {
                 if (odgovor.Fiskalized && odgovor.ErrorCode != -100)
                 {
-                    var PPP = "";
+                    var brojFakture = "";
                     if (!bill.CashInvoice)
                     {
                         // Non-cash invoices get a readable number built from the store's internal
                         // code, the sequence padded to four digits and a two-digit year. For
                         // example, with Objekat "AB", InvOrdNum 7 and a 2024 order date, this
                         // gives "AB-R0007/24".
-                        PPP = $"{bill.Objekat}-R{odgovor.InvOrdNum:0000}/{bill.OrderDate:yy}";
-                        odgovor.InvNum = PPP + "/" + odgovor.InvNum;
+                        brojFakture = $"{bill.Objekat}-R{odgovor.InvOrdNum:0000}/{bill.OrderDate:yy}";
+                        odgovor.InvNum = brojFakture + "/" + odgovor.InvNum;
                     }
                     var orderDate = bill.OrderDate.FixDate();
                     order.Ikof = odgovor.Ikof;
@@ -433,13 +430,13 @@ namespace MiniPOS.Services.Impl
                     // The date returned by the service takes precedence over the bill date, so the
                     // stored order date matches what was registered.
                     order.OrderDate = DateTimeHelpers.GetDate(odgovor.OrderDate != null ? odgovor.OrderDate.Value.FixDate() : orderDate);
-                    order.TotalPrice = (float)(float)odgovor.TotalPrice;
-                    order.TaxAmount = (float)(float)odgovor.TaxAmount;
+                    order.TotalPrice = (float)odgovor.TotalPrice;
+                    order.TaxAmount = (float)odgovor.TaxAmount;
                     order.Broj = bill.CashInvoice ? odgovor.InvOrdNum : 0;
                     order.BrojNoCash = !bill.CashInvoice ? odgovor.InvOrdNum : 0;
                     // For non-cash invoices any existing notes are replaced by the readable
                     // number.
-                    if(!bill.CashInvoice)order.Notes = PPP;
+                    if(!bill.CashInvoice)order.Notes = brojFakture;
                     await _orderService.UpdateOrderWithDetails(order);
                 }
             }

@@ -393,7 +393,7 @@ namespace MiniPOS.Services.Impl
                 // production.
                 if (base.Settings.Demo.GetValueOrDefault())
                 {
-                    posturl = "https://efitest.tax.gov.me/fs-v1";
+                    posturl = Fiscalization.SERVICE_URL_TEST;
                 }
             
                 var fic = await _requestService.PostXmlAsync<string, RegisterInvoiceResponse>(posturl, s);
@@ -486,7 +486,7 @@ namespace MiniPOS.Services.Impl
                 string posturl = Fiscalization.SERVICE_URL_PRODUCTION;
                 if (base.Settings.Demo.GetValueOrDefault())
                 {
-                    posturl = "https://efitest.tax.gov.me/fs-v1";
+                    posturl = Fiscalization.SERVICE_URL_TEST;
                 }
                 var fic = await _requestService.PostXmlAsync<string, RegisterCashDepositResponse>(posturl, s);
 

@@ -122,8 +122,7 @@ namespace MiniPOS.Services.Impl
                 }
 
                 var url = builder.ToString();
-                var data = await _requestService.GetAsync<SynchronizeObjectResult>(url);
-                return data;
+                return await _requestService.GetAsync<SynchronizeObjectResult>(url);
             }
             catch (HttpRequestException ex)
             {
@@ -156,8 +155,7 @@ namespace MiniPOS.Services.Impl
 
                 var builder = new UriBuilder(GlobalSettings.PushLocalDataEndpoint);
                 var url = builder.ToString();
-                var data = await _requestService.PostAsync<SynchronizeObjectResult, SynchronizeObjectResult>(url, syncData);
-                return data;
+                return await _requestService.PostAsync<SynchronizeObjectResult, SynchronizeObjectResult>(url, syncData);
             }
             catch (HttpRequestException ex)
             {
@@ -188,8 +186,7 @@ namespace MiniPOS.Services.Impl
             {
                 var builder = new UriBuilder(GlobalSettings.FiskalizujEndpoint);
                 var url = builder.ToString();
-                var data = await _requestService.PostAsync<BillDto, FiscalBillOutput>(url, order);
-                return data;
+                return await _requestService.PostAsync<BillDto, FiscalBillOutput>(url, order);
             }
             catch (HttpRequestException ex)
             {
@@ -301,16 +298,14 @@ namespace MiniPOS.Services.Impl
         /// Deposits are posted to the backend. HTTP and connectivity errors become null, as with
         /// bills.
         /// </summary>
-        public async Task<FiskalizacijaDepozitResponse> FiskalizujDepozit(DepositDto order)
+        public async Task<FiskalizacijaDepozitResponse> FiskalizujDepozit(DepositDto deposit)
         {
             try
             {
                 var builder = new UriBuilder(GlobalSettings.FiskalizujDepozitEndpoint);
 
                 var url = builder.ToString();
-                var data = await _requestService.PostAsync<DepositDto,FiskalizacijaDepozitResponse>(url, order);
-
-                return data;
+                return await _requestService.PostAsync<DepositDto,FiskalizacijaDepozitResponse>(url, deposit);
             }
             catch (HttpRequestException ex)
             {

@@ -67,8 +67,7 @@ namespace MiniPOS.Services.Impl
 
         public async Task<Product> GetProductAsync(Expression<Func<Product, bool>> expression)
         {
-            var product = await _productRepository.FindAsync(expression);
-            return product;
+            return await _productRepository.FindAsync(expression);
         }
 
         /// <summary>
@@ -196,8 +195,7 @@ namespace MiniPOS.Services.Impl
 
         public async Task<List<Product>> GetProductWithChildrenAsync(Expression<Func<Product, bool>> expression)
         {
-            var products = await _productRepository.GetTableWithAllChildrenAsync(expression);
-            return products;
+            return await _productRepository.GetTableWithAllChildrenAsync(expression);
         }
 
         public async Task<string> InsertProductAsync(Product product)
@@ -234,9 +232,7 @@ namespace MiniPOS.Services.Impl
 
         public async Task<Product> GetSimpleProductAsync(Expression<Func<Product, bool>> expression)
         {
-            var product = await _productRepository.FindAsync(expression);
-
-            return product;
+            return await _productRepository.FindAsync(expression);
         }
 
         /// <summary>
@@ -313,8 +309,7 @@ namespace MiniPOS.Services.Impl
 
         public async Task<List<StockBalance>> GetAllStockBalanceAsync(Expression<Func<StockBalance, bool>> expression)
         {
-            var stockBalances = await _stockBalanceRepository.GetTableWithAllChildrenAsync(expression);
-            return stockBalances;
+            return await _stockBalanceRepository.GetTableWithAllChildrenAsync(expression);
         }
 
         /// <summary>
@@ -389,8 +384,7 @@ namespace MiniPOS.Services.Impl
 
         public async Task<StockBalance> GetStockBalanceByProduct(string productId, string unitId)
         {
-            var stockBalances = await _stockBalanceRepository.FindAsync(x => x.ProductId == productId && x.UnitId == unitId);
-            return stockBalances;
+            return await _stockBalanceRepository.FindAsync(x => x.ProductId == productId && x.UnitId == unitId);
         }
 
         /// <summary>

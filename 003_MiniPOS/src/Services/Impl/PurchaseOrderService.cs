@@ -26,7 +26,7 @@ namespace MiniPOS.Services.Impl
         {
             var purchaseOrders = await _purchaseorderRepository.GetTableWithAllChildrenAsync(expression);
 
-            return purchaseOrders.FirstOrDefault(); ;
+            return purchaseOrders.FirstOrDefault();
         }
 
         /// <summary>
@@ -54,9 +54,7 @@ namespace MiniPOS.Services.Impl
 
             Expression<Func<PurchaseOrder, bool>> expression = x => x.PurchaseOrderDate >= fromDateTicks && x.PurchaseOrderDate <= toDateTicks;
 
-            var purchaseorders = await _purchaseorderRepository.GetTableWithAllChildrenAsync(expression);
-
-            return purchaseorders;
+            return await _purchaseorderRepository.GetTableWithAllChildrenAsync(expression);
         }
     }
 }

@@ -44,12 +44,12 @@ namespace MiniPOS.Services.Impl
         }
 
         /// <summary>
-        /// Store settings are stored as JSON in the setting record with SettingType 0.
+        /// Store settings are stored as JSON in the setting record with SettingType.StoreSetting.
         /// </summary>
         private async Task LoadSettings()
         {
             // load store settings
-            var settingRecord = await _settingsService.GetSettingAsync(x => x.SettingType == 0);
+            var settingRecord = await _settingsService.GetSettingAsync(x => x.SettingType == (int)DataModel.Enums.SettingType.StoreSetting);
             if (settingRecord != null)
             {
                 StoreSettings = JsonConvert.DeserializeObject<StoreSettings>(settingRecord.Data);
@@ -135,17 +135,17 @@ namespace MiniPOS.Services.Impl
             var lastedSyncDate = Preferences.Get(SystemConstant.LastedSyncKey, DateTime.UtcNow.AddYears(-10));
             var syncDate = lastedSyncDate.AddSeconds(-15);
             // For example, days = 7 run on June 10 gives June 3 at the current local time.
-            var ticks = DateTime.UtcNow.ToLocalTime().AddDays(-days);
+            var syncFrom = DateTime.UtcNow.ToLocalTime().AddDays(-days);
 
             // When the last sync falls in an earlier calendar year, that older time (minus 15
             // seconds) is kept instead. For example, with a last sync on Dec 30 of last year,
             // PullSynchronize(3) on Jan 5 pulls from Dec 30 rather than from Jan 2.
             if (syncDate.Year < DateTime.Today.Year)
             {
-                ticks = syncDate;
+                syncFrom = syncDate;
             }
 
-            Preferences.Set(SystemConstant.LastedSyncKey, ticks);
+            Preferences.Set(SystemConstant.LastedSyncKey, syncFrom);
 
             // sync remote to local
             await PullData();
@@ -564,18 +564,18 @@ namespace MiniPOS.Services.Impl
             try
             {
                 // Promjenili smo UpdatedDate na Ticks -> kao long
-                var tickMinusHour = syncData.SyncParams.SyncDate.Value.AddHours(-2);
+                var syncDateMinusTwoHours = syncData.SyncParams.SyncDate.Value.AddHours(-2);
 
                 foreach (var productDto in syncData.Products.ObjectsToBeUpdated)
                 {
-                    productDto.CreatedDate = (productDto.CreatedDate > tickMinusHour ? tickMinusHour : productDto.CreatedDate);
-                    productDto.UpdatedDate = (productDto.UpdatedDate > tickMinusHour ? tickMinusHour : productDto.UpdatedDate);
+                    productDto.CreatedDate = (productDto.CreatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : productDto.CreatedDate);
+                    productDto.UpdatedDate = (productDto.UpdatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : productDto.UpdatedDate);
                 }
 
                 foreach (var unitDto in syncData.Units.ObjectsToBeUpdated)
                 {
-                    unitDto.CreatedDate = (unitDto.CreatedDate > tickMinusHour ? tickMinusHour : unitDto.CreatedDate);
-                    unitDto.UpdatedDate = (unitDto.UpdatedDate > tickMinusHour ? tickMinusHour : unitDto.UpdatedDate);
+                    unitDto.CreatedDate = (unitDto.CreatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : unitDto.CreatedDate);
+                    unitDto.UpdatedDate = (unitDto.UpdatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : unitDto.UpdatedDate);
 
                 }
 
@@ -584,43 +584,43 @@ namespace MiniPOS.Services.Impl
                 // ignores those two.
                 foreach (var taxDto in syncData.Taxes.ObjectsToBeUpdated)
                 {
-                    taxDto.CreatedDate = (taxDto.CreatedDate > tickMinusHour ? tickMinusHour : taxDto.CreatedDate);
-                    taxDto.UpdatedDate = (taxDto.UpdatedDate > tickMinusHour ? tickMinusHour : taxDto.UpdatedDate);
+                    taxDto.CreatedDate = (taxDto.CreatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : taxDto.CreatedDate);
+                    taxDto.UpdatedDate = (taxDto.UpdatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : taxDto.UpdatedDate);
 
                 }
 
                 foreach (var categoryDto in syncData.Categories.ObjectsToBeUpdated)
                 {
-                    categoryDto.CreatedDate = (categoryDto.CreatedDate > tickMinusHour ? tickMinusHour : categoryDto.CreatedDate);
-                    categoryDto.UpdatedDate = (categoryDto.UpdatedDate > tickMinusHour ? tickMinusHour : categoryDto.UpdatedDate);
+                    categoryDto.CreatedDate = (categoryDto.CreatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : categoryDto.CreatedDate);
+                    categoryDto.UpdatedDate = (categoryDto.UpdatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : categoryDto.UpdatedDate);
 
                 }
 
                 foreach (var customerDto in syncData.Customers.ObjectsToBeUpdated)
                 {
-                    customerDto.CreatedDate = (customerDto.CreatedDate > tickMinusHour ? tickMinusHour : customerDto.CreatedDate);
-                    customerDto.UpdatedDate = (customerDto.UpdatedDate > tickMinusHour ? tickMinusHour : customerDto.UpdatedDate);
+                    customerDto.CreatedDate = (customerDto.CreatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : customerDto.CreatedDate);
+                    customerDto.UpdatedDate = (customerDto.UpdatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : customerDto.UpdatedDate);
 
                 }
 
                 foreach (var supplierDto in syncData.Suppliers.ObjectsToBeUpdated)
                 {
-                    supplierDto.CreatedDate = (supplierDto.CreatedDate > tickMinusHour ? tickMinusHour : supplierDto.CreatedDate);
-                    supplierDto.UpdatedDate = (supplierDto.UpdatedDate > tickMinusHour ? tickMinusHour : supplierDto.UpdatedDate);
+                    supplierDto.CreatedDate = (supplierDto.CreatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : supplierDto.CreatedDate);
+                    supplierDto.UpdatedDate = (supplierDto.UpdatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : supplierDto.UpdatedDate);
 
                 }
 
                 foreach (var depositDto in syncData.Deposits.ObjectsToBeUpdated)
                 {
-                    depositDto.CreatedDate = (depositDto.CreatedDate > tickMinusHour ? tickMinusHour : depositDto.CreatedDate);
-                    depositDto.UpdatedDate = (depositDto.UpdatedDate > tickMinusHour ? tickMinusHour : depositDto.UpdatedDate);
+                    depositDto.CreatedDate = (depositDto.CreatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : depositDto.CreatedDate);
+                    depositDto.UpdatedDate = (depositDto.UpdatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : depositDto.UpdatedDate);
 
                 }
 
                 foreach (var operaterDto in syncData.Operaters.ObjectsToBeUpdated)
                 {
-                    operaterDto.CreatedDate = (operaterDto.CreatedDate > tickMinusHour ? tickMinusHour : operaterDto.CreatedDate);
-                    operaterDto.UpdatedDate = (operaterDto.UpdatedDate > tickMinusHour ? tickMinusHour : operaterDto.UpdatedDate);
+                    operaterDto.CreatedDate = (operaterDto.CreatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : operaterDto.CreatedDate);
+                    operaterDto.UpdatedDate = (operaterDto.UpdatedDate > syncDateMinusTwoHours ? syncDateMinusTwoHours : operaterDto.UpdatedDate);
                 }
 
                 // sync category

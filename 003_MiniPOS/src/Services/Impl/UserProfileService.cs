@@ -12,7 +12,7 @@ namespace MiniPOS.Services.Impl
 
         public async System.Threading.Tasks.Task<long> GetById()
         {
-            var resultUser = await _userProfileRepository.GetAsync(x => x.UserName == "user 1");
+            await _userProfileRepository.GetAsync(x => x.UserName == "user 1");
             return 10;
         }
 

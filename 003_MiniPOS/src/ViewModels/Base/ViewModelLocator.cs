@@ -87,8 +87,6 @@ namespace MiniPOS.ViewModels.Base
             _container.Register<Fiskalizacija.Data.IBillRepostitory, Infrastructure.Repository.FiscalImpl.BillRepostitory>();
             _container.Register<Fiskalizacija.Data.IDepositRepostitory, Infrastructure.Repository.FiscalImpl.DepositRepostitory>();
             _container.Register<Fiskalizacija.Data.ISellerRepository, Infrastructure.Repository.FiscalImpl.SellerRepository>();
-
-            // View models
         }
 
         public static T Resolve<T>() where T : class

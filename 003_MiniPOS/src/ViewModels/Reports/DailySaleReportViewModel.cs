@@ -136,9 +136,8 @@ namespace MiniPOS.ViewModels.Reports
         {
             // Only a DateTime argument sets up the screen; any other argument leaves it empty and
             // ZReportPrintModel null, which makes every print call return at once.
-            if (navigationData != null && navigationData is DateTime)
+            if (navigationData is DateTime date)
             {
-                var date = (DateTime)navigationData;
                 IsBusy = true;
 
                 SelectDate = date;
@@ -544,8 +543,7 @@ namespace MiniPOS.ViewModels.Reports
             EndDate = toDate;
 
             var orders = await _orderService.GetOrderByPeriodAsync(SelectDate, EndDate);
-            var zreport = GetZReportFromOrders(orders);
-            GenerateZReport(zreport);
+            GenerateZReport(GetZReportFromOrders(orders));
         }
 
         private async Task GenerateZReportDataPrevMonth()
@@ -558,8 +556,7 @@ namespace MiniPOS.ViewModels.Reports
             EndDate = new DateTime(date.Year, date.Month, 1, 23, 59, 59).AddDays(-1);
 
             var orders = await _orderService.GetOrderByPeriodAsync(SelectDate, EndDate);
-            var zreport = GetZReportFromOrders(orders);
-            GenerateZReport(zreport);
+            GenerateZReport(GetZReportFromOrders(orders));
         }
 
         private DataModel.DTO.ZReport GetZReportFromOrders(System.Collections.Generic.List<Order> orders, bool includeProducts = false)

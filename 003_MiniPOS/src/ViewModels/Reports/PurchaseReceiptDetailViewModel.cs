@@ -63,7 +63,7 @@ namespace MiniPOS.ViewModels.Reports
             if (purchaseOrder == null)
                 return;
 
-            var sampleBillInfo = new BillInfo
+            var billInfo = new BillInfo
             {
                 Products = Mapper.Map<List<ProductInSaleOrderDto>>((purchaseOrder.PurchaseOrderDetails ?? new List<PurchaseOrderDetail>()).Select(x => new ProductInSaleOrder
                 {
@@ -91,14 +91,14 @@ namespace MiniPOS.ViewModels.Reports
             if (PrinterSettings.ConnectionType == ConnectionType.Network)
             {
                 var printer = DependencyService.Get<IPrinterNetwork>();
-                if (!await printer.Print(PrinterSettings.IpAddress, PrinterSettings.Port, sampleBillInfo))
+                if (!await printer.Print(PrinterSettings.IpAddress, PrinterSettings.Port, billInfo))
                     await DialogService.ShowAlertAsync($"Nije moguće štampati, greška {printer.Greska}", "Greška kod štampe", "Ok");
                 return;
             }
             if (PrinterSettings.ConnectionType == ConnectionType.SerialPort)
             {
                 var printer = DependencyService.Get<IPrinterSerialPort>();
-                if (!await printer.Print(PrinterSettings.DefaultDevice, sampleBillInfo))
+                if (!await printer.Print(PrinterSettings.DefaultDevice, billInfo))
                     await DialogService.ShowAlertAsync($"Nije moguće štampati, greška {printer.Greska}", "Greška kod štampe", "Ok");
                 return;
             }
@@ -110,7 +110,7 @@ namespace MiniPOS.ViewModels.Reports
             {
                 try
                 {
-                    if (!await adapter.Print(PrinterSettings?.DefaultDevice, sampleBillInfo))
+                    if (!await adapter.Print(PrinterSettings?.DefaultDevice, billInfo))
                         await DialogService.ShowAlertAsync(AppResources.PrintError, AppResources.Warning, "OK");
                 }
                 catch (Exception e)

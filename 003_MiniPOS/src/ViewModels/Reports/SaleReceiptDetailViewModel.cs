@@ -148,26 +148,14 @@ namespace MiniPOS.ViewModels.Reports
         {
             IsBusy = true;
 
-            if (navigationData != null)
+            if (navigationData is OrderReportParameter navParams)
             {
-                if (navigationData is OrderReportParameter)
-                {
-                    var navParams = navigationData as OrderReportParameter;
-                    if (navParams != null)
-                    {
-                        Order = navParams.Order;
-                        _selectReportPeriod = navParams.ReportPeriod;
-
-                    }
-                }
-                if (navigationData is MiniPOS.Entity.Order)
-                {
-                    var order = navigationData as MiniPOS.Entity.Order;
-                    if (order != null)
-                    {
-                        Order = order;
-                    }
-                }
+                Order = navParams.Order;
+                _selectReportPeriod = navParams.ReportPeriod;
+            }
+            if (navigationData is MiniPOS.Entity.Order order)
+            {
+                Order = order;
             }
 
             await LoadSettings();
@@ -234,7 +222,7 @@ namespace MiniPOS.ViewModels.Reports
             styleNormal.Borders.All = PdfPens.White;
 
             //Creates new grid row
-            PdfGridRow gridHeader = (PdfGridRow)grid.Headers[0];
+            PdfGridRow gridHeader = grid.Headers[0];
 
             //Sets the default style for the header row
             PdfGridCellStyle headerStyle = new PdfGridCellStyle();
@@ -294,11 +282,9 @@ namespace MiniPOS.ViewModels.Reports
             if (_order.Stornirano || string.IsNullOrWhiteSpace(_order.Ikof) || _order.IsOffLine.GetValueOrDefault() || string.IsNullOrWhiteSpace(_order.Jikr))
                 return;
 
-            var storno = await DialogService.ShowConfirmedAsync("Da li želite Storno Računa", AppResources.Warning, AppResources.Ok, AppResources.Cancel);
-            if (!storno)
+            if (!await DialogService.ShowConfirmedAsync("Da li želite Storno Računa", AppResources.Warning, AppResources.Ok, AppResources.Cancel))
                 return;
-            var storno2 = await DialogService.ShowConfirmedAsync("Da li ste 100% sigurni da želite Storno Računa", AppResources.Warning, AppResources.Ok, AppResources.Cancel);
-            if (!storno2)
+            if (!await DialogService.ShowConfirmedAsync("Da li ste 100% sigurni da želite Storno Računa", AppResources.Warning, AppResources.Ok, AppResources.Cancel))
                 return;
 
             IsBusy = true;
@@ -342,8 +328,7 @@ namespace MiniPOS.ViewModels.Reports
         private async Task FiscalizeAsync()
         {
             // Confirmation is asked before the null and already-registered checks.
-            var fiskalizuj = await DialogService.ShowConfirmedAsync("Fiskalizacija Računa", AppResources.Warning, AppResources.Ok, AppResources.Cancel);
-            if (!fiskalizuj)
+            if (!await DialogService.ShowConfirmedAsync("Fiskalizacija Računa", AppResources.Warning, AppResources.Ok, AppResources.Cancel))
                 return;
             try
             {

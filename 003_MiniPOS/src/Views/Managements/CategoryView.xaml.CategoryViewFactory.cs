@@ -5,7 +5,7 @@ namespace MiniPOS.Views.Managements
 {
     public partial class CategoryView : ContentPage
     {
-        private sealed partial class ek
+        private sealed class RightSwipeTemplateFactory
         {
             internal object[] parentValues;
 

@@ -124,7 +124,7 @@ namespace MiniPOS.Views.Managements
 
         private async void SearchBar_OnTextChanged(object sender, TextChangedEventArgs e)
         {
-            await ((CategoryViewModel)BindingContext).SearchCategory(e.NewTextValue);
+            await Context.SearchCategory(e.NewTextValue);
         }
 
         private void Handle_SwipeStarted(object sender, Syncfusion.ListView.XForms.SwipeStartedEventArgs e)
@@ -303,7 +303,7 @@ namespace MiniPOS.Views.Managements
             var nameScope = new NameScope();
             NameScope.SetNameScope(this, nameScope);
             ((INameScope)nameScope).RegisterName("listView", listView);
-            RightSwipeTemplate = new DataTemplate(new ek { parentValues = new object[] { this } }.LoadDataTemplate);
+            RightSwipeTemplate = new DataTemplate(new RightSwipeTemplateFactory { parentValues = new object[] { this } }.LoadDataTemplate);
             listView.RightSwipeTemplate = RightSwipeTemplate;
 
             var contentGrid = new Grid { RowSpacing = 10 };

@@ -6,7 +6,7 @@ namespace MiniPOS.Views.Managements
 {
 	public partial class CustomersView : ContentPage
 	{
-		private sealed partial class ep
+		private sealed class RightSwipeTemplateFactory
 		{
 			internal object[] parentValues;
 
@@ -60,7 +60,7 @@ namespace MiniPOS.Views.Managements
 				// DeleteCustomerCommand.
 				var deleteGrid = new Grid
 				{
-					BackgroundColor = new Color(1, 0, 0, 1),
+					BackgroundColor = Color.Red,
 					HorizontalOptions = LayoutOptions.Fill,
 					VerticalOptions = LayoutOptions.Fill
 				};
@@ -100,8 +100,7 @@ namespace MiniPOS.Views.Managements
 				{
 					if (parent is BindableObject bindable)
 					{
-						var scope = NameScope.GetNameScope(bindable);
-						var found = scope?.FindByName(name);
+						var found = NameScope.GetNameScope(bindable)?.FindByName(name);
 						if (found != null)
 							return found;
 					}

@@ -20,7 +20,7 @@ namespace MiniPOS.Views.Managements
         {
             InitializeComponent();
             customerListView.ItemTemplate = LoadDataTemplate();
-            customerListView.RightSwipeTemplate = new DataTemplate(new ep { parentValues = new object[] { this } }.LoadDataTemplate);
+            customerListView.RightSwipeTemplate = new DataTemplate(new RightSwipeTemplateFactory { parentValues = new object[] { this } }.LoadDataTemplate);
         }
 
         protected override void OnAppearing()
@@ -118,8 +118,7 @@ namespace MiniPOS.Views.Managements
 
         private async void SearchBar_OnTextChanged(object sender, TextChangedEventArgs e)
         {
-            var viewModel = (CustomersViewModel)BindingContext;
-            await viewModel.SearchCustomer(e.NewTextValue);
+            await Context.SearchCustomer(e.NewTextValue);
         }
 
         private void Handle_SwipeStarted(object sender, Syncfusion.ListView.XForms.SwipeStartedEventArgs e)

@@ -31,7 +31,7 @@ namespace MiniPOS.Views.Managements
 
         /// <summary>
         /// Callers await this to get the dialog's outcome. It stays pending until something outside
-        /// this class completes the source, which the shown code never does.
+        /// this class completes the source.
         /// </summary>
         public Task<Unit> PageClosedTask { get { return PageClosedTaskCompletionSource.Task; } }
         public TaskCompletionSource<Unit> PageClosedTaskCompletionSource { get; set; }

@@ -88,7 +88,7 @@ namespace MiniPOS.Views.Managements
 
         public async void ScanAsync()
         {
-            var toggleButton = new ZXingDefaultOverlay
+            var overlay = new ZXingDefaultOverlay
             {
                 ShowFlashButton = true,
                 BottomText = AppResources.BarcodeScannerMessage,
@@ -96,9 +96,9 @@ namespace MiniPOS.Views.Managements
             };
 
             // The overlay binds to its own properties, such as the flash button and the texts.
-            toggleButton.BindingContext = toggleButton;
+            overlay.BindingContext = overlay;
 
-            var scanPage = new ZXingScannerPage(BarcodeSettings.GetOptions(), toggleButton)
+            var scanPage = new ZXingScannerPage(BarcodeSettings.GetOptions(), overlay)
             {
                 Title = AppResources.ScannerTitle
             };
@@ -120,7 +120,7 @@ namespace MiniPOS.Views.Managements
                 });
             };
 
-            toggleButton.FlashButtonClicked += (s, ed) =>
+            overlay.FlashButtonClicked += (s, ed) =>
             {
                 scanPage.ToggleTorch();
             };

@@ -132,7 +132,7 @@ namespace MiniPOS.Views.Managements
 
         private async void SearchBar_OnTextChanged(object sender, TextChangedEventArgs e)
         {
-            await ((UnitViewModel)this.BindingContext).SearchUnit(e.NewTextValue);
+            await Context.SearchUnit(e.NewTextValue);
         }
         private void Handle_SwipeStarted(object sender, Syncfusion.ListView.XForms.SwipeStartedEventArgs e)
         {

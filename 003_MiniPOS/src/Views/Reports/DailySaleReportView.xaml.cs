@@ -21,7 +21,7 @@ namespace MiniPOS.Views.Reports
             InitializeComponent();
             listViewTax.ItemTemplate = new DataTemplate(LoadDataTemplate);
             listView.ItemTemplate = CreateSaleItemTemplate();
-            listViewPayment.ItemTemplate = new DataTemplate(new du { parentValues = new object[] { this } }.LoadDataTemplate);
+            listViewPayment.ItemTemplate = new DataTemplate(new PaymentRowTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
         }
 
 		/// <summary>
@@ -165,7 +165,7 @@ namespace MiniPOS.Views.Reports
 }
 namespace MiniPOS.Views.Reports {
 public partial class DailySaleReportView {
-private sealed partial class du {
+private sealed class PaymentRowTemplate {
 internal object[] parentValues;
 internal object LoadDataTemplate()
 {
@@ -176,15 +176,15 @@ ColumnDefinitions =
 new global::Xamarin.Forms.ColumnDefinition {
 // Star widths 0.5, 0.15 and 0.35 sum to 1, so the name gets half the row, column 1 stays empty as
 // a gap, and the amount takes the rest.
-Width = (global::Xamarin.Forms.GridLength)new global::Xamarin.Forms.GridLengthTypeConverter ().ConvertFromInvariantString ("0.5*")
+Width = new GridLength(0.5, GridUnitType.Star)
 }
 ,
 new global::Xamarin.Forms.ColumnDefinition {
-Width = (global::Xamarin.Forms.GridLength)new global::Xamarin.Forms.GridLengthTypeConverter ().ConvertFromInvariantString ("0.15*")
+Width = new GridLength(0.15, GridUnitType.Star)
 }
 ,
 new global::Xamarin.Forms.ColumnDefinition {
-Width = (global::Xamarin.Forms.GridLength)new global::Xamarin.Forms.GridLengthTypeConverter ().ConvertFromInvariantString ("0.35*")
+Width = new GridLength(0.35, GridUnitType.Star)
 }
 }
 }
@@ -209,22 +209,6 @@ amountLabel.SetBinding (global::Xamarin.Forms.Label.TextProperty, new global::Xa
 grid.Children.Add (amountLabel);
 
 return grid;
-}
-
-private object FindReference (string name)
-{
-// Parents are searched in parentValues order, and the first scope that resolves the name wins.
-foreach (var parent in parentValues)
-{
-if (parent is global::Xamarin.Forms.BindableObject bindable)
-{
-var scope = global::Xamarin.Forms.Internals.NameScope.GetNameScope (bindable);
-var value = scope?.FindByName (name);
-if (value != null)
-return value;
-}
-}
-return null;
 }
 
 /// <summary>

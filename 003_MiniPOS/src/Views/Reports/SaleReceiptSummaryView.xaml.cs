@@ -47,7 +47,7 @@ namespace MiniPOS.Views.Reports
             await Context.OpenOrdersToday();
         }
 
-        private sealed partial class ReceiptRowTemplate
+        private sealed class ReceiptRowTemplate
         {
             internal object[] parentValues;
 

@@ -41,18 +41,18 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
             throw new System.NotImplementedException();
         }
 
-        public BillDto GetBill(string id)
+        public BillDto GetBill(string ikof)
         {
             // Blocks on .Result until the lookup finishes; GetBillAsync is the non-blocking form
             // of the same query.
-            var order = _orderRepository.GetTableWithAllChildrenAsync(x => x.Ikof == id).Result.FirstOrDefault();
+            var order = _orderRepository.GetTableWithAllChildrenAsync(x => x.Ikof == ikof).Result.FirstOrDefault();
 
             return Mapper.Map<BillDto>(order);
         }
 
-        public async Task<BillDto> GetBillAsync(string id)
+        public async Task<BillDto> GetBillAsync(string ikof)
         {
-            var order = (await _orderRepository.GetTableWithAllChildrenAsync(x => x.Ikof == id)).FirstOrDefault();
+            var order = (await _orderRepository.GetTableWithAllChildrenAsync(x => x.Ikof == ikof)).FirstOrDefault();
             return Mapper.Map<BillDto>(order);
         }
 
@@ -136,9 +136,9 @@ namespace MiniPOS.Infrastructure.Repository.FiscalImpl
             return Mapper.Map<IEnumerable<BillDto>>(orders);
         }
 
-        public async Task<bool> IkofExists(string id)
+        public async Task<bool> IkofExists(string ikof)
         {
-            var orders = await _orderRepository.GetAsync(x => x.Ikof == id);
+            var orders = await _orderRepository.GetAsync(x => x.Ikof == ikof);
             if (orders.Any())
                 return true;
             return false;
