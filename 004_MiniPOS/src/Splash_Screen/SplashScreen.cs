@@ -43,8 +43,7 @@ namespace Splash_Screen
 
         void InvokeMainActivity()
         {
-            var mainActivity = new Intent(this, typeof(MainActivity));
-            StartActivity(mainActivity);
+            StartActivity(new Intent(this, typeof(MainActivity)));
         }
     }
 }

@@ -20,12 +20,12 @@ namespace MiniPOS.Droid
                 URL url = new URL(@params[0]);
                 URLConnection connection = url.OpenConnection();
                 connection.Connect();
-                int lenghtOfFile = connection.ContentLength;
+                int lengthOfFile = connection.ContentLength;
 
                 // download the file; a response without a length (-1), e.g. a chunked one, is read
                 // through the default 8 KB buffer
                 InputStream input = new BufferedInputStream(url.OpenStream(),
-                        lenghtOfFile > 0 ? lenghtOfFile : 8192);
+                        lengthOfFile > 0 ? lengthOfFile : 8192);
 
                 ByteArrayOutputStream output = new ByteArrayOutputStream();
 

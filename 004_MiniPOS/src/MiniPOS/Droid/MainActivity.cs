@@ -81,11 +81,9 @@ namespace MiniPOS.Droid
             ZXing.Net.Mobile.Forms.Android.Platform.Init();
             Acr.UserDialogs.UserDialogs.Init(this);
 
-            var bluetooth = new AndroidBluetooth();
-            App.SetBluetoothAdapter(bluetooth);
+            App.SetBluetoothAdapter(new AndroidBluetooth());
 
-            var imageQr = new ImageQrCode();
-            QrCode.ImageQr = imageQr;
+            QrCode.ImageQr = new ImageQrCode();
 
             FormsPinView.Droid.PinItemViewRenderer.Init();
             PanCardView.Droid.CardsViewRenderer.Preserve();

@@ -73,11 +73,11 @@ namespace HardwareKeyboard.Droid.Renderers
                     handled = true;
                 }
 
-                string parms = $"{_page?.Name ?? string.Empty} : {"OnKeyUp"} : {keyCode}";
+                string description = $"{_page?.Name ?? string.Empty} : OnKeyUp : {keyCode}";
 
                 if (handled)
                 {
-                    _page?.OnKeyUp(keyCode.ToString(), parms);
+                    _page?.OnKeyUp(keyCode.ToString(), description);
                 }
             }
 

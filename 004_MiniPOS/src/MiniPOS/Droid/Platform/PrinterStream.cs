@@ -14,7 +14,7 @@ namespace MiniPOS.Droid.Platform
     /// </summary>
     public class PrinterStream : Printer
     {
-        private FileStream pSocket;
+        private FileStream _stream;
         private string _file;
         protected BinaryWriter Writer { get; set; }
         protected BinaryReader Reader { get; set; }
@@ -45,7 +45,7 @@ namespace MiniPOS.Droid.Platform
             {
                 // Opening fails if the device is missing or not accessible. The exception reaches
                 // the caller, so the constructor throws before any print starts.
-                pSocket = File.Open(_file, FileMode.Open);
+                _stream = File.Open(_file, FileMode.Open);
             }
             catch (Exception ex)
             {
@@ -53,13 +53,13 @@ namespace MiniPOS.Droid.Platform
                 throw ex;
             }
 
-            Writer = new BinaryWriter(pSocket);
-            Reader = new BinaryReader(pSocket);
+            Writer = new BinaryWriter(_stream);
+            Reader = new BinaryReader(_stream);
 
             // A speed in the name is set on the serial port; without one, or on a device that is no
             // terminal, the port keeps its own settings.
             var termios = new byte[256];
-            int fd = (int)pSocket.SafeFileHandle.DangerousGetHandle();
+            int fd = (int)_stream.SafeFileHandle.DangerousGetHandle();
             if (printerName != null && printerName.Contains(":") && Brzine.TryGetValue(_speed, out uint brzina) && tcgetattr(fd, termios) == 0)
             {
                 cfsetspeed(termios, brzina);
@@ -73,9 +73,9 @@ namespace MiniPOS.Droid.Platform
         /// </summary>
         private void PrinterNameToFileAndSpeed(string printerName)
         {
-            var tmp=printerName.Split(':', StringSplitOptions.None);
-            if(!string.IsNullOrWhiteSpace(tmp[0])) _file = tmp[0]; else throw new ArgumentException("Neispravna naziv porta", "printerName");
-             if(tmp.Length>1 && int.TryParse(tmp[1], out int speed))
+            var parts=printerName.Split(':', StringSplitOptions.None);
+            if(!string.IsNullOrWhiteSpace(parts[0])) _file = parts[0]; else throw new ArgumentException("Neispravna naziv porta", "printerName");
+             if(parts.Length>1 && int.TryParse(parts[1], out int speed))
             {
                 _speed = speed;
             }
@@ -109,7 +109,7 @@ namespace MiniPOS.Droid.Platform
 
         public override void PrintDocument()
         {
-            if (pSocket != null)
+            if (_stream != null)
             {
                 byte[] buffer = GetBuffer();
                 Writer.Write(buffer);
@@ -124,10 +124,10 @@ namespace MiniPOS.Droid.Platform
             // The pending buffer is cleared before the stream is released, so unsent data is
             // discarded.
             Clear();
-            if (pSocket != null)
+            if (_stream != null)
             {
-                pSocket.Close();
-                pSocket.Dispose();
+                _stream.Close();
+                _stream.Dispose();
             }
             if (Reader != null)
             {
