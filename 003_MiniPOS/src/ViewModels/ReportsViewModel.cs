@@ -5,7 +5,6 @@ using MiniPOS.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
